@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
+{
+    /// <summary>
+    /// Keeps one JSON settings object of type T in config/&lt;TypeName&gt;.json under the install
+    /// path, loaded on first access.
+    /// </summary>
+    public class DefaultApplicationConfigProvider<T> : IApplicationConfigProvider<T>, IDisposable where T : class
+    {
+        private readonly object iogate = new object();
+
+        private readonly String configFile;
+        private readonly String configFolder;
+
+        private T config;
+        private readonly Func<T> factory;
+
+        public DefaultApplicationConfigProvider(IApplicationRuntimeConfig application,
+            Func<T> factory = null)
+        {
+            // Without a factory, T needs a public parameterless constructor.
+            this.factory = factory ?? Activator.CreateInstance<T>;
+            configFolder = Path.Combine(application.ApplicationInstallPath, "config");
+            configFile = Path.Combine(configFolder, typeof (T).Name + ".json");   
+        }
+
+        public T Config
+        {
+            // Loads on the first read; assigning null makes the next read load from disk again.
+            get { return config ?? (config = Load()); }
+            set { config = value; }
+        }
+
+        /// <summary>
+        /// Dispose writes the in-memory value back to the file.
+        /// </summary>
+        public void Dispose()
+        {
+            Save(config);
+        }
+
+        public T Load()
+        {
+            lock (this)
+            {
+                T result;
+                // A missing, unreadable or unparsable file, or one holding JSON null, falls back
+                // to a fresh factory instance. That instance is written back so the file exists
+                // next time.
+                if (File.Exists(configFile))
+                {
+                    try
+                    {
+                        byte[] bytes;
+                        lock (iogate)
+                        {
+                            bytes = File.ReadAllBytes(configFile);
+                        }
+                        result = JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(bytes));
+                        if (result != null)
+                        {
+                            return result;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Trace.WriteLine(ex);
+                    }
+                }
+                result = factory();
+                Save(result);
+                return result;
+            }
+        }
+
+        public void Save(T config)
+        {
+            lock (this)
+            {
+                if (!Directory.Exists(configFolder))
+                {
+                    Directory.CreateDirectory(configFolder);
+                }
+                var serializeObject = JsonConvert.SerializeObject(config, Formatting.Indented,
+                    new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.None});
+                File.WriteAllBytes(configFile, Encoding.UTF8.GetBytes(serializeObject));
+            }
+        }
+
+        public void Update()
+        {
+            Save(config);
+        }
+
+        public void Save()
+        {
+            Save(Config);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Kind of change to a repository entry between two revisions.
+    /// </summary>
+    public enum FileRepositoryEntryChange
+    {
+        Created,
+        Updated,
+        Deleted,
+        Unmodified
+    }
+}

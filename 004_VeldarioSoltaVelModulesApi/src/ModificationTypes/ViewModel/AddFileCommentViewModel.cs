@@ -1,0 +1,22 @@
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.ModificationTypes.Attributes;
+
+namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
+{
+    public class AddFileCommentViewModel
+	{
+		private readonly AddFileCommentAttribute commentChanged;
+
+		public AddFileCommentViewModel(Modification modification)
+		{
+			// Null when the stored data is not of this record type, so every property returns
+			// null.
+			commentChanged = modification.Data.GetValueAs<AddFileCommentAttribute>();
+		}
+
+		public string FileTitle
+		{
+			get { return commentChanged == null ? null : commentChanged.FileTitle; }
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.ModificationTypes.Attributes;
+
+namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
+{
+	public class AddParticipantModifiedViewModel
+	{
+		private readonly Modification modification;
+		private readonly ParticipantModifyAttribute attachmentModAttribute;
+		private readonly string caption = "Добавлен участник к делу";
+
+		/// <summary>
+		/// Passing a non-null caption replaces the default text; null keeps "Добавлен участник к
+		/// делу".
+		/// </summary>
+		public AddParticipantModifiedViewModel(Modification modification, string Caption = null)
+		{
+			this.modification = modification;
+			attachmentModAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
+			if (Caption != null) caption = Caption;
+		}
+
+		public string Caption
+		{
+			get { return caption; }
+		}
+
+		public string UserName
+		{
+			// Null when the stored data does not hold participant details.
+			get { return attachmentModAttribute == null ? null : attachmentModAttribute.UserName; }
+		}
+	}
+}

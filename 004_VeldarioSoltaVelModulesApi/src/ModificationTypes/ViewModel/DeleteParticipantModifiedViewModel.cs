@@ -1,0 +1,33 @@
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.ModificationTypes.Attributes;
+
+namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
+{
+	public class DeleteParticipantModifiedViewModel
+	{
+		private readonly Modification modification;
+		private readonly ParticipantModifyAttribute attachmentModAttribute;
+		private readonly string caption = "Удален участник из дела";
+
+		/// <summary>
+		/// A non-null caption replaces the default "Удален участник из дела".
+		/// </summary>
+		public DeleteParticipantModifiedViewModel(Modification modification, string Caption = null)
+		{
+			this.modification = modification;
+			attachmentModAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
+			if (Caption != null) caption = Caption;
+		}
+
+		public string Caption
+		{
+			get { return caption; }
+		}
+
+		public string UserName
+		{
+			// Null when the stored data holds no participant details.
+			get { return attachmentModAttribute == null ? null : attachmentModAttribute.UserName; }
+		}
+	}
+}

@@ -1,0 +1,62 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    using System;
+    using System.Collections.Generic;
+
+    public class PreconfigurationStepInfo
+    {
+        public string RecId { get; set; }
+
+        public Version Version { get; set; }
+
+        public DateTime? LastAttemptDate { get; set; }
+
+        public bool PerformedWithSuccess { get; set; }
+
+        public Exception Exception { get; set; }
+    }
+
+
+    public class PreconfigurationConfig
+    {
+        private List<PreconfigurationStepInfo> _preconfigurationStepInfos;
+
+        public List<PreconfigurationStepInfo> PreconfigurationStepInfos
+        {
+            // Creates the list on first read, so callers never see null unless null is assigned
+            // and then read again.
+            get { return _preconfigurationStepInfos ?? (_preconfigurationStepInfos = new List<PreconfigurationStepInfo>()); }
+            set { _preconfigurationStepInfos = value; }
+        }
+
+        /// <summary>
+        /// Each attempt appends a new entry; earlier entries for the same step are kept.
+        /// </summary>
+        public void UpdateOnSuccess(IPreconfigurationStepBase step)
+        {
+            var recoNewEntryStepInfo = StepInfoFromStep(step);
+            recoNewEntryStepInfo.PerformedWithSuccess = true;
+            PreconfigurationStepInfos.Add(recoNewEntryStepInfo);
+        }
+
+        public void UpdateOnFailure(IPreconfigurationStepBase step, Exception ex)
+        {
+            var recoNewEntryStepInfo = StepInfoFromStep(step);
+            recoNewEntryStepInfo.PerformedWithSuccess = false;
+            recoNewEntryStepInfo.Exception = ex;
+            PreconfigurationStepInfos.Add(recoNewEntryStepInfo);
+        }
+
+        private static PreconfigurationStepInfo StepInfoFromStep (IPreconfigurationStepBase step)
+        {
+            var recoNewEntryStepInfo = new PreconfigurationStepInfo
+            {
+                RecId = step.RecId,
+                Version = step.Version,
+                LastAttemptDate = DateTime.Now
+            };
+
+            return recoNewEntryStepInfo;
+        }
+    }
+}

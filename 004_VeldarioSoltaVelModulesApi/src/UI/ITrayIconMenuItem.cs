@@ -1,0 +1,11 @@
+namespace Veldario.SoltaVel.Modules.Api.UI
+{
+	/// <summary>
+	/// One clickable tray menu entry with its display text.
+	/// </summary>
+	public interface ITrayIconMenuItem
+	{
+		string Title { get; }
+		void Perform();
+	}
+}
