@@ -1,0 +1,16 @@
+using System;
+
+namespace Veldario.Example
+{
+    /// <summary>
+    /// The start: does the desktop client's part (builds, registers, starts) and runs one short scenario per library.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            AttributesScenario.Run();
+            return 0;
+        }
+    }
+}
