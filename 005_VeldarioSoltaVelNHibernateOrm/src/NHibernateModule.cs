@@ -29,6 +29,9 @@ namespace Veldario.SoltaVel.NHibernateOrm
             builder.Register(SessionFactory)
                 .SingleInstance();
 
+            // NHibernate 5.2 reads no logger from the Configuration: its loggers come from LoggerProvider,
+            // set before NHibernate's classes first ask for theirs.
+            LoggerProvider.SetLoggersFactory(new NLogFactory());
             cfg = new Configuration();
             // NHibernate loads the logger factory by assembly-qualified name, so both the type's
             // full name and its assembly name are needed.
