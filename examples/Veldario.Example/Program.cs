@@ -10,6 +10,7 @@ namespace Veldario.Example
         public static int Main(string[] args)
         {
             AttributesScenario.Run();
+            NHibernateScenario.Run();
             return 0;
         }
     }
