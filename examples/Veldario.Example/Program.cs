@@ -11,6 +11,7 @@ namespace Veldario.Example
         {
             AttributesScenario.Run();
             MergeScenario.Run();
+            NHibernateScenario.Run();
             return 0;
         }
     }
