@@ -1,6 +1,6 @@
 using System;
 using Autofac;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Veldario.SoltaVel.Api.Merge;
 using Veldario.SoltaVel.Modules.Api.Entities;
 

@@ -109,6 +109,27 @@ namespace Veldario.SoltaVel.Modules.Api
         }
 
         /// <summary>
+        /// Three-way merge of one item stored as JSON; a null stream counts as an absent side. The
+        /// result is written back as UTF-8 JSON.
+        /// </summary>
+        public System.IO.Stream ResolveConflict(string filename, System.IO.Stream localStream, System.IO.Stream originStream, System.IO.Stream remoteStream)
+        {
+            var local = RestoreFileItem(localStream);
+            var origin = RestoreFileItem(originStream);
+            var remote = RestoreFileItem(remoteStream);
+            var result = ResolveFileItemConflict(null, null, local != null, local, origin != null, origin, remote != null, remote);
+            return new System.IO.MemoryStream(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result)));
+        }
+
+        private T RestoreFileItem(System.IO.Stream stream)
+        {
+            if (stream == null) return null;
+            var result = CreateItem();
+            result.PopulateViaConverter(stream, new JsonSerializerSettings());
+            return (T) result;
+        }
+
+        /// <summary>
         /// Directories are walked recursively and files are merged. Any other node status throws
         /// ArgumentOutOfRangeException.
         /// </summary>

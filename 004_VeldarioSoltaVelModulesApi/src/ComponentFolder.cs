@@ -65,7 +65,7 @@ namespace Veldario.SoltaVel.Modules.Api
                 // Needs a registered IConflictResolver<T> for every Data type. Otherwise Autofac
                 // throws when resolving.
                 var resolverValueType = typeof(IConflictResolver<>).MakeGenericType(nnn.Data.GetType());
-                var resolver = (IConflictResolver) container.Resolve(resolverValueType);
+                var resolver = (Veldario.SoltaVel.Api.Merge.IConflictResolver) container.Resolve(resolverValueType);
                
                 
                 var mergeResult = new Component()

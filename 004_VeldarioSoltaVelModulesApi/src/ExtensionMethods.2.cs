@@ -7,7 +7,7 @@ using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 
 namespace Veldario.SoltaVel.Modules.Api
 {
-    public static class ExtensionMethods
+    public static partial class ExtensionMethods
     {
         #region Attachments
 

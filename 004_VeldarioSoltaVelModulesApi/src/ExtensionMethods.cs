@@ -10,7 +10,7 @@ namespace Veldario.SoltaVel.Modules.Api
     using Veldario.SoltaVel.Modules.Api.Entities;
     using NHibernate;
 
-	public static class ExtensionMethods
+	public static partial class ExtensionMethods
 	{
 		/// <summary>
 		/// Rethrows a single inner exception directly so callers can catch it by type. Null, empty

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using File = Veldario.SoltaVel.Modules.Api.Entities.File;
 
 namespace Veldario.SoltaVel.Modules.Api
 {

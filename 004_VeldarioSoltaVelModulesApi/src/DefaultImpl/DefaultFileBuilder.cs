@@ -18,6 +18,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
     using Veldario.SoltaVel.Modules.Api.ModificationTypes.Attributes;
     using Veldario.SoltaVel.Modules.Api.Modules;
     using Veldario.SoltaVel.Modules.Api.Search;
+    using File = Veldario.SoltaVel.Modules.Api.Entities.File;
 
     using Newtonsoft.Json;
 
@@ -158,7 +159,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                 // prefix; for example "tasks\a.json" becomes key "tasks", id "a.json".
                 ILookup<string, IFileRepositoryEntryChange> folderChangedItems = changedFiles.ToLookup(x => GetFolderName(x.EntryId),
                                                                                                       x =>
-                                                                                                      new EntryChange
+                                                                                                      (IFileRepositoryEntryChange)new EntryChange
                                                                                                           {
                                                                                                               Change =
                                                                                                                   x.Change,

@@ -63,7 +63,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             var version = fileRepository.GetFileVersion(fileId);
             foreach (var item in backups)
             {
-                 oneTimeJobRepository.Add(PushJob.ToUser(fileId, version, item).NotifyOnSuccess(item));
+                 oneTimeJobRepository.Add(PushJob.ToUser(fileId, version, item).NotifyOnSuccess(new[] { item }));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Veldario.SoltaVel.Modules.Api.CoreModel;
 using Veldario.SoltaVel.Modules.Api.Entities;
 
 namespace Veldario.SoltaVel.Modules.Api.DefaultImpl

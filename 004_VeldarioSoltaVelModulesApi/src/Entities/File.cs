@@ -5,7 +5,6 @@ using Veldario.AttributeSource;
 using Veldario.AttributeSource.Json;
 using Veldario.SoltaVel.Modules.Api.Entities.Components;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
-using Veldario.SoltaVel.Modules.Api.Observers;
 using NLog;
 using Newtonsoft.Json;
 

@@ -132,6 +132,8 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             }
         }
 
+        protected override IEnumerator EnumerateItems() { return GetEnumerator(); }
+
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();

@@ -12,7 +12,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
     /// Base for a typed folder's items inside a file. It applies repository change lists to the
     /// in-memory items.
     /// </summary>
-    public abstract class FileItemsCollection
+    public abstract class FileItemsCollection : IEnumerable
     {
         private readonly File file;
         private readonly IFileFolder folder;
@@ -42,6 +42,8 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         }
 
         public abstract bool Contains(string recId);
+        protected abstract IEnumerator EnumerateItems();
+        IEnumerator IEnumerable.GetEnumerator() { return EnumerateItems(); }
         public abstract void Clear();
 
         public override string ToString()

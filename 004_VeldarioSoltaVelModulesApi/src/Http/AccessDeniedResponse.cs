@@ -1,5 +1,6 @@
 namespace Veldario.SoltaVel.Modules.Api.Http {
     using System.IO;
+    using System.Net;
     using Veldario.SoltaVel.Modules.Api.UI;
 
     /// <summary>

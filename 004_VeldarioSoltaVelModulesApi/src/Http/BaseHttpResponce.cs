@@ -1,3 +1,4 @@
+using System.Net;
 using System.Collections.Generic;
 using Veldario.SoltaVel.Modules.Api.UI;
 using System.IO;

@@ -1,4 +1,5 @@
 using System;
+using Veldario.AttributeSource;
 using System.Collections.Generic;
 using System.Linq;
 using NLog;
@@ -246,17 +247,5 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 
 			return mes;
 		}
-	}
-
-	/// <summary>
-	/// The destination fields choose the target; see TryToPush for how they are resolved.
-	/// </summary>
-	public class PushJob : OneTimeJob
-	{
-		public string FileId { get; set; }
-		public int FileRevision { get; set; }
-		public string[] ParticipantsToNotify { get; set; }
-		public string DestinationInstanceId { get; set; }
-		public string DestinationUserId { get; set; }
 	}
 }

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Veldario.SoltaVel.Modules.Api.Annotations;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.Entities.Components;
+using Component = Veldario.SoltaVel.Modules.Api.Entities.Components.Component;
 
 namespace Veldario.SoltaVel.Modules.Api.UI
 {

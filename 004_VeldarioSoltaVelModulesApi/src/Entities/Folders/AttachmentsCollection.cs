@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
+using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 
 namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
 {

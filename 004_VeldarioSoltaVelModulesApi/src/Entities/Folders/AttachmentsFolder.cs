@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using Veldario.SoltaVel.Api.Merge;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Merge;
-using IConflictResolver = Veldario.SoltaVel.Modules.Api.Merge.IConflictResolver;
+using IConflictResolver = Veldario.SoltaVel.Modules.Api.IConflictResolver;
 
 namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
 {

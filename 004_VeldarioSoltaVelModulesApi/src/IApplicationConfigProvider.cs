@@ -1,0 +1,9 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Settings of the application.
+    /// </summary>
+    public interface IApplicationConfigProvider<T> : IConfigProviderBase<T> where T : class
+    {
+    }
+}

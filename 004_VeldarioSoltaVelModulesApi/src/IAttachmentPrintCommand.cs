@@ -1,0 +1,9 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Prints an attachment.
+    /// </summary>
+    public interface IAttachmentPrintCommand
+    {
+    }
+}

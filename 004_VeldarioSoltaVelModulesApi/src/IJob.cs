@@ -1,0 +1,9 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// A periodic job.
+    /// </summary>
+    public interface IJob
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Builds the preview of an attachment.
+    /// </summary>
+    public interface IPreviewBuilder
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Prints a file.
+    /// </summary>
+    public interface IPrintCommand
+    {
+    }
+}

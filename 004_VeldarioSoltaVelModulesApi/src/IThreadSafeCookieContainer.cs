@@ -1,0 +1,9 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Cookies shared by the web clients.
+    /// </summary>
+    public interface IThreadSafeCookieContainer
+    {
+    }
+}

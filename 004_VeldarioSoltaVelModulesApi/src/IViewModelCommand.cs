@@ -1,0 +1,11 @@
+using System.Windows.Input;
+
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// A command of a view model.
+    /// </summary>
+    public interface IViewModelCommand : ICommand
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace Veldario.SoltaVel.Modules.Api
+{
+    /// <summary>
+    /// Outcome of one run of a one-time job.
+    /// </summary>
+    public enum OneTimeJobResult
+    {
+        Complete,
+        Retry,
+        RetryAtNextStart,
+        Failed
+    }
+}
