@@ -12,6 +12,7 @@ namespace Veldario.Example
             AttributesScenario.Run();
             MergeScenario.Run();
             NHibernateScenario.Run();
+            ModulesApiSettingsScenario.Run();
             return 0;
         }
     }

@@ -11,7 +11,7 @@ namespace Veldario.SoltaVel.Modules
     /// Settings of type T stored under the user's home folder and optionally encrypted. File reads
     /// and writes are serialized through iogate.
     /// </summary>
-    public class DefaultModuleConfigProvider<T> : IModuleConfigProvider<T>
+    public class DefaultModuleConfigProvider<T> : IModuleConfigProvider<T>, IDisposable
         where T : class
     {
         private readonly object iogate = new object();
