@@ -8,6 +8,9 @@ namespace Veldario.SoltaVel.Smev.Sign
     {
         public SafeProvHandleCP() : base(IntPtr.Zero, true) { }
 
+        /// <summary>Wraps a provider handle that CryptAcquireCertificatePrivateKey returns; released when owned.</summary>
+        internal SafeProvHandleCP(IntPtr handle, bool ownsHandle) : base(IntPtr.Zero, ownsHandle) { SetHandle(handle); }
+
         public override bool IsInvalid { get { return handle == IntPtr.Zero; } }
 
         protected override bool ReleaseHandle()
