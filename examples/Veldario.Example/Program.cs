@@ -10,6 +10,7 @@ namespace Veldario.Example
         public static int Main(string[] args)
         {
             AttributesScenario.Run();
+            ModulesApiScenario.Run();
             return 0;
         }
     }

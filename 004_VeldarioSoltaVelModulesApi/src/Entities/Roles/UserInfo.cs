@@ -68,6 +68,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Roles
             }
         }
 
+        [Newtonsoft.Json.JsonIgnore]
         public X509Certificate2 Certificate => certificate;
 
         public UserRole Role { get; set; }

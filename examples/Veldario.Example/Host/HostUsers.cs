@@ -1,0 +1,20 @@
+using System;
+using System.Security.Cryptography.X509Certificates;
+using Veldario.SoltaVel.Modules.Api.Entities.Roles;
+
+namespace Veldario.Example.Host
+{
+    /// <summary>
+    /// Users of the example: a user is known by a certificate (its thumbprint is the user id). These are self-signed
+    /// certificates made with openssl for the example only; their private keys were not kept.
+    /// </summary>
+    public static class HostUsers
+    {
+        private const string AnnaCertificate = "MIICmDCCAgGgAwIBAgIUf7GuAzZSHCJXv5VEl0qnyiu4ZIEwDQYJKoZIhvcNAQELBQAwXjEgMB4GA1UEAwwX0JDQvdC90LAg0J/QtdGC0YDQvtCy0LAxHzAdBgkqhkiG9w0BCQEWEGFubmFAZXhhbXBsZS5vcmcxGTAXBgNVBAoMEFZlbGRhcmlvIGV4YW1wbGUwHhcNMjYxMjE0MDk1ODIwWhcNMzYxMjExMDk1ODIwWjBeMSAwHgYDVQQDDBfQkNC90L3QsCDQn9C10YLRgNC+0LLQsDEfMB0GCSqGSIb3DQEJARYQYW5uYUBleGFtcGxlLm9yZzEZMBcGA1UECgwQVmVsZGFyaW8gZXhhbXBsZTCBnzANBgkqhkiG9w0BAQEFAAOBjQAwgYkCgYEA2XDjGwIgsEKQ3dB+xLA91f+PpDd0B557Apkghj9lIFn823BIZfUvu4MubPzjuOzb1CavIaW2zmiJGT2R9Apep77Y74C6jTI4ZvC8rUZGdRrH76eSQSRD/5ZAEwHjjm/CFH7dcHHyj+dknmz4LDcwurKCbuh5XYeOOfA+tD/EA5kCAwEAAaNTMFEwHQYDVR0OBBYEFJW0El7GDiTlARVPL4561r+CcePCMB8GA1UdIwQYMBaAFJW0El7GDiTlARVPL4561r+CcePCMA8GA1UdEwEB/wQFMAMBAf8wDQYJKoZIhvcNAQELBQADgYEAd9zBChsKnff5lWunD1T62i4j1taeaLQm5Kvb2WHMEOoSCJhIabCH9JH0ukeGM9V6HQlyE1BeGBTWnP/pXkgHiDEY7yf/bZNySj/kDXpHjxWXvE1dZSZueHXhhoIQOs2Uad824kQX9nliXkOqY0IaV72+KKK7SfTjr2Ev1BPENPc=";
+        private const string BorisCertificate = "MIICmjCCAgOgAwIBAgIUMPlp9XR9SGRY0Ae75PmAPXKS+VgwDQYJKoZIhvcNAQELBQAwXzEgMB4GA1UEAwwX0JHQvtGA0LjRgSDQmNCy0LDQvdC+0LIxIDAeBgkqhkiG9w0BCQEWEWJvcmlzQGV4YW1wbGUub3JnMRkwFwYDVQQKDBBWZWxkYXJpbyBleGFtcGxlMB4XDTI2MTIxNDA5NTgyMFoXDTM2MTIxMTA5NTgyMFowXzEgMB4GA1UEAwwX0JHQvtGA0LjRgSDQmNCy0LDQvdC+0LIxIDAeBgkqhkiG9w0BCQEWEWJvcmlzQGV4YW1wbGUub3JnMRkwFwYDVQQKDBBWZWxkYXJpbyBleGFtcGxlMIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQDLBuXyh9Y25Af5i97uHm4Y0BgpMDWbbQUHHZLyUTBCkprobnCsqjJyucXETf/4kb1OuUxpAmq5b5hYjcy7P5qGSvoylqv/25G1QygukxPImRk5xffGcyTuBclML7e8ctXzuHwGO4FnrI5P9Ga9mPGL4SvmNoKyjndS1NwHALbmBwIDAQABo1MwUTAdBgNVHQ4EFgQUtuI55nLbzxR9/OCI8KEd+wXRau0wHwYDVR0jBBgwFoAUtuI55nLbzxR9/OCI8KEd+wXRau0wDwYDVR0TAQH/BAUwAwEB/zANBgkqhkiG9w0BAQsFAAOBgQBfVn/Y7ecJOoIosa5ISzXeDLnBWUr1G8eKgG4ioWJ3mfv5ZjkrjbSTVxO1agTpeGRHNxiB7aq4Pv+Wjsfm7Rc8Zba75PoTg45z/ftKTTSt4HgfSKaie03YaFg983RgbVVWsHOTQnYGFq2IkSuew2zElZP1Ex5qjUfidBe9ad1a+Q==";
+
+        public static UserInfo Anna() => new UserInfo(new X509Certificate2(Convert.FromBase64String(AnnaCertificate)));
+
+        public static UserInfo Boris() => new UserInfo(new X509Certificate2(Convert.FromBase64String(BorisCertificate)));
+    }
+}
