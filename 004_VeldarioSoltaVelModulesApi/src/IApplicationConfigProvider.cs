@@ -5,5 +5,10 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IApplicationConfigProvider<T> : IConfigProviderBase<T> where T : class
     {
+        T Load();
+
+        void Save(T config);
+
+        void Save();
     }
 }

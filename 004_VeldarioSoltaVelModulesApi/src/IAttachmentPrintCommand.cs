@@ -1,9 +1,11 @@
+using System.Windows.Input;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
     /// Prints an attachment.
     /// </summary>
-    public interface IAttachmentPrintCommand
+    public interface IAttachmentPrintCommand : ICommand
     {
     }
 }

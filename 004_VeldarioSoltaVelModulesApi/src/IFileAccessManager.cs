@@ -5,5 +5,6 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IFileAccessManager
     {
+        bool CanAccept(string fileId);
     }
 }

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +7,17 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IJob
     {
+        bool IsThreadSafe { get; }
+
+        /// <summary>Seconds between runs.</summary>
+        double Period { get; }
+
+        double Priority { get; }
+
+        string RecId { get; }
+
+        Task StartNewTask();
+
+        void Cancel(Task task);
     }
 }

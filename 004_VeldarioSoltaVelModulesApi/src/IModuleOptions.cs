@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IModuleOptions
     {
+        string Title { get; }
+
+        bool IsAuxiliary { get; }
+
+        INotifyPropertyChanged GetViewModel();
     }
 }

@@ -1,3 +1,5 @@
+using Veldario.SoltaVel.Modules.Api.Entities;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +7,6 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IPreviewBuilder
     {
+        object GetPreviewViewModel(File file, Attachment attachment);
     }
 }

@@ -1,9 +1,11 @@
+using System.Windows.Input;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
     /// Prints a file.
     /// </summary>
-    public interface IPrintCommand
+    public interface IPrintCommand : ICommand
     {
     }
 }

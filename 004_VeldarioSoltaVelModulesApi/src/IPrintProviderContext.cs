@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IPrintProviderContext
     {
+        string GetFileName();
+
+        Stream GetStream();
+
+        string GetPath();
     }
 }

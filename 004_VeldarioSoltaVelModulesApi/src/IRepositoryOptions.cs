@@ -1,3 +1,5 @@
+using System;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +7,12 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IRepositoryOptions<T>
     {
+        bool IsEncripted { get; }
+
+        bool IsHistoryEnabled { get; }
+
+        TimeSpan RecomendedCacheDelay { get; }
+
+        int RecomendedCacheSize { get; }
     }
 }

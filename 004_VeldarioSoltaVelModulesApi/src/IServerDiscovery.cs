@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Veldario.SoltaVel.Modules.Api
 {
@@ -8,5 +10,13 @@ namespace Veldario.SoltaVel.Modules.Api
     public interface IServerDiscovery
     {
         IEnumerable<IDiscoveredServer> GetServers();
+
+        IEnumerable<Uri> GetUserEndpoints(string userId);
+
+        void ServerEndpointDiscovered(string serverId, string userId, Uri endpoint, CancellationToken cancellationToken);
+
+        void ServerEndpointLost(string serverId, string userId, Uri endpoint);
+
+        bool IsUserOnline(string userId);
     }
 }

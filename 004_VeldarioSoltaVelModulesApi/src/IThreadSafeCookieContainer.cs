@@ -1,3 +1,5 @@
+using System.Net;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +7,6 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface IThreadSafeCookieContainer
     {
+        CookieContainer CookieContainer { get; }
     }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Input;
+
 namespace Veldario.SoltaVel.Modules.Api
 {
     /// <summary>
@@ -5,5 +9,22 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public interface ITraySection
     {
+        event EventHandler<TrayRowsChangedEventArgs> RowsChanged;
+
+        double Order { get; }
+
+        string Title { get; }
+
+        string ButtonName { get; }
+
+        ICommand ButtonClickCommand { get; }
+
+        IEnumerable<object> LoadRows(string filter);
+
+        IEnumerable<object> LoadHeaders();
+
+        void Init();
+
+        void Unload();
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Veldario.SoltaVel.Modules.Api.Http
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Veldario.SoltaVel.Modules.Api.Http
     /// </summary>
     public interface IHttpApi
     {
+        string ModulePath { get; }
+
+        string Name { get; }
+
+        IEnumerable<HttpApiRoute> Routes { get; }
     }
 }

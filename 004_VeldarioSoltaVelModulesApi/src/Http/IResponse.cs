@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 
 namespace Veldario.SoltaVel.Modules.Api.Http
 {
@@ -7,6 +9,12 @@ namespace Veldario.SoltaVel.Modules.Api.Http
     /// </summary>
     public interface IResponse
     {
+        string ContentType { get; }
+
+        IDictionary<string, string> Headers { get; }
+
+        HttpStatusCode StatusCode { get; }
+
         void Contents(Stream stream);
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Veldario.SoltaVel.Modules.Api.Notifications
 {
     /// <summary>
@@ -5,5 +7,12 @@ namespace Veldario.SoltaVel.Modules.Api.Notifications
     /// </summary>
     public interface INotificationProvider
     {
+        IList<ClientNotification> GetElements(int skipResults = 0, int resultSize = 0);
+
+        void PersistRange(IEnumerable<ClientNotification> notifications);
+
+        int GetUnreadNotificationsCount();
+
+        void Update(ClientNotification notification);
     }
 }
