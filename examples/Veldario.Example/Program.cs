@@ -13,6 +13,7 @@ namespace Veldario.Example
             MergeScenario.Run();
             NHibernateScenario.Run();
             ModulesApiSettingsScenario.Run();
+            ModulesApiScenario.Run();
             return 0;
         }
     }
