@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Autofac;
+using Veldario.Example;
+using Veldario.Example.Host;
+using Veldario.SoltaVel.Modules;
+using Veldario.SoltaVel.Modules.Api;
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Components;
+using Veldario.SoltaVel.Modules.Api.Modules;
+using Veldario.SoltaVel.Modules.Api.Search;
+using Xunit;
+using File = Veldario.SoltaVel.Modules.Api.Entities.File;
+
+namespace Veldario.Tests.ModulesApi.Store
+{
+    public class StoreTests
+    {
+        [Fact]
+        public void FileIsStoredChangedInTheStoreAndRebuiltByTheRunningJobPerformer()
+        {
+            var calls = new List<string>();
+            var told = new List<File>();
+            using (var c = Client.BuildContainer(HostUsers.Anna(), b =>
+            {
+                b.RegisterType<HostTaskComponent>().As<IFileComponent>();
+                b.RegisterInstance(new Subscriber(null)).As<IFileUpdateSubscriber>();
+                b.RegisterInstance(new Subscriber(told)).As<IFileUpdateSubscriber>();
+                b.RegisterInstance(new RecordingRepository(calls)).As<IRepository<File>>();
+            }))
+            using (var host = new ServiceHost(c.Resolve<IEnumerable<IService>>()))
+            {
+                host.Start();
+                var file = c.Resolve<File>();
+                file.RecID = "case-1";
+                file.GetComponents().Add(new Component { ComponentTypeId = "host-task", Data = new HostTask { Title = "Проверить" } });
+                file.GetComponents().Add(new Component { ComponentTypeId = "host-task", Data = new HostTask { Title = "Подписать" } });
+                file.CommitChanges();
+
+                using (var connection = c.Resolve<IFileRepository>().Connect("case-1"))
+                {
+                    Assert.Equal(file.Revision, connection.Revision);
+                    var entries = connection.GetEntries().ToList();
+                    Assert.Contains("_file.json", entries);
+                    Assert.All(entries.Where(x => !x.StartsWith("signature")), x => Assert.Contains(Path.Combine("signature", x), entries));
+                }
+
+                var updated = c.Resolve<IFileRepositoryFileUpdateSubscriber>();
+                updated.OnFileUpdated("case-1", file.Revision);
+                WaitFor(() => told.Count == 1);
+                file.CommonInfo.Title = "Заявка";
+                file.GetAttachments().Add(new Attachment { Name = "a.txt", Bytes = new ByteArrayStreamSource(Encoding.UTF8.GetBytes("текст")) });
+                file.CommitChanges();
+                updated.OnFileUpdated("case-1", file.Revision);
+                WaitFor(() => told.Count == 2 && !c.Resolve<InMemoryOneTimeJobRepository>().Jobs.Any());
+
+                var rebuilt = told[1];
+                Assert.Equal(new[] { "Create", "Update" }, calls);
+                Assert.Equal(file.Revision, rebuilt.Revision);
+                Assert.Equal("Заявка", rebuilt.CommonInfo.Title);
+                Assert.Equal("текст", Encoding.UTF8.GetString(rebuilt.GetAttachments().Single().Bytes.GetBytes()));
+                var index = (InMemorySearchIndex<ComponentElementViewModelBase, TaskSearchDocument>)c.Resolve<IIndexDocument<ComponentElementViewModelBase, TaskSearchDocument>>();
+                Assert.Equal(new[] { "Подписать", "Проверить" }, index.Documents.Select(x => x.Words).OrderBy(x => x));
+            }
+        }
+
+        internal static void WaitFor(Func<bool> done)
+        {
+            var until = DateTime.UtcNow.AddSeconds(10);
+            while (!done())
+            {
+                Assert.True(DateTime.UtcNow < until, "timed out");
+                Thread.Sleep(10);
+            }
+        }
+
+        private class Subscriber : IFileUpdateSubscriber
+        {
+            private readonly List<File> told;
+
+            public Subscriber(List<File> told)
+            {
+                this.told = told;
+            }
+
+            public void OnFileUpdated(File file, IEnumerable<IFileRepositoryEntryChange> changes, string revision)
+            {
+                if (told == null) throw new InvalidOperationException("subscriber fails");
+                lock (told) told.Add(file);
+            }
+        }
+
+        private class RecordingRepository : IRepository<File>
+        {
+            private readonly List<string> calls;
+            private File value;
+
+            public RecordingRepository(List<string> calls)
+            {
+                this.calls = calls;
+            }
+
+            public File Read(string recId) => value;
+
+            public void Create(string recId, File file)
+            {
+                calls.Add("Create");
+                value = file;
+            }
+
+            public void Update(string recId, File file)
+            {
+                calls.Add("Update");
+                value = file;
+            }
+        }
+    }
+}
