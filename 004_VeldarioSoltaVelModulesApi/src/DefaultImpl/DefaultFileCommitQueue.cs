@@ -35,14 +35,15 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         {
             // Under contention GetOrAdd may call the factory more than once, but only one queue is
             // kept per id.
-            return queues.GetOrAdd(fileId, s => new FileCommitQueue(s));
+            return queues.GetOrAdd(fileId, s => new FileCommitQueue(s, repository));
         }
 
         internal class FileCommitQueue
         {
-            public FileCommitQueue(string fileId)
+            public FileCommitQueue(string fileId, IRepositoryCache<File> repository)
             {
                 this.fileId = fileId;
+                this.repository = repository;
                 task = Task.Factory.StartNew(InitialCode);
             }
 
@@ -59,7 +60,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                         // Wait rethrows a failure of the previous step, so one failed commit makes
                         // every later commit on this file fail too.
                         prev.Wait();
-                        action(null);
+                        action(repository.Read(fileId));
                     });
                 }
             }
@@ -69,6 +70,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             }
 
             private readonly string fileId;
+            private readonly IRepositoryCache<File> repository;
             private Task task;
 
             private object gate = new object();

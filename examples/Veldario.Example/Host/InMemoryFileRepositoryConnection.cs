@@ -102,7 +102,13 @@ namespace Veldario.Example.Host
 
         public void Checkout(string commitId) => Reset(repository.Find(FileId, commitId));
 
-        public void CheckoutIndex(string commitId) => Reset(repository.Find(FileId, commitId));
+        /// <summary>The working copy takes the entries of commitId; the revision (the head) stays where it was.</summary>
+        public void CheckoutIndex(string commitId)
+        {
+            var keep = head;
+            Reset(repository.Find(FileId, commitId));
+            head = keep;
+        }
 
         public bool CompareCommits(string objectIdA, string objectIdB) => objectIdA == objectIdB;
 

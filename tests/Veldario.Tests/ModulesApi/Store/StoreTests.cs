@@ -10,6 +10,7 @@ using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities.Components;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.Search;
@@ -66,6 +67,69 @@ namespace Veldario.Tests.ModulesApi.Store
                 var index = (InMemorySearchIndex<ComponentElementViewModelBase, TaskSearchDocument>)c.Resolve<IIndexDocument<ComponentElementViewModelBase, TaskSearchDocument>>();
                 Assert.Equal(new[] { "Подписать", "Проверить" }, index.Documents.Select(x => x.Words).OrderBy(x => x));
             }
+        }
+
+        [Fact]
+        public void UpdateWritesOnlyWhatChangedAndARemovedAttachmentTakesItsInfoEntry()
+        {
+            using (var c = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = StoredFile(c);
+                var before = file.Revision;
+                file.CommonInfo.Title = "Заявка";
+                var component = file.GetComponents().Single();
+                component.Data = new HostTask { Title = "Проверить" };
+                file.GetAttachments().Remove(file.GetAttachments().Single());
+                file.CommitChanges();
+
+                using (var connection = c.Resolve<IFileRepository>().Connect("case-1"))
+                    Assert.Equal(new[]
+                        {
+                            "Deleted attachmentinfo/a.txt", "Deleted attachments/a.txt", "Deleted signature/attachmentinfo/a.txt",
+                            "Deleted signature/attachments/a.txt", "Updated _file.json", "Updated signature/_file.json",
+                        },
+                        connection.GetChanges(file.Revision, before).Select(x => x.Change + " " + x.EntryId.Replace('\\', '/')).OrderBy(x => x, StringComparer.Ordinal));
+            }
+        }
+
+        [Fact]
+        public void HistoricalFileBuilderGivesTheFileAtAnEarlierRevisionAndTheDifferences()
+        {
+            using (var c = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = StoredFile(c);
+                var first = file.Revision;
+                file.CommonInfo.Title = "Заявка";
+                file.CommitChanges();
+
+                using (var history = c.Resolve<Func<string, HistoricalFileBuilder>>()("case-1"))
+                {
+                    var head = history.GetHistory();
+                    Assert.Equal(file.Revision, head.Revision);
+                    var earlier = history.BuildFile(head.Parents.Single());
+                    Assert.Equal(first, earlier.Revision);
+                    Assert.Equal("Черновик", earlier.CommonInfo.Title);
+                    Assert.Equal("a.txt", earlier.GetAttachments().Single().Name);
+
+                    var differences = history.BuildFileDifferences(file.Revision, null);
+                    var newer = Assert.Single(differences);
+                    Assert.Equal("Заявка", newer.Key.CommonInfo.Title);
+                    Assert.Equal(first, Assert.Single(newer).Revision);
+                    Assert.Empty(history.BuildFileDifferences(file.Revision, file.Revision));
+                }
+            }
+        }
+
+        /// <summary>A stored file with one task component and one attachment.</summary>
+        private static File StoredFile(IContainer c)
+        {
+            var file = c.Resolve<File>();
+            file.RecID = "case-1";
+            file.CommonInfo.Title = "Черновик";
+            file.GetComponents().Add(new Component { ComponentTypeId = "host-task", Data = new HostTask { Title = "Проверить" } });
+            file.GetAttachments().Add(new Attachment { Name = "a.txt", Bytes = new ByteArrayStreamSource(Encoding.UTF8.GetBytes("текст")) });
+            file.CommitChanges();
+            return file;
         }
 
         internal static void WaitFor(Func<bool> done)
