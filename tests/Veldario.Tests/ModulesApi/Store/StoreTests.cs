@@ -26,7 +26,8 @@ namespace Veldario.Tests.ModulesApi.Store
         {
             var calls = new List<string>();
             var told = new List<File>();
-            using (var c = Client.BuildContainer(HostUsers.Anna(), b =>
+            var user = HostUsers.Anna();
+            using (var c = Client.BuildContainer(user, b =>
             {
                 b.RegisterType<HostTaskComponent>().As<IFileComponent>();
                 b.RegisterInstance(new Subscriber(null)).As<IFileUpdateSubscriber>();
@@ -63,7 +64,9 @@ namespace Veldario.Tests.ModulesApi.Store
                 Assert.Equal(new[] { "Create", "Update" }, calls);
                 Assert.Equal(file.Revision, rebuilt.Revision);
                 Assert.Equal("Заявка", rebuilt.CommonInfo.Title);
-                Assert.Equal("текст", Encoding.UTF8.GetString(rebuilt.GetAttachments().Single().Bytes.GetBytes()));
+                var attachment = rebuilt.GetAttachments().Single();
+                Assert.Equal("текст", Encoding.UTF8.GetString(attachment.Bytes.GetBytes()));
+                Assert.Same(user, attachment.Author); // read from the attachment's signature entry
                 var index = (InMemorySearchIndex<ComponentElementViewModelBase, TaskSearchDocument>)c.Resolve<IIndexDocument<ComponentElementViewModelBase, TaskSearchDocument>>();
                 Assert.Equal(new[] { "Подписать", "Проверить" }, index.Documents.Select(x => x.Words).OrderBy(x => x));
             }
