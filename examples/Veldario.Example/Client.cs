@@ -11,6 +11,7 @@ using Veldario.SoltaVel.Modules.Api.Entities.Folders;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
+using Veldario.SoltaVel.Modules.Api.UI;
 
 namespace Veldario.Example
 {
@@ -54,6 +55,7 @@ namespace Veldario.Example
             builder.RegisterModule<DefaultAutofacModule>();
             builder.RegisterModule<DefaultFoldersAutofacModule>();
             builder.RegisterModule<KnownModificationTypesModule>();
+            builder.RegisterModule<UserInfoRepositoryModule>();
 
             builder.RegisterInstance(new DefaultCurrentUserProvider { DefaultCurrentUser = user }).As<ICurrentUserProvider>();
             builder.Register(c => ApplicationRuntimeConfig.FromApplicationRuntime()).As<IApplicationRuntimeConfig>().SingleInstance();
@@ -63,6 +65,10 @@ namespace Veldario.Example
             builder.RegisterType<InMemoryOneTimeJobRepository>().As<IOneTimeJobRepository>().AsSelf().SingleInstance();
             builder.RegisterGeneric(typeof(InMemoryRepository<>)).As(typeof(IRepository<>)).As(typeof(IRepositoryCache<>)).SingleInstance();
             builder.RegisterGeneric(typeof(InMemorySearchIndex<,>)).As(typeof(IIndexDocument<,>)).SingleInstance();
+            builder.RegisterType<HostAvatarProvider>().As<IAvatarProvider>().SingleInstance();
+            builder.RegisterType<HostUiMessenger>().As<IUiMessenger>().AsSelf().SingleInstance();
+            builder.RegisterGeneric(typeof(HostSynchronizer<>)).As(typeof(ISynchronizer<>)).As(typeof(IRepoSync<>));
+            builder.RegisterGeneric(typeof(HostDictionaryResponse<>)).As(typeof(IDictionaryResponse<>));
             register?.Invoke(builder);
             var container = builder.Build();
 

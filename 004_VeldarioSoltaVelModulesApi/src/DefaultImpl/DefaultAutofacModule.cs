@@ -54,6 +54,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             builder.RegisterType<AutofacAttributeResolver>().As<IAttributeResolver>().SingleInstance();
             
             builder.RegisterType<DefaultModificationTypeCollection>().As<IModificationTypeCollection>().SingleInstance();            
+            builder.RegisterType<UserViewModel>();
+            builder.RegisterType<Services.TaskLogicService>().SingleInstance();
             builder.RegisterGeneric(typeof (DefaultSearchResultTransform<,>)).As(typeof (ISearchResultTransform<,>)).SingleInstance();
             builder.RegisterType<DefaultParticipantTemplateCollection>().As<IParticipantTemplateCollection>().SingleInstance();                        
             

@@ -69,7 +69,7 @@ namespace Veldario.SoltaVel.Modules.Api.Services
         /// <returns>true - если поменялся</returns>
         public bool ChangePerformer(ITask task, Component component, UserInfo newPerformer)
         {
-            if (task.Performer == newPerformer)
+            if (Equals(task.Performer, newPerformer))
                 return false;
 
             // The record is built before assignment, so it captures the previous performer.
