@@ -38,6 +38,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             builder.RegisterType<DefaultGzipCompression>().As<IGzipCompression>().SingleInstance();
             builder.RegisterType<DefaultFileFolderCollection>().As<IFileFolderCollection>().SingleInstance();            
             builder.RegisterType<DefaultPreviewBuilder>().As<IPreviewBuilder>().SingleInstance();
+            builder.RegisterType<AttachmentPrintProviderContext>();
+            builder.RegisterType<Crypto.SoapCryptoOVProviderSelector>().SingleInstance();
+            builder.RegisterType<DefaultNotificationProvider>().As<Notifications.INotificationProvider>().SingleInstance();
             
             // One shared instance serves all four roles, so file building, update subscription,
             // one-time jobs and merge conflict resolution share its state.

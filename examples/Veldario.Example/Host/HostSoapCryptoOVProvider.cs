@@ -13,15 +13,16 @@ namespace Veldario.Example.Host
     /// </summary>
     public class HostSoapCryptoOVProvider : ISoapCryptoOVProvider
     {
-        private readonly string name;
         private readonly Func<bool> setting;
 
         public HostSoapCryptoOVProvider(string name, uint priority, Func<bool> setting)
         {
-            this.name = name;
+            Name = name;
             Priority = priority;
             this.setting = setting;
         }
+
+        public string Name { get; }
 
         public bool IsEnabled { get; private set; }
 
@@ -40,7 +41,7 @@ namespace Veldario.Example.Host
             using (var sha = SHA256.Create())
             {
                 var signature = document.CreateElement("Signature");
-                signature.SetAttribute("signer", name);
+                signature.SetAttribute("signer", Name);
                 signature.InnerText = Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(document.OuterXml)));
                 document.DocumentElement.AppendChild(signature);
             }
