@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Xml;
 using Autofac;
 using Veldario.Example;
@@ -14,6 +14,7 @@ using Veldario.SoltaVel.Modules.Api.ApiModel;
 using Veldario.SoltaVel.Modules.Api.Crypto;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.Notifications;
 using Veldario.SoltaVel.Smev;
@@ -113,12 +114,15 @@ namespace Veldario.Tests.ModulesApi.History
         }
 
         [Fact]
-        public async Task ImpersonationHoldsForTheCallingThreadOnly()
+        public void ImpersonationHoldsForTheCallingThreadOnly()
         {
             var provider = new DefaultCurrentUserProvider { DefaultCurrentUser = HostUsers.Anna() };
             var boris = HostUsers.Boris();
+            UserInfo seenThere = null;
 
-            var seenThere = await Task.Run(() => { provider.Impersonate(boris); return provider.CurrentUser; });
+            var thread = new Thread(() => { provider.Impersonate(boris); seenThere = provider.CurrentUser; });
+            thread.Start();
+            thread.Join();
 
             Assert.Same(boris, seenThere);
             Assert.Same(provider.DefaultCurrentUser, provider.CurrentUser);
