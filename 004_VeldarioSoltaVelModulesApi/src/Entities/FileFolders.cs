@@ -64,6 +64,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 		{
             foreach (FileItemsCollection fileItemCollection in collection)
 			{
+				fileItemCollection.UpdateFileRecId();
 			}
 		}
 

@@ -225,7 +225,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         /// Must run after the file's RecID changes, so every item, including removed ones, points
         /// at the new file id.
         /// </summary>
-        internal void UpdateFileRecId()
+        internal override void UpdateFileRecId()
         {
             foreach (var kv in values)
             {

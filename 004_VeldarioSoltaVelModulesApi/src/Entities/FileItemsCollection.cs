@@ -35,6 +35,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         internal abstract void Add(FileItem item);
         internal abstract void Remove(FileItem value);
         internal abstract FileItem RemoveAt(string id);
+        internal abstract void UpdateFileRecId();
 
         public FileItem CreateItem()
         {
