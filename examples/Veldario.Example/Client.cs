@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autofac;
+using CommonServiceLocator;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Api.Merge;
 using Veldario.SoltaVel.Modules;
@@ -45,6 +46,7 @@ namespace Veldario.Example
         /// <summary>
         /// The project's modules and the caller's services first; then DefaultAutofacModule adds the defaults for
         /// the services still missing, and the container itself is registered for the folders that resolve from it.
+        /// The service locator (read by AttachmentJsonConverter) is set over the container.
         /// </summary>
         public static IContainer BuildContainer(UserInfo user, Action<ContainerBuilder> register = null)
         {
@@ -70,6 +72,8 @@ namespace Veldario.Example
             DefaultAutofacModule.BuildDefaultsConfiguration(container, defaults);
             defaults.RegisterInstance(container).As<IContainer>().ExternallyOwned();
             defaults.Update(container);
+            var locator = new AutofacServiceLocator(container);
+            ServiceLocator.SetLocatorProvider(() => locator);
             return container;
         }
 

@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using System.Text;
+using Autofac;
+using Newtonsoft.Json;
+using Veldario.AttributeSource;
+using Veldario.AttributeSource.Json;
+using Veldario.Example;
+using Veldario.Example.Host;
+using Veldario.SoltaVel.Modules.Api;
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Components;
+using Xunit;
+
+namespace Veldario.Tests.ModulesApi.CaseFileJson
+{
+    public class CaseFileJsonTests
+    {
+        public class Stamp
+        {
+            public string Number { get; set; }
+            public int Sheets { get; set; }
+        }
+
+        [Fact]
+        public void CaseFileSavedByTheDataSerializerReadsBackEqual()
+        {
+            var anna = HostUsers.Anna();
+            using (var container = Client.BuildContainer(anna))
+            {
+                var file = container.Resolve<File>();
+                file.RecID = "file-6";
+                file.CommonInfo.Title = "Заявка";
+                file.Attributes.ExtendAttribute("срочно");
+                file.Attributes.ExtendAttribute(new Stamp { Number = "В-17", Sheets = 3 });
+                foreach (var name in new[] { "скан.pdf", "опись.txt" })
+                {
+                    var attachment = container.Resolve<Attachment>();
+                    attachment.Name = name;
+                    attachment.Title = "Вложение " + name;
+                    attachment.Bytes = new ByteArrayStreamSource(Encoding.UTF8.GetBytes("байты " + name));
+                    attachment.Attributes.ExtendAttribute(name.Length);
+                    file.GetAttachments().Add(attachment);
+                }
+                file.EnsureParticipant(HostUsers.Boris()).ReadCount = 2;
+                file.GetComments().Add(new Comment { Author = anna, Body = "Проверено", AddedDate = new DateTime(2026, 12, 14, 10, 0, 0) });
+                var component = new Component { ComponentTypeId = "stamp", Data = new Stamp { Number = "К-1", Sheets = 5 } };
+                file.GetComponents().Add(component);
+                component.AddLogRecord(new Modification { TypeId = "stamp-set", DefaultText = "Штамп", Data = { Value = new Stamp { Number = "К-1" } } });
+                file.CommitChanges();
+
+                var serializer = container.Resolve<IDataSerializer<File>>();
+                var json = serializer.SerializeObject(file);
+                var loaded = serializer.DeserializeObject(json);
+
+                Assert.Equal(Encoding.UTF8.GetString(json), Encoding.UTF8.GetString(serializer.SerializeObject(loaded)));
+                Assert.True(loaded.IsExisting);
+                Assert.False(loaded.CommonInfoChanged);
+                Assert.Equal(new object[] { "file-6", "Заявка", "срочно", "В-17" },
+                    new object[] { loaded.RecID, loaded.CommonInfo.Title, loaded.Attributes.GetAttribute<string>(), loaded.Attributes.GetAttribute<Stamp>().Number });
+                var attachment2 = loaded.GetAttachmentById("скан.pdf");
+                Assert.Equal(new object[] { 8, "байты скан.pdf" }, new object[] { attachment2.Attributes.GetAttribute<int>(), Encoding.UTF8.GetString(attachment2.Bytes.GetBytes()) });
+                Assert.Equal(2, Assert.Single(loaded.GetParticipants()).ReadCount);
+                Assert.Equal("Проверено", Assert.Single(loaded.GetComments()).Body);
+                Assert.Equal(5, ((Stamp)Assert.Single(loaded.GetComponents()).Data).Sheets);
+                var modification = loaded.GetLogs().SelectMany(x => x.Modifications).Single(x => x.FullRecId == component.GetFullRecId()).Modifications.Single();
+                Assert.Equal("К-1", ((Stamp)modification.Data.Value).Number);
+                var items = loaded.Folders.SelectMany(x => x.Cast<FileItem>()).ToList();
+                Assert.Equal(6, items.Count);
+                Assert.All(items, x => Assert.Equal(new object[] { "file-6", FileItemValueState.Unchanged }, new object[] { x.FileId, x.ItemState }));
+            }
+        }
+
+        [Fact]
+        public void AttachmentReadAloneComesFromTheClientsContainer()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var attachment = container.Resolve<Attachment>();
+                attachment.RecId = "a.txt";
+                attachment.Name = "a.txt";
+                attachment.Attributes.ExtendAttribute("проверено");
+
+                var loaded = JsonConvert.DeserializeObject<Attachment>(JsonConvert.SerializeObject(attachment));
+
+                Assert.Equal("a.txt", loaded.Name);
+                Assert.Equal("проверено", loaded.Attributes.GetAttribute<string>());
+                Assert.Same(container.Resolve<IAttributeResolver>(), loaded.Attributes.AttributeResolver);
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RemovedNewItemDisappearsAndRemovedStoredOneIsHiddenAndMarkedRemoved(bool stored)
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = container.Resolve<File>();
+                file.RecID = "file-1";
+                var comments = file.GetComments();
+                var comment = new Comment { Body = "первый" };
+                comments.Add(comment);
+                if (stored) file.CommitChanges();
+                Assert.Equal(stored ? FileItemValueState.Unchanged : FileItemValueState.Created, comment.ItemState);
+
+                comments.Remove(comment);
+
+                Assert.Empty(comments);
+                Assert.Equal(stored, comments.Contains(comment.RecId));
+                Assert.Equal(stored ? new[] { comment } : new Comment[0], comments.ModifiedItems.Cast<Comment>());
+                Assert.Equal(stored ? FileItemValueState.Removed : FileItemValueState.Created, comment.ItemState);
+                Assert.Equal(stored ? comments : null, comment.Collection);
+
+                var again = new Comment { RecId = comment.RecId, Body = "второй" };
+                comments.Add(again);
+                Assert.Equal(stored ? FileItemValueState.Changed : FileItemValueState.Created, again.ItemState);
+                Assert.Same(again, Assert.Single(comments));
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ComponentDataChangeMarksAStoredComponentChangedAndANewOneStaysCreated(bool stored)
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = container.Resolve<File>();
+                file.RecID = "file-1";
+                var component = new Component { ComponentTypeId = "stamp" };
+                file.GetComponents().Add(component);
+                if (stored) file.CommitChanges();
+
+                component.Data = new Stamp { Number = "К-2" };
+
+                Assert.Equal(stored ? FileItemValueState.Changed : FileItemValueState.Created, component.ItemState);
+                Assert.Same(component, Assert.Single(file.GetComponents().ModifiedItems.Cast<Component>()));
+            }
+        }
+
+        [Fact]
+        public void ReplacedAttributeSourceMarksCommonInfoChangedAndOnlyTheNewSourceIsFollowed()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = container.Resolve<File>();
+                file.RecID = "file-1";
+                file.CommitChanges();
+                var old = file.CommonInfo.Attributes;
+
+                var replacement = new JsonSerializableAttributeSource();
+                replacement.ExtendAttribute("первый");
+                file.CommonInfo.Attributes = replacement;
+                Assert.True(file.CommonInfoChanged);
+                file.CommitChanges();
+
+                old.ExtendAttribute("старый");
+                Assert.False(file.CommonInfoChanged);
+                replacement.ExtendAttribute("новый");
+                Assert.True(file.CommonInfoChanged);
+            }
+        }
+    }
+}
