@@ -15,6 +15,7 @@ namespace Veldario.Example
             ModulesApiSettingsScenario.Run();
             ModulesApiScenario.Run();
             ModulesApiHistoryScenario.Run();
+            ModulesApiCaseFileScenario.Run();
             return 0;
         }
     }
