@@ -14,6 +14,8 @@ namespace Veldario.Example
             NHibernateScenario.Run();
             ModulesApiSettingsScenario.Run();
             ModulesApiScenario.Run();
+            ModulesApiHistoryScenario.Run();
+            ModulesApiCaseFileScenario.Run();
             ModulesApiStoreScenario.Run();
             return 0;
         }
