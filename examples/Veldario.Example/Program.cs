@@ -12,6 +12,7 @@ namespace Veldario.Example
             AttributesScenario.Run();
             MergeScenario.Run();
             NHibernateScenario.Run();
+            ModulesApiServicesScenario.Run();
             return 0;
         }
     }

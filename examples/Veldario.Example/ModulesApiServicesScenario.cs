@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using NLog;
+using NLog.Config;
+using NLog.Targets;
+using Veldario.Example.Host;
+using Veldario.SoltaVel.Modules.Api;
+using Veldario.SoltaVel.Modules.Api.DefaultImpl;
+
+namespace Veldario.Example
+{
+    /// <summary>004 services for modules: gzip, web client with timeout, SHA-1, the admin utility from the install folder.</summary>
+    public static class ModulesApiServicesScenario
+    {
+        public static void Run()
+        {
+            IGzipCompression gzip = new DefaultGzipCompression();
+            var text = string.Concat(Enumerable.Repeat("case file 17; ", 50));
+            var packed = new MemoryStream();
+            using (var output = gzip.OpenOutput(packed))
+                output.Write(Encoding.UTF8.GetBytes(text), 0, Encoding.UTF8.GetByteCount(text));
+            using (var input = new StreamReader(gzip.OpenInpuit(new MemoryStream(packed.ToArray()))))
+                Console.WriteLine("004 gzip: {0} bytes -> {1} -> back equal: {2}", Encoding.UTF8.GetByteCount(text), packed.ToArray().Length, input.ReadToEnd() == text);
+
+            Console.WriteLine("004 SHA-1 of \"abc\": " + BitConverter.ToString(Utils.MD5(Encoding.ASCII.GetBytes("abc"))).Replace("-", "").ToLowerInvariant());
+
+            using (var fast = new LocalPageServer("<p>page</p>"))
+            using (var slow = new LocalPageServer("<p>late</p>", 3000))
+            using (var client = new CustomWebClient(1000))
+            {
+                Console.WriteLine("004 web client fetched: " + client.DownloadString(fast.Url));
+                try { client.DownloadString(slow.Url); }
+                catch (System.Net.WebException e) { Console.WriteLine("004 web client, server slower than 1 s: " + e.Status); }
+            }
+
+            var log = new MemoryTarget { Layout = "${level}: ${message}" };
+            var nlog = LogManager.Configuration ?? new LoggingConfiguration();
+            nlog.AddRule(LogLevel.Debug, LogLevel.Fatal, log, typeof(Utils).FullName);
+            LogManager.Configuration = nlog;
+            var runtime = ApplicationRuntimeConfig.FromApplicationRuntime();
+            Utils.AdminUtil(runtime, "echo reindex done");
+            Utils.AdminUtil(runtime, "frobnicate");
+            Console.WriteLine("004 admin utility logged: " + string.Join(" | ", log.Logs));
+        }
+    }
+}
