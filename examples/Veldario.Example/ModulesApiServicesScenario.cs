@@ -2,27 +2,41 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Autofac;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
-using Veldario.SoltaVel.Modules.Api.DefaultImpl;
+using File = Veldario.SoltaVel.Modules.Api.Entities.File;
 
 namespace Veldario.Example
 {
-    /// <summary>004 services for modules: gzip, web client with timeout, SHA-1, the admin utility from the install folder.</summary>
+    /// <summary>004 services for modules: gzip, the data serializer, web client with timeout, SHA-1, the admin utility from the install folder.</summary>
     public static class ModulesApiServicesScenario
     {
         public static void Run()
         {
-            IGzipCompression gzip = new DefaultGzipCompression();
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+                Run(container);
+        }
+
+        private static void Run(IContainer container)
+        {
+            var gzip = container.Resolve<IGzipCompression>();
             var text = string.Concat(Enumerable.Repeat("case file 17; ", 50));
             var packed = new MemoryStream();
             using (var output = gzip.OpenOutput(packed))
                 output.Write(Encoding.UTF8.GetBytes(text), 0, Encoding.UTF8.GetByteCount(text));
             using (var input = new StreamReader(gzip.OpenInpuit(new MemoryStream(packed.ToArray()))))
                 Console.WriteLine("004 gzip: {0} bytes -> {1} -> back equal: {2}", Encoding.UTF8.GetByteCount(text), packed.ToArray().Length, input.ReadToEnd() == text);
+
+            var serializer = container.Resolve<IDataSerializer>();
+            var file = container.Resolve<File>();
+            file.CommonInfo.Title = "Заявка 17";
+            var bytes = serializer.SerializeObject(file, typeof(File));
+            var back = (File)serializer.DeserializeObject(bytes, typeof(File));
+            Console.WriteLine("004 data serializer: File as {0} bytes of JSON, read back: \"{1}\", {2} log record(s)", bytes.Length, back.CommonInfo.Title, back.GetLogs().Count());
 
             Console.WriteLine("004 SHA-1 of \"abc\": " + BitConverter.ToString(Utils.MD5(Encoding.ASCII.GetBytes("abc"))).Replace("-", "").ToLowerInvariant());
 
@@ -39,7 +53,7 @@ namespace Veldario.Example
             var nlog = LogManager.Configuration ?? new LoggingConfiguration();
             nlog.AddRule(LogLevel.Debug, LogLevel.Fatal, log, typeof(Utils).FullName);
             LogManager.Configuration = nlog;
-            var runtime = ApplicationRuntimeConfig.FromApplicationRuntime();
+            var runtime = container.Resolve<IApplicationRuntimeConfig>();
             Utils.AdminUtil(runtime, "echo reindex done");
             Utils.AdminUtil(runtime, "frobnicate");
             Console.WriteLine("004 admin utility logged: " + string.Join(" | ", log.Logs));

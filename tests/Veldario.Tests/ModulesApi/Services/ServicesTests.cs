@@ -1,14 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
+using Autofac;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
+using Veldario.Example;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
-using Veldario.SoltaVel.Modules.Api.DefaultImpl;
+using File = Veldario.SoltaVel.Modules.Api.Entities.File;
 using Xunit;
 
 namespace Veldario.Tests.ModulesApi.Services
@@ -17,16 +21,26 @@ namespace Veldario.Tests.ModulesApi.Services
     public class ServicesTests
     {
         [Fact]
-        public void ServicesCompressHashAndFetch()
+        public void ServicesCompressSerializeHashAndFetch()
         {
-            IGzipCompression gzip = new DefaultGzipCompression();
-            var text = string.Concat(Enumerable.Repeat("case file; ", 40));
-            var packed = new MemoryStream();
-            using (var output = new StreamWriter(gzip.OpenOutput(packed)))
-                output.Write(text);
-            Assert.True(packed.ToArray().Length < text.Length / 4);
-            using (var input = new StreamReader(gzip.OpenInpuit(new MemoryStream(packed.ToArray()))))
-                Assert.Equal(text, input.ReadToEnd());
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = container.Resolve<File>();
+                file.CommonInfo.Title = "Заявка 17";
+                var serializer = container.Resolve<IDataSerializer>();
+                var back = (File)serializer.DeserializeObject(serializer.SerializeObject(file, typeof(File)), typeof(File));
+                Assert.Equal("Заявка 17", back.CommonInfo.Title);
+                Assert.Equal(file.GetLogs().Single().RecId, back.GetLogs().Single().RecId);
+
+                var gzip = container.Resolve<IGzipCompression>();
+                var text = string.Concat(Enumerable.Repeat("case file; ", 40));
+                var packed = new MemoryStream();
+                using (var output = new StreamWriter(gzip.OpenOutput(packed)))
+                    output.Write(text);
+                Assert.True(packed.ToArray().Length < text.Length / 4);
+                using (var input = new StreamReader(gzip.OpenInpuit(new MemoryStream(packed.ToArray()))))
+                    Assert.Equal(text, input.ReadToEnd());
+            }
 
             Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", Hex(Utils.MD5(Encoding.ASCII.GetBytes("abc"))));
             Assert.Equal("a9993e364706816aba3e25717850c26c9cd0d89d", Hex(Utils.MD5(new MemoryStream(Encoding.ASCII.GetBytes("abc")))));
@@ -34,6 +48,19 @@ namespace Veldario.Tests.ModulesApi.Services
             using (var server = new LocalPageServer("<p>page</p>"))
             using (var client = new CustomWebClient())
                 Assert.Equal("<p>page</p>", client.DownloadString(server.Url));
+        }
+
+        [Fact]
+        public void DataSerializerUsesTheCallersCryptographyAndBuildsTypesWithoutAFactory()
+        {
+            var cryptography = new InMemoryCryptography();
+            using (var container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterInstance(cryptography).As<ICryptography>()))
+            {
+                var serializer = container.Resolve<IDataSerializer>();
+                var bytes = serializer.SerializeObject(new List<int> { 1, 7 }, typeof(List<int>));
+                Assert.Equal("[1,7]", Regex.Replace(Encoding.UTF8.GetString(cryptography.Decrypt(bytes)), @"\s", ""));
+                Assert.Equal(new[] { 1, 7 }, (List<int>)serializer.DeserializeObject(bytes, typeof(List<int>)));
+            }
         }
 
         [Fact]
