@@ -16,6 +16,7 @@ namespace Veldario.Example
             ModulesApiScenario.Run();
             ModulesApiHistoryScenario.Run();
             ModulesApiCaseFileScenario.Run();
+            ModulesApiServicesScenario.Run();
             return 0;
         }
     }
