@@ -16,6 +16,7 @@ namespace Veldario.Example
             ModulesApiScenario.Run();
             ModulesApiHistoryScenario.Run();
             ModulesApiCaseFileScenario.Run();
+            ModulesApiServicesScenario.Run();
             ModulesApiStoreScenario.Run();
             return 0;
         }
