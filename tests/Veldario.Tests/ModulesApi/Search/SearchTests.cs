@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using Autofac;
+using Veldario.Example.Host;
+using Veldario.SoltaVel.Modules.Api;
+using Veldario.SoltaVel.Modules.Api.DefaultImpl;
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Roles;
+using Veldario.SoltaVel.Modules.Api.Search;
+using Xunit;
+
+namespace Veldario.Tests.ModulesApi.Search
+{
+    public class SearchTests : IDisposable
+    {
+        private readonly IContainer container;
+        private readonly UserInfo ann = new UserInfo { RecId = "u1", UserName = "Ann Lee", Email = "ann@example.org", Role = UserRole.Administrator };
+        private readonly UserInfo bob = new UserInfo { RecId = "u2", UserName = "Bob", Organisation = "Anders & Co" };
+        private readonly UserInfo anton = new UserInfo { RecId = "u3", UserName = "Anton" };
+
+        public SearchTests()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterModule<DefaultAutofacModule>();
+            builder.RegisterModule<UserInfoRepositoryModule>();
+            builder.RegisterModule<InMemorySearchModule>();
+            container = builder.Build();
+            var users = new[] { ann, bob, anton };
+            foreach (var user in users)
+                container.Resolve<IRepositoryCache<UserInfo>>().Create(user.RecId, user);
+            Index<FullTextSearchDocument>().Add(users);
+            Index<UserGroupSearchDocument>().Add(users);
+        }
+
+        public void Dispose() => container.Dispose();
+
+        private InMemorySearchIndex<UserInfo, T> Index<T>() where T : ISearchDocument =>
+            (InMemorySearchIndex<UserInfo, T>)container.Resolve<IIndexDocument<UserInfo, T>>();
+
+        [Fact]
+        public void UsersAreIndexedByTheirTwoDocumentsAndFoundByTheSectionThroughTheCache()
+        {
+            var withRole = container.Resolve<IDocumentConverter<UserInfo, UserGroupSearchDocument>>().Convert(ann);
+            Assert.Equal(("u1", "Ann Lee", "Ann Lee  ann@example.org ", 1), (withRole.RecId, withRole.SortKey, withRole.Words, withRole.Role));
+            Assert.IsNotType<UserGroupSearchDocument>(Index<FullTextSearchDocument>().Documents.First());
+            Assert.Same(Index<FullTextSearchDocument>(), container.Resolve<IDocumentConverter<UserInfo, FullTextSearchDocument>>().Index);
+
+            var section = new DefaultSearchSection<UserInfo>(
+                container.Resolve<ISearchProvider<UserInfo, FullTextSearchArguments, FullTextSearchDocument>>(), new SearchSectionParameters(1, "Users"));
+            Assert.Equal(new[] { ann, anton }, section.MatchAll("An", 0, 10).Cast<UserInfo>());
+            Assert.Equal(new[] { anton }, section.MatchAll("An", 1, 1).Cast<UserInfo>());
+            Assert.Empty(section.MatchAll("Co", 0, 10));
+        }
+
+        [Fact]
+        public void FilterBuiltFromAnExpressionRunsWithTheGivenArguments()
+        {
+            var provider = container.Resolve<ISearchProvider<UserInfo, UserGroupSearchArguments, UserGroupSearchDocument>>();
+            var filter = provider.BuildFilter("Administrators", "IconUser", (a, d) => d.Role == a.Role,
+                new UserGroupSearchArguments { Role = (int)UserRole.Administrator });
+            Assert.Equal(1, filter.Count());
+            Assert.Same(ann, filter.MatchAll().Single());
+
+            filter = provider.BuildFilter("Users", "IconUser", provider.GetQueryFactory((a, d) => d.Role == a.Role), new UserGroupSearchArguments { Take = 1 });
+            Assert.Equal(2, filter.Count());
+            Assert.Same(bob, filter.MatchAll().Single());
+        }
+
+        [Fact]
+        public void HitsAreTurnedByTheTransformGiven()
+        {
+            var provider = container.Resolve<ISearchProvider<UserInfo, FullTextSearchArguments, FullTextSearchDocument>>();
+            var query = provider.GetQueryFactory((a, d) => d.Words.StartsWith(a.SearchString));
+            var args = new FullTextSearchArguments { SearchString = "Bob" };
+
+            var document = provider.MatchAll(args, query, NoSearchResultTransform<FullTextSearchDocument>.Default).Single();
+            Assert.Same(document, provider.MatchAll(args, query, ConvertSearchResultTransform<FullTextSearchDocument, FullTextSearchDocument>.Default).Single());
+            Assert.Equal("u2 Bob", provider.MatchAll(args, query, new SearchResultTransform<FullTextSearchDocument, string>(d => d.RecId + " " + d.SortKey)).Single());
+            Assert.Throws<InvalidCastException>(() => ConvertSearchResultTransform<FullTextSearchDocument, UserInfo>.Default.Transform(document));
+        }
+    }
+}
