@@ -12,6 +12,8 @@ namespace Veldario.Example
             AttributesScenario.Run();
             MergeScenario.Run();
             NHibernateScenario.Run();
+            ModulesApiSettingsScenario.Run();
+            ModulesApiScenario.Run();
             return 0;
         }
     }

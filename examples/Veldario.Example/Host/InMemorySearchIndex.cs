@@ -6,17 +6,17 @@ using Veldario.SoltaVel.Modules.Api.Search;
 namespace Veldario.Example.Host
 {
     /// <summary>
-    /// The caller's search engine, in memory: the documents of one (entity, document) pair, kept by RecId in the order
-    /// they came. Entities are indexed through the registered document converters of the pair.
+    /// In-memory version of the caller's search index: the documents it was given, removed by record id.
+    /// Entities are indexed through the registered document converters of the pair.
     /// </summary>
     public class InMemorySearchIndex<TEntity, TDocument> : IIndexDocument<TEntity, TDocument> where TDocument : ISearchDocument
     {
         private readonly List<TDocument> documents = new List<TDocument>();
         private readonly IEnumerable<IDocumentConverter<TEntity, TDocument>> converters;
 
-        public InMemorySearchIndex(IEnumerable<IDocumentConverter<TEntity, TDocument>> converters)
+        public InMemorySearchIndex(IEnumerable<IDocumentConverter<TEntity, TDocument>> converters = null)
         {
-            this.converters = converters;
+            this.converters = converters ?? Enumerable.Empty<IDocumentConverter<TEntity, TDocument>>();
         }
 
         public IEnumerable<TDocument> Documents
@@ -30,22 +30,15 @@ namespace Veldario.Example.Host
             AddDocuments(entities.SelectMany(e => converters.Select(c => c.Convert(e))).ToList());
         }
 
-        /// <summary>A document with a RecId already indexed replaces the old one in its place.</summary>
         public void AddDocuments(IEnumerable<TDocument> added)
         {
-            lock (documents)
-                foreach (var document in added)
-                {
-                    var i = documents.FindIndex(d => d.RecId == document.RecId);
-                    if (i < 0) documents.Add(document);
-                    else documents[i] = document;
-                }
+            lock (documents) documents.AddRange(added);
         }
 
         public void RemoveDocuments(IEnumerable<string> recIds)
         {
-            var removed = new HashSet<string>(recIds);
-            lock (documents) documents.RemoveAll(d => removed.Contains(d.RecId));
+            var ids = new HashSet<string>(recIds);
+            lock (documents) documents.RemoveAll(x => ids.Contains(x.RecId));
         }
     }
 }

@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using Autofac;
+using Veldario.Example;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Components;
+using Veldario.SoltaVel.Modules.Api.Jobs;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.Search;
 using Xunit;
@@ -20,11 +23,7 @@ namespace Veldario.Tests.ModulesApi.Search
 
         public SearchTests()
         {
-            var builder = new ContainerBuilder();
-            builder.RegisterModule<DefaultAutofacModule>();
-            builder.RegisterModule<UserInfoRepositoryModule>();
-            builder.RegisterModule<InMemorySearchModule>();
-            container = builder.Build();
+            container = Client.BuildContainer(HostUsers.Anna());
             var users = new[] { ann, bob, anton };
             foreach (var user in users)
                 container.Resolve<IRepositoryCache<UserInfo>>().Create(user.RecId, user);
