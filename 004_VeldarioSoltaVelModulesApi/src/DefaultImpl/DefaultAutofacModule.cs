@@ -7,6 +7,7 @@ using Newtonsoft.Json.Serialization;
 using Veldario.AttributeSource.Json;
 using Veldario.SoltaVel.Model;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Components;
 using Veldario.SoltaVel.Modules.Api.Http;
 using Veldario.SoltaVel.Modules.Api.Merge;
 using Veldario.SoltaVel.Modules.Api.Search;
@@ -55,6 +56,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             
             builder.RegisterType<DefaultModificationTypeCollection>().As<IModificationTypeCollection>().SingleInstance();            
             builder.RegisterGeneric(typeof (DefaultSearchResultTransform<,>)).As(typeof (ISearchResultTransform<,>)).SingleInstance();
+            builder.RegisterType<TaskSearchResultTransform>().As<ISearchResultTransform<TaskSearchDocument, ComponentElementViewModelBase>>().SingleInstance();
+            builder.RegisterDocumentConverter<FileRevisionDocumentConverter, File, FileRevisionDocument>();
             builder.RegisterType<DefaultParticipantTemplateCollection>().As<IParticipantTemplateCollection>().SingleInstance();                        
             
             builder.RegisterGeneric(typeof (DefaultDataSerializer<>)).As(typeof (IDataSerializer<>)).SingleInstance();

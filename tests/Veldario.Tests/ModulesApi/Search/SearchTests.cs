@@ -23,7 +23,7 @@ namespace Veldario.Tests.ModulesApi.Search
 
         public SearchTests()
         {
-            container = Client.BuildContainer(HostUsers.Anna());
+            container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterType<HostTaskComponent>().As<IFileComponent>().AsSelf().SingleInstance());
             var users = new[] { ann, bob, anton };
             foreach (var user in users)
                 container.Resolve<IRepositoryCache<UserInfo>>().Create(user.RecId, user);
@@ -49,6 +49,33 @@ namespace Veldario.Tests.ModulesApi.Search
             Assert.Equal(new[] { ann, anton }, section.MatchAll("An", 0, 10).Cast<UserInfo>());
             Assert.Equal(new[] { anton }, section.MatchAll("An", 1, 1).Cast<UserInfo>());
             Assert.Empty(section.MatchAll("Co", 0, 10));
+        }
+
+        [Fact]
+        public void RebuiltFileIsFoundByItsRevisionAndItsTasksByTheComponentSection()
+        {
+            var file = container.Resolve<File>();
+            file.RecID = "file-1";
+            var tasks = container.Resolve<HostTaskComponent>();
+            var component = file.CreateComponentByTemplate(tasks.BuildFileTemplateComponent("t1"));
+            tasks.AddTask(component, "Согласовать договор", HostUsers.Boris());
+            tasks.AddTask(component, "Составить опись");
+            tasks.AddTask(component, "Согласовать опись");
+            file.CommitChanges();
+            ((IOneTimeJobPerformer)container.Resolve<IFileBuilder>()).Perform(new BuildFileJob { FileId = file.RecID });
+
+            var rebuilt = container.Resolve<IRepositoryCache<File>>().Read(file.RecID);
+            ((InMemorySearchIndex<File, FileRevisionDocument>)container.Resolve<IIndexDocument<File, FileRevisionDocument>>()).Add(new[] { rebuilt });
+            var revisions = container.Resolve<ISearchProvider<File, FileRevisionSearchArguments, FileRevisionDocument>>().BuildFilter("Revisions", "IconFile",
+                (a, d) => d.Revision == a.Revision && d.TimeStamp <= a.To, new FileRevisionSearchArguments { Revision = rebuilt.Revision, To = rebuilt.ModifiedAt });
+            Assert.Same(rebuilt, revisions.MatchAll().Single());
+
+            var section = new DefaultComponentSearchSection<HostTaskSearchArguments, TaskSearchDocument>(
+                container.Resolve<ISearchProvider<ComponentElementViewModelBase, HostTaskSearchArguments, TaskSearchDocument>>(), new SearchSectionParameters(2, "Tasks"));
+            var found = section.MatchAll("Согласовать", 1, 5).Cast<HostTaskViewModel>().Single();
+            Assert.Equal(("Согласовать опись", component.GetFullRecId() + "/3"), (found.Name, found.FullRecId));
+            Assert.Same(rebuilt, found.FileItem.File);
+            Assert.Equal(new[] { "Согласовать договор" }, section.MatchAll("Согласовать договор Борис", 0, 5).Cast<HostTaskViewModel>().Select(x => x.Name));
         }
 
         [Fact]

@@ -1,0 +1,27 @@
+using System;
+using Veldario.SoltaVel.Modules.Api;
+using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Roles;
+
+namespace Veldario.Example.Host
+{
+    /// <summary>A task of the example's task component (a plug-in's part), kept in the component's Data.</summary>
+    public class HostTask : ITask
+    {
+        public string FullRecId { get; set; }
+
+        public string Title { get; set; }
+
+        public DateTime? CreateDate { get; set; }
+
+        public DateTime? EndDate { get; set; }
+
+        public UserInfo Performer { get; set; }
+
+        public StatusItem Status { get; set; } = StatusItem.Opened;
+
+        public string Comment { get; set; }
+
+        public float GetCompleteness() => Status.IsClosed ? 1f : 0f;
+    }
+}
