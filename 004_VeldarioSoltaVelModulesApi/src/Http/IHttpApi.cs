@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Veldario.SoltaVel.Modules.Api.Http
 {
     /// <summary>
-    /// A module API served over HTTP: the HTTP host serves its routes under its module path.
+    /// A module API served over HTTP.
     /// </summary>
     public interface IHttpApi
     {

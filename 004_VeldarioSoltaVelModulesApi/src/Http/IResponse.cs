@@ -5,7 +5,7 @@ using System.Net;
 namespace Veldario.SoltaVel.Modules.Api.Http
 {
     /// <summary>
-    /// A response of the HTTP module API: the HTTP host writes its status and headers, then its contents.
+    /// A response of the HTTP module API.
     /// </summary>
     public interface IResponse
     {
