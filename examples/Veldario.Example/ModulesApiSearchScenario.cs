@@ -24,7 +24,7 @@ namespace Veldario.Example
         {
             var anna = HostUsers.Anna();
             var boris = HostUsers.Boris();
-            using (var container = Client.BuildContainer(anna, b => b.RegisterType<HostTaskComponent>().As<IFileComponent>().AsSelf().SingleInstance()))
+            using (var container = Client.BuildContainer(anna, b => b.RegisterType<HostTaskComponent>().As<IFileComponent>().SingleInstance()))
             {
                 foreach (var user in new[] { anna, boris })
                     container.Resolve<IRepositoryCache<UserInfo>>().Create(user.RecId, user);
@@ -35,10 +35,13 @@ namespace Veldario.Example
 
                 var file = container.Resolve<Veldario.SoltaVel.Modules.Api.Entities.File>();
                 file.RecID = Guid.NewGuid().ToString("N");
-                var tasks = container.Resolve<HostTaskComponent>();
-                var component = file.CreateComponentByTemplate(tasks.BuildFileTemplateComponent("tasks"));
-                tasks.AddTask(component, "Согласовать договор", boris);
-                tasks.AddTask(component, "Составить опись");
+                foreach (var title in new[] { "Согласовать договор", "Составить опись" })
+                {
+                    var task = new HostTask { Title = title, Performer = boris };
+                    var component = new Component { ComponentTypeId = "host-task", Data = task };
+                    file.GetComponents().Add(component);
+                    task.FullRecId = component.GetFullRecId();
+                }
                 file.CommitChanges();
                 ((IOneTimeJobPerformer)container.Resolve<IFileBuilder>()).Perform(new BuildFileJob { FileId = file.RecID });
                 var section = new DefaultComponentSearchSection<HostTaskSearchArguments, TaskSearchDocument>(

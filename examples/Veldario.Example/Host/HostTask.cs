@@ -5,7 +5,9 @@ using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 
 namespace Veldario.Example.Host
 {
-    /// <summary>A task of the example's task component (a plug-in's part), kept in the component's Data.</summary>
+    /// <summary>
+    /// Stand-in for a plug-in's task (ITask), kept as the Data of its component: a closed task is complete.
+    /// </summary>
     public class HostTask : ITask
     {
         public string FullRecId { get; set; }
@@ -22,6 +24,6 @@ namespace Veldario.Example.Host
 
         public string Comment { get; set; }
 
-        public float GetCompleteness() => Status.IsClosed ? 1f : 0f;
+        public float GetCompleteness() => Status != null && Status.IsClosed ? 1f : 0f;
     }
 }

@@ -1,40 +1,42 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
+using Veldario.AttributeSource;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.Entities.Components;
-using Veldario.SoltaVel.Modules.Api.Entities.Roles;
+using Veldario.SoltaVel.Modules.Api.UI;
 
 namespace Veldario.Example.Host
 {
     /// <summary>
-    /// A plug-in's task component for the example: a component's tasks are kept in its Data, each task known by the
-    /// component's full id and its number.
+    /// Stand-in for a task plug-in (ITaskComponent, IAttachmentComponent): each component holds one HostTask, titled
+    /// by the template's string attribute, and shows the file's attachments beside it.
     /// </summary>
-    public class HostTaskComponent : ITaskComponent
+    public class HostTaskComponent : ITaskComponent, IAttachmentComponent
     {
-        public string RecId => "example-tasks";
+        private readonly IUiMessenger messenger;
 
-        public string Title => "Задачи";
+        public HostTaskComponent(IUiMessenger messenger = null)
+        {
+            this.messenger = messenger;
+        }
+
+        public string RecId => "host-task";
+
+        public string Title => "Задача";
 
         public FileTemplateComponent BuildFileTemplateComponent(string recId) => new FileTemplateComponent { RecId = recId, TypeId = RecId };
 
-        public Component CreateComponentByTemplate(File file, FileTemplateComponent templateComponent) => new Component { Data = new HostTaskList() };
+        public Component CreateComponentByTemplate(File file, FileTemplateComponent templateComponent) =>
+            new Component { RecId = templateComponent.RecId, Data = new HostTask { Title = templateComponent.Attributes.GetAttribute<string>() } };
 
         public IViewModel GetFileTemplateComponentViewModel(FileTemplateComponent component) => null;
 
-        public IEnumerable<ITask> GetTasks(Component component) => ((HostTaskList)component.Data).Tasks;
+        public IEnumerable<ITask> GetTasks(Component component) => component.Data is ITask task ? new[] { task } : new ITask[0];
 
-        public ComponentElementViewModelBase GetTaskViewModel(Component component, ITask task) => new HostTaskViewModel(component, (HostTask)task);
+        public ComponentElementViewModelBase GetTaskViewModel(Component component, ITask task) => new HostItemViewModel(component, task.Title, messenger);
 
-        /// <summary>Adds a task to a component of a file.</summary>
-        public HostTask AddTask(Component component, string title, UserInfo performer = null)
-        {
-            var tasks = ((HostTaskList)component.Data).Tasks;
-            var task = new HostTask { FullRecId = component.GetFullRecId() + "/" + (tasks.Length + 1), Title = title, CreateDate = DateTime.UtcNow, Performer = performer };
-            component.Data = new HostTaskList { Tasks = tasks.Concat(new[] { task }).ToArray() };
-            return task;
-        }
+        public IEnumerable<FileItemViewModelBase> GetAttachViewModels(Component component) =>
+            component.File.GetAttachments().Select(x => new HostItemViewModel(x, x.Name, messenger)).ToArray();
     }
 }

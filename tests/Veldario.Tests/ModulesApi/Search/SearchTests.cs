@@ -23,7 +23,7 @@ namespace Veldario.Tests.ModulesApi.Search
 
         public SearchTests()
         {
-            container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterType<HostTaskComponent>().As<IFileComponent>().AsSelf().SingleInstance());
+            container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterType<HostTaskComponent>().As<IFileComponent>().SingleInstance());
             var users = new[] { ann, bob, anton };
             foreach (var user in users)
                 container.Resolve<IRepositoryCache<UserInfo>>().Create(user.RecId, user);
@@ -51,16 +51,24 @@ namespace Veldario.Tests.ModulesApi.Search
             Assert.Empty(section.MatchAll("Co", 0, 10));
         }
 
+        /// <summary>A task component as the task plug-in adds it; the task is known by the component's full id.</summary>
+        private static Component AddTask(File file, string title, UserInfo performer = null)
+        {
+            var task = new HostTask { Title = title, Performer = performer };
+            var component = new Component { ComponentTypeId = "host-task", Data = task };
+            file.GetComponents().Add(component);
+            task.FullRecId = component.GetFullRecId();
+            return component;
+        }
+
         [Fact]
         public void RebuiltFileIsFoundByItsRevisionAndItsTasksByTheComponentSection()
         {
             var file = container.Resolve<File>();
             file.RecID = "file-1";
-            var tasks = container.Resolve<HostTaskComponent>();
-            var component = file.CreateComponentByTemplate(tasks.BuildFileTemplateComponent("t1"));
-            tasks.AddTask(component, "Согласовать договор", HostUsers.Boris());
-            tasks.AddTask(component, "Составить опись");
-            tasks.AddTask(component, "Согласовать опись");
+            AddTask(file, "Согласовать договор", HostUsers.Boris());
+            AddTask(file, "Составить опись");
+            var last = AddTask(file, "Согласовать опись");
             file.CommitChanges();
             ((IOneTimeJobPerformer)container.Resolve<IFileBuilder>()).Perform(new BuildFileJob { FileId = file.RecID });
 
@@ -72,10 +80,10 @@ namespace Veldario.Tests.ModulesApi.Search
 
             var section = new DefaultComponentSearchSection<HostTaskSearchArguments, TaskSearchDocument>(
                 container.Resolve<ISearchProvider<ComponentElementViewModelBase, HostTaskSearchArguments, TaskSearchDocument>>(), new SearchSectionParameters(2, "Tasks"));
-            var found = section.MatchAll("Согласовать", 1, 5).Cast<HostTaskViewModel>().Single();
-            Assert.Equal(("Согласовать опись", component.GetFullRecId() + "/3"), (found.Name, found.FullRecId));
+            var found = section.MatchAll("Согласовать", 1, 5).Cast<HostItemViewModel>().Single();
+            Assert.Equal(("Согласовать опись", last.GetFullRecId()), (found.Name, found.FullRecId));
             Assert.Same(rebuilt, found.FileItem.File);
-            Assert.Equal(new[] { "Согласовать договор" }, section.MatchAll("Согласовать договор Борис", 0, 5).Cast<HostTaskViewModel>().Select(x => x.Name));
+            Assert.Equal(new[] { "Согласовать договор" }, section.MatchAll("Согласовать договор Борис", 0, 5).Cast<HostItemViewModel>().Select(x => x.Name));
         }
 
         [Fact]
