@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autofac;
+using CommonServiceLocator;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Api.Merge;
 using Veldario.SoltaVel.Modules;
@@ -12,6 +13,7 @@ using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
 using Veldario.SoltaVel.Modules.Api.Search;
+using Veldario.SoltaVel.Modules.Api.UI;
 
 namespace Veldario.Example
 {
@@ -46,6 +48,7 @@ namespace Veldario.Example
         /// <summary>
         /// The project's modules and the caller's services first; then DefaultAutofacModule adds the defaults for
         /// the services still missing, and the container itself is registered for the folders that resolve from it.
+        /// The service locator (read by AttachmentJsonConverter) is set over the container.
         /// </summary>
         public static IContainer BuildContainer(UserInfo user, Action<ContainerBuilder> register = null)
         {
@@ -66,6 +69,10 @@ namespace Veldario.Example
             builder.RegisterGeneric(typeof(InMemoryRepository<>)).As(typeof(IRepository<>)).As(typeof(IRepositoryCache<>)).SingleInstance();
             builder.RegisterGeneric(typeof(InMemorySearchIndex<,>)).As(typeof(IIndexDocument<,>)).SingleInstance();
             builder.RegisterGeneric(typeof(InMemorySearchProvider<,,>)).As(typeof(ISearchProvider<,,>)).SingleInstance();
+            builder.RegisterType<HostAvatarProvider>().As<IAvatarProvider>().SingleInstance();
+            builder.RegisterType<HostUiMessenger>().As<IUiMessenger>().AsSelf().SingleInstance();
+            builder.RegisterGeneric(typeof(HostSynchronizer<>)).As(typeof(ISynchronizer<>)).As(typeof(IRepoSync<>));
+            builder.RegisterGeneric(typeof(HostDictionaryResponse<>)).As(typeof(IDictionaryResponse<>));
             register?.Invoke(builder);
             var container = builder.Build();
 
@@ -73,6 +80,8 @@ namespace Veldario.Example
             DefaultAutofacModule.BuildDefaultsConfiguration(container, defaults);
             defaults.RegisterInstance(container).As<IContainer>().ExternallyOwned();
             defaults.Update(container);
+            var locator = new AutofacServiceLocator(container);
+            ServiceLocator.SetLocatorProvider(() => locator);
             return container;
         }
 

@@ -15,6 +15,8 @@ namespace Veldario.Example
             ModulesApiSettingsScenario.Run();
             ModulesApiScenario.Run();
             ModulesApiSearchScenario.Run();
+            ModulesApiHistoryScenario.Run();
+            ModulesApiCaseFileScenario.Run();
             return 0;
         }
     }

@@ -39,6 +39,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             builder.RegisterType<DefaultGzipCompression>().As<IGzipCompression>().SingleInstance();
             builder.RegisterType<DefaultFileFolderCollection>().As<IFileFolderCollection>().SingleInstance();            
             builder.RegisterType<DefaultPreviewBuilder>().As<IPreviewBuilder>().SingleInstance();
+            builder.RegisterType<AttachmentPrintProviderContext>();
+            builder.RegisterType<Crypto.SoapCryptoOVProviderSelector>().SingleInstance();
+            builder.RegisterType<DefaultNotificationProvider>().As<Notifications.INotificationProvider>().SingleInstance();
             
             // One shared instance serves all four roles, so file building, update subscription,
             // one-time jobs and merge conflict resolution share its state.
@@ -55,6 +58,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             builder.RegisterType<AutofacAttributeResolver>().As<IAttributeResolver>().SingleInstance();
             
             builder.RegisterType<DefaultModificationTypeCollection>().As<IModificationTypeCollection>().SingleInstance();            
+            builder.RegisterType<UserViewModel>();
+            builder.RegisterType<Services.TaskLogicService>().SingleInstance();
             builder.RegisterGeneric(typeof (DefaultSearchResultTransform<,>)).As(typeof (ISearchResultTransform<,>)).SingleInstance();
             builder.RegisterType<TaskSearchResultTransform>().As<ISearchResultTransform<TaskSearchDocument, ComponentElementViewModelBase>>().SingleInstance();
             builder.RegisterDocumentConverter<FileRevisionDocumentConverter, File, FileRevisionDocument>();
