@@ -102,6 +102,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Json
                         component.IsReadOnly = true;
                         component.Data = serializer.Deserialize<object>(reader);
                     }
+                    reader.Read();
                 }
 
                 reader.Read();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Autofac;
+using Newtonsoft.Json;
 using Veldario.Example;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
@@ -84,6 +85,22 @@ namespace Veldario.Tests.ModulesApi.Search
             Assert.Equal(("Согласовать опись", last.GetFullRecId()), (found.Name, found.FullRecId));
             Assert.Same(rebuilt, found.FileItem.File);
             Assert.Equal(new[] { "Согласовать договор" }, section.MatchAll("Согласовать договор Борис", 0, 5).Cast<HostItemViewModel>().Select(x => x.Name));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ComponentDataIsReadBackWhenTheFileIsRebuilt(bool array)
+        {
+            var file = container.Resolve<File>();
+            file.RecID = "file-2";
+            var data = array ? (object)new[] { "опись", "договор" } : new HostTask { Title = "опись" };
+            file.GetComponents().Add(new Component { ComponentTypeId = "host-task", Data = data });
+            file.CommitChanges();
+            ((IOneTimeJobPerformer)container.Resolve<IFileBuilder>()).Perform(new BuildFileJob { FileId = file.RecID });
+
+            var read = container.Resolve<IRepositoryCache<File>>().Read(file.RecID).GetComponents().Single().Data;
+            Assert.Equal(JsonConvert.SerializeObject(data), JsonConvert.SerializeObject(read));
         }
 
         [Fact]
