@@ -12,6 +12,7 @@ using Veldario.SoltaVel.Modules.Api.Entities.Folders;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
+using Veldario.SoltaVel.Modules.Api.Search;
 using Veldario.SoltaVel.Modules.Api.UI;
 
 namespace Veldario.Example
@@ -67,6 +68,7 @@ namespace Veldario.Example
             builder.RegisterType<InMemoryOneTimeJobRepository>().As<IOneTimeJobRepository>().AsSelf().SingleInstance();
             builder.RegisterGeneric(typeof(InMemoryRepository<>)).As(typeof(IRepository<>)).As(typeof(IRepositoryCache<>)).SingleInstance();
             builder.RegisterGeneric(typeof(InMemorySearchIndex<,>)).As(typeof(IIndexDocument<,>)).SingleInstance();
+            builder.RegisterGeneric(typeof(InMemorySearchProvider<,,>)).As(typeof(ISearchProvider<,,>)).SingleInstance();
             builder.RegisterType<HostAvatarProvider>().As<IAvatarProvider>().SingleInstance();
             builder.RegisterType<HostUiMessenger>().As<IUiMessenger>().AsSelf().SingleInstance();
             builder.RegisterGeneric(typeof(HostSynchronizer<>)).As(typeof(ISynchronizer<>)).As(typeof(IRepoSync<>));
