@@ -79,11 +79,11 @@ namespace Veldario.SoltaVel.Modules.Api
                 var result = new MergeResultTreeNode(
                     new NewMergeTreeObject(mergeTreeNode.Name, bytes), parent);
 
-                // Constructing the node attaches the signature under the result's signature
-                // folder. The variable itself is not read afterwards.
+                // Constructing the node attaches the signature beside the result, under the
+                // parent's signature folder. The variable itself is not read afterwards.
                 var resultSignature = new MergeResultTreeNode(
                     new NewMergeTreeObject(mergeTreeNode.Name, 
-                        signCryptography.Sign(new ByteArrayStreamSource(bytes))), result.SignatureFolder);
+                        signCryptography.Sign(new ByteArrayStreamSource(bytes))), parent.SignatureFolder);
                 return result;
             }
 

@@ -14,6 +14,7 @@ namespace Veldario.Example
             NHibernateScenario.Run();
             ModulesApiSettingsScenario.Run();
             ModulesApiScenario.Run();
+            ModulesApiMergeScenario.Run();
             return 0;
         }
     }

@@ -102,9 +102,11 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             var remote = DeserializeObject<FileCommonInfo>(child.Remote, out remoteFlag);
             var origin = DeserializeObject<FileCommonInfo>(child.Origin, out originFlag);
             var merge = jsonConflictResolver.Resolve(branchFlag, branch, originFlag, origin, remoteFlag, remote);
-            // The new node attaches itself to root through its parent argument, so the local
-            // variable is not needed.
-            var mergeResultTreeNode = new MergeResultTreeNode(new NewMergeTreeObject(child.Name, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(merge))), root);
+            // The new nodes attach themselves to root and to its signature folder through their
+            // parent argument, so the local variable is not needed.
+            var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(merge));
+            var mergeResultTreeNode = new MergeResultTreeNode(new NewMergeTreeObject(child.Name, bytes), root);
+            new MergeResultTreeNode(new NewMergeTreeObject(child.Name, cryptography.Sign(new ByteArrayStreamSource(bytes))), root.SignatureFolder);
         }
 
         private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool hasBranch) where T : new()
