@@ -56,8 +56,12 @@ namespace Veldario.Example.Host
         /// takes that change; the entries changed differently on both sides come back as conflicts.
         /// </summary>
         public static IList<IMergeConflict> Merge(InMemoryFileRepository repository, string fileId, string origin, string branch, string remote, IDictionary<string, byte[]> merged)
+            => Merge(merged, repository.Find(fileId, origin), repository.Find(fileId, branch), repository.Find(fileId, remote));
+
+        /// <summary>The same for three commits (origin, branch, remote).</summary>
+        public static IList<IMergeConflict> Merge(IDictionary<string, byte[]> merged, params InMemoryCommit[] commits)
         {
-            var sides = new[] { origin, branch, remote }.Select(x => repository.Find(fileId, x).Entries).ToArray();
+            var sides = commits.Select(x => x.Entries).ToArray();
             var conflicts = new List<IMergeConflict>();
             foreach (var id in sides.SelectMany(x => x.Keys).Distinct())
             {

@@ -47,9 +47,12 @@ namespace Veldario.Example.Host
 
         /// <summary>The merge tree of three revisions of a file in the store.</summary>
         public static InMemoryMergeTreeNode Build(InMemoryFileRepository repository, string fileId, string origin, string branch, string remote)
+            => Build(fileId, repository.Find(fileId, origin), repository.Find(fileId, branch), repository.Find(fileId, remote));
+
+        /// <summary>The merge tree of three commits (origin, branch, remote) of a file.</summary>
+        public static InMemoryMergeTreeNode Build(string fileId, params InMemoryCommit[] commits)
         {
             var root = new InMemoryMergeTreeNode(fileId, null);
-            var commits = new[] { origin, branch, remote }.Select(x => repository.Find(fileId, x)).ToArray();
             var entries = commits.Select(x => x.Entries.ToDictionary(e => Normalize(e.Key), e => e.Value)).ToArray();
             foreach (var path in entries.SelectMany(x => x.Keys).Distinct())
             {
@@ -92,16 +95,11 @@ namespace Veldario.Example.Host
         private IMergeTreeObject Fill(int side, IDictionary<string, byte[]> entries, string author, string path)
         {
             IMergeTreeObject result = NullMergeTreeObject.Instance;
-            if (children.Count == 0)
-            {
-                if (entries.TryGetValue(path, out var bytes)) result = new InMemoryMergeTreeObject(InMemoryFileRepository.VersionIdOf(bytes), Name, author, bytes);
-            }
-            else
-            {
-                var ids = children.Values.Select(x => x.Name + "=" + x.Fill(side, entries, author, path.Length == 0 ? x.Name : path + "/" + x.Name).Id).ToArray();
-                if (children.Values.Any(x => x.sides[side] != NullMergeTreeObject.Instance))
-                    result = new InMemoryMergeTreeObject(InMemoryFileRepository.VersionIdOf(Encoding.UTF8.GetBytes(string.Join(";", ids))), Name, author, null);
-            }
+            var ids = children.Values.Select(x => x.Name + "=" + x.Fill(side, entries, author, path.Length == 0 ? x.Name : path + "/" + x.Name).Id).ToArray();
+            if (entries.TryGetValue(path, out var bytes))
+                result = new InMemoryMergeTreeObject(InMemoryFileRepository.VersionIdOf(bytes), Name, author, bytes);
+            else if (children.Values.Any(x => x.sides[side] != NullMergeTreeObject.Instance))
+                result = new InMemoryMergeTreeObject(InMemoryFileRepository.VersionIdOf(Encoding.UTF8.GetBytes(string.Join(";", ids))), Name, author, null);
             return sides[side] = result;
         }
 
