@@ -10,6 +10,7 @@ using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Components;
 using Veldario.SoltaVel.Modules.Api.Merge;
 using File = Veldario.SoltaVel.Modules.Api.Entities.File;
 
@@ -37,29 +38,37 @@ namespace Veldario.Example
                 Trace.Listeners.Remove(listener);
 
                 var merged = InMemoryMergeTreeNode.Entries(builder.ResolveConflicts(tree));
-                var info = new FileCommonInfo();
-                info.PopulateViaConverter(Encoding.UTF8.GetString(merged["_file.json"]), new JsonSerializerSettings());
+                var info = Populate(new FileCommonInfo(), merged["_file.json"]);
                 Console.WriteLine("004 merged common info: title '{0}', due {1:yyyy-MM-dd}", info.Title, info.DueDateTime);
                 foreach (var entry in merged.Where(x => !x.Key.StartsWith("signature")).OrderBy(x => x.Key, StringComparer.Ordinal))
                 {
                     merged.TryGetValue(Path.Combine("signature", entry.Key), out var signature);
                     var body = entry.Key.StartsWith("Comment") ? JsonConvert.DeserializeObject<Comment>(Encoding.UTF8.GetString(entry.Value)).Body
+                        : entry.Key.StartsWith("Component") ? ((Note)Populate(new Component(), entry.Value).Data).Text
                         : entry.Key.StartsWith("attachments") ? Encoding.UTF8.GetString(entry.Value) : null;
-                    Console.WriteLine("004 merged:   {0}{1}, signed by {2}", entry.Key.Length > 40 ? entry.Key.Substring(0, 40) + "..." : entry.Key,
+                    Console.WriteLine("004 merged:   {0}{1}, signed by {2}", Short(entry.Key),
                         body == null ? "" : " = " + body, signature == null ? "nobody" : signing.GetUserFromSignature(signature).UserName);
                 }
 
                 var files = new Dictionary<string, byte[]>();
                 var conflicts = InMemoryMergeConflict.Merge(repository, "merge-1", revisions[0], revisions[1], revisions[2], files);
                 builder.ResolveConflicts(conflicts);
-                Console.WriteLine("004 file conflicts: " + string.Join(", ", conflicts.Select(x => x.FullName)));
-                Console.WriteLine("004 after them:     " + string.Join(", ", files.Keys.Where(x => !x.StartsWith("LogRecord")).OrderBy(x => x, StringComparer.Ordinal)));
+                Console.WriteLine("004 file conflicts: {0} ({1} under signature)", conflicts.Count, conflicts.Count(x => x.FullName.StartsWith("signature")));
+                Console.WriteLine("004 after them:     " + string.Join(", ", files.Keys.Where(x => !x.StartsWith("LogRecord") && !x.StartsWith("signature")).OrderBy(x => x, StringComparer.Ordinal).Select(Short)));
             }
         }
 
+        private static string Short(string key) => key.Length > 40 ? key.Substring(0, 40) + "..." : key;
+
+        private static T Populate<T>(T value, byte[] json)
+        {
+            value.PopulateViaConverter(Encoding.UTF8.GetString(json), new JsonSerializerSettings());
+            return value;
+        }
+
         /// <summary>
-        /// Saves a case file (origin), then from it Boris's version (remote: due date, comment, attachment, himself as
-        /// a participant) and Anna's (local: no due date, title, comment, attachment); gives the three revisions.
+        /// Saves a case file (origin), then from it Boris's version (remote: due date, comment, component, attachment,
+        /// himself as a participant) and Anna's (local: no due date, title, comment, component, attachment); gives the three revisions.
         /// </summary>
         public static string[] SaveThreeVersions(IContainer container, string fileId)
         {
@@ -73,12 +82,15 @@ namespace Veldario.Example
             file.Folders.Get<Comment>().Add(comment);
             var attachment = new Attachment { Name = "смета.txt", Bytes = new ByteArrayStreamSource(Encoding.UTF8.GetBytes("1000")) };
             file.Folders.Get<Attachment>().Add(attachment);
+            var component = new Component { ComponentTypeId = "note", Data = new Note { Text = "черновик" } };
+            file.Folders.Get<Component>().Add(component);
             file.CommitChanges();
             var origin = file.Revision;
 
             users.DefaultCurrentUser = HostUsers.Boris();
             file.CommonInfo.DueDateTime = new DateTime(2027, 1, 15);
             Change(comment, "Проверить срочно", attachment, "1500");
+            component.Data = new Note { Text = "отклонено" };
             file.Folders.Get<Participant>().Add(new Participant(users.DefaultCurrentUser));
             string remote;
             using (var connection = repository.Connect(fileId, origin))
@@ -89,6 +101,7 @@ namespace Veldario.Example
             file.CommonInfo.DueDateTime = null;
             file.CommonInfo.Title = "Заявка на ремонт";
             Change(comment, "Проверить смету", attachment, "1200");
+            component.Data = new Note { Text = "согласовано" };
             using (var connection = repository.Connect(fileId, origin))
                 builder.UpdateRepositoryByFile(repository, file, connection);
             return new[] { origin, file.Revision, remote };

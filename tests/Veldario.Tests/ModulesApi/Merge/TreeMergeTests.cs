@@ -10,6 +10,7 @@ using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Entities.Components;
 using Veldario.SoltaVel.Modules.Api.Entities.Folders;
 using Veldario.SoltaVel.Modules.Api.Merge;
 using Xunit;
@@ -48,6 +49,9 @@ namespace Veldario.Tests.ModulesApi.Merge
                 Assert.Equal(new DateTime(2027, 1, 15), info.DueDateTime);
                 var comment = merged.Keys.Single(x => x.StartsWith("Comment"));
                 Assert.Equal("Проверить смету", JsonConvert.DeserializeObject<Comment>(Text(merged[comment])).Body);
+                var component = new Component();
+                component.PopulateViaConverter(Text(merged[merged.Keys.Single(x => x.StartsWith("Component"))]), new JsonSerializerSettings());
+                Assert.Equal("согласовано", ((Note)component.Data).Text);
                 var anna = AttachmentsFolder.AttachmentRename("смета.txt", repository.GetHistory("merge-1", revisions[1]).Author);
                 var boris = AttachmentsFolder.AttachmentRename("смета.txt", repository.GetHistory("merge-1", revisions[2]).Author);
                 Assert.Equal(new[] { "1000", "1200", "1500" }, new[] { "смета.txt", anna, boris }.Select(x => Text(merged[Path.Combine("attachments", x)])));
