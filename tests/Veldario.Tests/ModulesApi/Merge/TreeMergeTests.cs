@@ -153,6 +153,22 @@ namespace Veldario.Tests.ModulesApi.Merge
             }
         }
 
+        [Fact]
+        public void AttachmentsChangedOnOneSideAreTakenWithTheirInfoAndSignaturesBesideOtherChanges()
+        {
+            const string origin = "attachments/a=1;attachmentinfo/a={};signature/attachments/a=s1;signature/attachmentinfo/a=i1";
+            var tree = InMemoryMergeTreeNode.Build("f", Commit("o", origin), Commit("b", origin + ";Comment/c=x;signature/Comment/c=sx"),
+                Commit("r", origin + ";attachments/b=2;attachmentinfo/b={};signature/attachments/b=s2;signature/attachmentinfo/b=i2"));
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var merged = InMemoryMergeTreeNode.Entries(((DefaultFileBuilder)container.Resolve<IMergeConflictResolver>()).ResolveConflicts(tree));
+
+                Assert.Equal("Comment/c=x;attachmentinfo/a={};attachmentinfo/b={};attachments/a=1;attachments/b=2;signature/Comment/c=sx;signature/attachmentinfo/a=i1;" +
+                    "signature/attachmentinfo/b=i2;signature/attachments/a=s1;signature/attachments/b=s2",
+                    string.Join(";", merged.OrderBy(x => x.Key, StringComparer.Ordinal).Select(x => x.Key + "=" + Text(x.Value))));
+            }
+        }
+
         [Theory]
         [InlineData("attachments/a.txt", "1", "2", "3", "attachments/a(local).txt=2;attachments/a(remote).txt=3")]
         [InlineData("docs/readme", "1", "2", "3", "docs/readme(local)=2;docs/readme(remote)=3")]
