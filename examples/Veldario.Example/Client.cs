@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autofac;
+using CommonServiceLocator;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Api.Merge;
 using Veldario.SoltaVel.Modules;
@@ -11,6 +12,7 @@ using Veldario.SoltaVel.Modules.Api.Entities.Folders;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
+using Veldario.SoltaVel.Modules.Api.UI;
 
 namespace Veldario.Example
 {
@@ -45,6 +47,7 @@ namespace Veldario.Example
         /// <summary>
         /// The project's modules and the caller's services first; then DefaultAutofacModule adds the defaults for
         /// the services still missing, and the container itself is registered for the folders that resolve from it.
+        /// The service locator (read by AttachmentJsonConverter) is set over the container.
         /// </summary>
         public static IContainer BuildContainer(UserInfo user, Action<ContainerBuilder> register = null)
         {
@@ -54,6 +57,7 @@ namespace Veldario.Example
             builder.RegisterModule<DefaultAutofacModule>();
             builder.RegisterModule<DefaultFoldersAutofacModule>();
             builder.RegisterModule<KnownModificationTypesModule>();
+            builder.RegisterModule<UserInfoRepositoryModule>();
 
             builder.RegisterInstance(new DefaultCurrentUserProvider { DefaultCurrentUser = user }).As<ICurrentUserProvider>();
             builder.Register(c => ApplicationRuntimeConfig.FromApplicationRuntime()).As<IApplicationRuntimeConfig>().SingleInstance();
@@ -63,6 +67,10 @@ namespace Veldario.Example
             builder.RegisterType<InMemoryOneTimeJobRepository>().As<IOneTimeJobRepository>().AsSelf().SingleInstance();
             builder.RegisterGeneric(typeof(InMemoryRepository<>)).As(typeof(IRepository<>)).As(typeof(IRepositoryCache<>)).SingleInstance();
             builder.RegisterGeneric(typeof(InMemorySearchIndex<,>)).As(typeof(IIndexDocument<,>)).SingleInstance();
+            builder.RegisterType<HostAvatarProvider>().As<IAvatarProvider>().SingleInstance();
+            builder.RegisterType<HostUiMessenger>().As<IUiMessenger>().AsSelf().SingleInstance();
+            builder.RegisterGeneric(typeof(HostSynchronizer<>)).As(typeof(ISynchronizer<>)).As(typeof(IRepoSync<>));
+            builder.RegisterGeneric(typeof(HostDictionaryResponse<>)).As(typeof(IDictionaryResponse<>));
             register?.Invoke(builder);
             var container = builder.Build();
 
@@ -70,6 +78,8 @@ namespace Veldario.Example
             DefaultAutofacModule.BuildDefaultsConfiguration(container, defaults);
             defaults.RegisterInstance(container).As<IContainer>().ExternallyOwned();
             defaults.Update(container);
+            var locator = new AutofacServiceLocator(container);
+            ServiceLocator.SetLocatorProvider(() => locator);
             return container;
         }
 

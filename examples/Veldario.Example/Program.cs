@@ -14,6 +14,9 @@ namespace Veldario.Example
             NHibernateScenario.Run();
             ModulesApiSettingsScenario.Run();
             ModulesApiScenario.Run();
+            ModulesApiHistoryScenario.Run();
+            ModulesApiCaseFileScenario.Run();
+            ModulesApiServicesScenario.Run();
             ModulesApiMergeScenario.Run();
             return 0;
         }
