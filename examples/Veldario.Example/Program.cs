@@ -17,6 +17,7 @@ namespace Veldario.Example
             ModulesApiHistoryScenario.Run();
             ModulesApiCaseFileScenario.Run();
             ModulesApiServicesScenario.Run();
+            ModulesApiStoreScenario.Run();
             ModulesApiMergeScenario.Run();
             return 0;
         }
