@@ -19,6 +19,7 @@ namespace Veldario.Example
             ModulesApiCaseFileScenario.Run();
             ModulesApiServicesScenario.Run();
             ModulesApiStoreScenario.Run();
+            ModulesApiMergeScenario.Run();
             return 0;
         }
     }
