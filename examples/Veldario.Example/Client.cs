@@ -9,6 +9,7 @@ using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.Entities.Folders;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
+using Veldario.SoltaVel.Modules.Api.Messaging;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
 
@@ -63,6 +64,8 @@ namespace Veldario.Example
             builder.RegisterType<InMemoryOneTimeJobRepository>().As<IOneTimeJobRepository>().AsSelf().SingleInstance();
             builder.RegisterGeneric(typeof(InMemoryRepository<>)).As(typeof(IRepository<>)).As(typeof(IRepositoryCache<>)).SingleInstance();
             builder.RegisterGeneric(typeof(InMemorySearchIndex<,>)).As(typeof(IIndexDocument<,>)).SingleInstance();
+            builder.RegisterType<InMemoryMessagingService>().As<IMessagingService>().AsSelf().SingleInstance();
+            builder.RegisterType<InMemoryHandshakeProtocol>().As<IHandshakeProtocol>().AsSelf().SingleInstance();
             register?.Invoke(builder);
             var container = builder.Build();
 

@@ -42,6 +42,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             // One shared instance serves all four roles, so file building, update subscription,
             // one-time jobs and merge conflict resolution share its state.
             builder.RegisterType<DefaultFileBuilder>().As<IFileBuilder>().As<IFileRepositoryFileUpdateSubscriber>().As<IOneTimeJobPerformer>().As<IMergeConflictResolver>().SingleInstance();
+            builder.RegisterType<Jobs.PushJobPerformer>().As<IOneTimeJobPerformer>().SingleInstance();
+            builder.RegisterType<Messaging.SendMessageTask>();
             
             builder.RegisterType<DefaultApplicationSectionCollection>().As<IApplicationSectionCollection>().SingleInstance();
             

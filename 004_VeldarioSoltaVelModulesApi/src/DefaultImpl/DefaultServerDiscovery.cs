@@ -279,9 +279,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			}
 			var task = handshakeProtocol.Handshake(server.Key.Endpoint, cancellationToken);
 			var protocol = handshakeProtocol;
-			// A fresh endpoint object is queued for retries, so a retry's result goes to that copy
-			// and not to the entry held in endpointMap.
-			var discServEndpoint = new DiscoveredServerEndpoint(server.Key);
+			// The endpoint itself is queued for retries, so a retry's result reaches the entry
+			// held in endpointMap.
+			var discServEndpoint = server;
 			task.ContinueWith(t =>
 			                  	{
 			                  		HandshakeResult handshakeResult;
@@ -296,9 +296,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			                  				logger.WarnException("Ошибка в handshake", e);
 			                  			}
 
-			                  			// Contains compares object references, and each failure
-			                  			// creates a new object, so this check does not prevent
-			                  			// duplicates from the same endpoint.
+			                  			// Contains compares object references, so an endpoint
+			                  			// already waiting in the queue is not queued twice.
 			                  			if (!queueDiscoveryDiscoveredServerEndpoints.Contains(discServEndpoint))
 			                  			{
 			                  				queueDiscoveryDiscoveredServerEndpoints.Enqueue(discServEndpoint);

@@ -5,20 +5,26 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using Veldario.SoltaVel.Modules.Api;
+using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Exceptions;
 using File = Veldario.SoltaVel.Modules.Api.Entities.File;
 
 namespace Veldario.Example.Host
 {
     /// <summary>
     /// In-memory version of the caller's versioned file store: per file a chain of commits, each holding all entries.
-    /// It has no remotes, locks or archive form: push and pull find no server, clone, export, import and entry
-    /// history are not supported.
+    /// Other stores are its remotes (AddRemote): push sends the commits a remote lacks, pull fast-forwards to the remote's.
+    /// It has no locks or archive form: clone, export, import and entry history are not supported.
     /// </summary>
     public class InMemoryFileRepository : IFileRepository
     {
         private readonly ConcurrentDictionary<string, List<InMemoryCommit>> files = new ConcurrentDictionary<string, List<InMemoryCommit>>();
         private readonly ICurrentUserProvider currentUserProvider;
+        private readonly ConcurrentDictionary<string, (string InstanceId, Uri Url, InMemoryFileRepository Store)> remotes = new ConcurrentDictionary<string, (string, Uri, InMemoryFileRepository)>();
+
+        /// <summary>The remote that Push and Pull without a name use: the server the files come from.</summary>
+        public const string Origin = "origin";
 
         public InMemoryFileRepository(ICurrentUserProvider currentUserProvider)
         {
@@ -62,6 +68,49 @@ namespace Veldario.Example.Host
             var record = new FileRepositoryHistoryRecord(commit.Id, commit.Author, commit.Timestamp);
             if (commit.Parent != null) record.Parents = new[] { HistoryOf(commit.Parent) };
             return record;
+        }
+
+        /// <summary>Makes another store reachable from this one under a remote name, served by the instance at the url.</summary>
+        public void AddRemote(string name, string instanceId, Uri url, InMemoryFileRepository store) => remotes[name] = (instanceId, url, store);
+
+        internal string RemoteNameByInstanceId(string instanceId) => remotes.Where(x => x.Value.InstanceId == instanceId).Select(x => x.Key).FirstOrDefault();
+
+        private InMemoryFileRepository Remote(string name)
+        {
+            if (name == null || !remotes.TryGetValue(name, out var remote)) throw new ServerNotFoundException("Нет удалённого сервера " + name);
+            return remote.Store;
+        }
+
+        private static IEnumerable<InMemoryCommit> Chain(InMemoryCommit head)
+        {
+            for (var commit = head; commit != null; commit = commit.Parent) yield return commit;
+        }
+
+        /// <summary>Adds the commits of head's chain that commits lacks, oldest first; the caller holds the lock.</summary>
+        private static void AddMissing(List<InMemoryCommit> commits, InMemoryCommit head)
+            => commits.AddRange(Chain(head).TakeWhile(c => commits.All(x => x.Id != c.Id)).Reverse().ToArray());
+
+        /// <summary>Sends the remote the commits up to head that it lacks; a remote holding a revision head does not descend from must be pulled first.</summary>
+        internal void PushTo(string remoteName, string fileId, InMemoryCommit head)
+        {
+            var theirs = Remote(remoteName).files.GetOrAdd(fileId, _ => new List<InMemoryCommit>());
+            lock (theirs)
+            {
+                var theirHead = theirs.LastOrDefault();
+                if (theirHead != null && Chain(head).All(x => x.Id != theirHead.Id)) throw new NeedPullException("Сервер " + remoteName + " содержит изменения дела " + fileId + ", которых нет здесь");
+                AddMissing(theirs, head);
+            }
+        }
+
+        /// <summary>Takes the remote's commits of the file and gives the newest revision; histories that went apart are not merged here.</summary>
+        internal InMemoryCommit PullFrom(string remoteName, string fileId, InMemoryCommit head)
+        {
+            var theirHead = Remote(remoteName).Find(fileId, null);
+            if (theirHead == null || Chain(head).Any(x => x.Id == theirHead.Id)) return head;
+            if (head != null && Chain(theirHead).All(x => x.Id != head.Id)) throw new NotSupportedException("The in-memory store does not merge revisions that went apart.");
+            var ours = Commits(fileId);
+            lock (ours) AddMissing(ours, theirHead);
+            return theirHead;
         }
 
         public FileRepositoryHistoryRecord GetHistory(string fileId, string startFromRevision) => HistoryOf(Find(fileId, startFromRevision));

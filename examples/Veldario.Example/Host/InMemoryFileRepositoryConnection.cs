@@ -106,15 +106,20 @@ namespace Veldario.Example.Host
 
         public bool CompareCommits(string objectIdA, string objectIdB) => objectIdA == objectIdB;
 
-        public void Pull() => throw new ServerNotFoundException("В хранилище в памяти нет удалённых серверов");
+        public void Pull() => Pull(InMemoryFileRepository.Origin);
 
-        public void Push() => throw new ServerNotFoundException("В хранилище в памяти нет удалённых серверов");
+        public void Push() => Push(InMemoryFileRepository.Origin);
 
-        public void Pull(string remoteName) => Pull();
+        /// <summary>The working copy moves to the remote's newest revision of the file.</summary>
+        public void Pull(string remoteName)
+        {
+            var pulled = repository.PullFrom(remoteName, FileId, head);
+            if (pulled != head) Reset(pulled);
+        }
 
-        public void Push(string remoteName) => Push();
+        public void Push(string remoteName) => repository.PushTo(remoteName, FileId, head);
 
-        public string GetRemoteNameByInstanceId(string instanceId) => null;
+        public string GetRemoteNameByInstanceId(string instanceId) => repository.RemoteNameByInstanceId(instanceId);
 
         public string GetRemoteNameByUrl(Uri url) => null;
 
