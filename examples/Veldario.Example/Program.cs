@@ -14,6 +14,7 @@ namespace Veldario.Example
             NHibernateScenario.Run();
             ModulesApiSettingsScenario.Run();
             ModulesApiScenario.Run();
+            ModulesApiSharingScenario.Run();
             return 0;
         }
     }
