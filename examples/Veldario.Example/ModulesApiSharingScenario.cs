@@ -27,8 +27,8 @@ namespace Veldario.Example
             {
                 var container = client.Container;
                 var store = (InMemoryFileRepository)container.Resolve<IFileRepository>();
-                store.AddRemote(InMemoryFileRepository.Origin, "server", new Uri("memory://server/"), server);
-                store.AddRemote("boris", "boris-pc", borisEndpoint, borisStore);
+                store.AddRemote(InMemoryFileRepository.Origin, "server", server);
+                store.AddRemote("boris", "boris-pc", borisStore);
                 container.Resolve<InMemoryHandshakeProtocol>().Listen(borisEndpoint, "boris-pc", boris);
                 var discovery = container.Resolve<IServerDiscovery>();
                 discovery.ServerEndpointDiscovered("boris-pc", boris.RecId, borisEndpoint, CancellationToken.None);

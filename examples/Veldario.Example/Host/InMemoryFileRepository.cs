@@ -21,7 +21,7 @@ namespace Veldario.Example.Host
     {
         private readonly ConcurrentDictionary<string, List<InMemoryCommit>> files = new ConcurrentDictionary<string, List<InMemoryCommit>>();
         private readonly ICurrentUserProvider currentUserProvider;
-        private readonly ConcurrentDictionary<string, (string InstanceId, Uri Url, InMemoryFileRepository Store)> remotes = new ConcurrentDictionary<string, (string, Uri, InMemoryFileRepository)>();
+        private readonly ConcurrentDictionary<string, (string InstanceId, InMemoryFileRepository Store)> remotes = new ConcurrentDictionary<string, (string, InMemoryFileRepository)>();
 
         /// <summary>The remote that Push and Pull without a name use: the server the files come from.</summary>
         public const string Origin = "origin";
@@ -70,8 +70,8 @@ namespace Veldario.Example.Host
             return record;
         }
 
-        /// <summary>Makes another store reachable from this one under a remote name, served by the instance at the url.</summary>
-        public void AddRemote(string name, string instanceId, Uri url, InMemoryFileRepository store) => remotes[name] = (instanceId, url, store);
+        /// <summary>Makes another store, served by the given instance, reachable from this one under a remote name.</summary>
+        public void AddRemote(string name, string instanceId, InMemoryFileRepository store) => remotes[name] = (instanceId, store);
 
         internal string RemoteNameByInstanceId(string instanceId) => remotes.Where(x => x.Value.InstanceId == instanceId).Select(x => x.Key).FirstOrDefault();
 

@@ -32,7 +32,7 @@ namespace Veldario.Tests.ModulesApi.Sharing
             {
                 var store = (InMemoryFileRepository)container.Resolve<IFileRepository>();
                 var origin = Store();
-                store.AddRemote(InMemoryFileRepository.Origin, "server", new Uri("memory://server/"), origin);
+                store.AddRemote(InMemoryFileRepository.Origin, "server", origin);
                 var file = container.Resolve<File>();
                 file.RecID = "file-1";
                 file.Folders.Get<Participant>().Add(new Participant(Boris));
@@ -91,7 +91,7 @@ namespace Veldario.Tests.ModulesApi.Sharing
                 var store = (InMemoryFileRepository)container.Resolve<IFileRepository>();
                 var first = Commit(store, "b");
                 var origin = Store();
-                store.AddRemote(InMemoryFileRepository.Origin, "server", null, origin);
+                store.AddRemote(InMemoryFileRepository.Origin, "server", origin);
                 var performer = Performer(container);
 
                 Assert.Equal(OneTimeJobResult.Complete, performer.Perform(PushJob.ToOrigin("f", "older")));
@@ -140,7 +140,7 @@ namespace Veldario.Tests.ModulesApi.Sharing
                 var store = (InMemoryFileRepository)container.Resolve<IFileRepository>();
                 var version = Commit(store, "b");
                 var borisStore = Store();
-                store.AddRemote("boris", "boris-pc", BorisEndpoint, borisStore);
+                store.AddRemote("boris", "boris-pc", borisStore);
                 container.Resolve<InMemoryHandshakeProtocol>().Listen(BorisEndpoint, "boris-pc", Boris);
                 var discovery = container.Resolve<IServerDiscovery>();
                 discovery.ServerEndpointDiscovered("boris-pc", Boris.RecId, BorisEndpoint, CancellationToken.None);
