@@ -45,8 +45,8 @@ namespace Veldario.Example
                 SpinWait.SpinUntil(() => !jobs.Jobs.OfType<PushJob>().Any(), 10000);
 
                 var version = store.GetFileVersion(file.RecID);
-                Console.WriteLine("004 shared:   revision " + version + " on the server " + (server.GetFileVersion(file.RecID) == version)
-                    + ", on Boris's instance " + (borisStore.GetFileVersion(file.RecID) == version));
+                Console.WriteLine("004 shared:   revision " + version + " on the server " + (server.ExistFile(file.RecID) && server.GetFileVersion(file.RecID) == version)
+                    + ", on Boris's instance " + (borisStore.ExistFile(file.RecID) && borisStore.GetFileVersion(file.RecID) == version));
                 Console.WriteLine("004 notified: " + string.Join(", ", container.Resolve<InMemoryMessagingService>().Sent.Select(x => x.Destination?.UserName ?? x.DestinationId)));
                 Console.WriteLine("004 online:   " + string.Join(", ", discovery.GetServers().Select(x => x.InstanceId + " " + x.Endpoints.Single().Uri)));
             }

@@ -40,10 +40,8 @@ namespace Veldario.Tests.ModulesApi.Sharing
                 file.CommitChanges();
 
                 container.Resolve<IFileChangeNotifier>().SendFileChangedNotifications(store, "file-1");
-                var performer = container.Resolve<DefaultOneTimeJobPerformer>();
-                performer.Start();
+                container.Resolve<DefaultOneTimeJobPerformer>().StartNewTask(null, EventArgs.Empty);
                 Assert.True(SpinWait.SpinUntil(() => !container.Resolve<InMemoryOneTimeJobRepository>().Jobs.OfType<PushJob>().Any(), 10000));
-                performer.Stop();
 
                 Assert.Equal(store.GetFileVersion("file-1"), origin.GetFileVersion("file-1"));
                 var sent = container.Resolve<InMemoryMessagingService>().Sent.ToArray();
