@@ -191,7 +191,7 @@ namespace Veldario.Tests.ModulesApi.Sharing
                 discovery.ServerEndpointDiscovered("boris-pc", Boris.RecId, BorisEndpoint, CancellationToken.None);
                 container.Resolve<InMemoryHandshakeProtocol>().Listen(BorisEndpoint, "boris-pc", Boris);
 
-                Thread.Sleep(200); // the failed handshake is queued after it returns, as in the job's ten minutes
+                Thread.Sleep(500); // the failed handshake is queued after it returns; the job runs ten minutes apart
                 Assert.True(SpinWait.SpinUntil(() => { ((IJob)discovery).StartNewTask().Wait(); return discovery.IsUserOnline(Boris.RecId); }, 5000));
                 Assert.Equal("boris-pc", Assert.Single(discovery.GetServers()).InstanceId);
             }
