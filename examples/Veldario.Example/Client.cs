@@ -10,6 +10,7 @@ using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.Entities.Folders;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
+using Veldario.SoltaVel.Modules.Api.Messaging;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
 using Veldario.SoltaVel.Modules.Api.Search;
@@ -73,6 +74,8 @@ namespace Veldario.Example
             builder.RegisterType<HostUiMessenger>().As<IUiMessenger>().AsSelf().SingleInstance();
             builder.RegisterGeneric(typeof(HostSynchronizer<>)).As(typeof(ISynchronizer<>)).As(typeof(IRepoSync<>));
             builder.RegisterGeneric(typeof(HostDictionaryResponse<>)).As(typeof(IDictionaryResponse<>));
+            builder.RegisterType<InMemoryMessagingService>().As<IMessagingService>().AsSelf().SingleInstance();
+            builder.RegisterType<InMemoryHandshakeProtocol>().As<IHandshakeProtocol>().AsSelf().SingleInstance();
             register?.Invoke(builder);
             var container = builder.Build();
 

@@ -20,6 +20,7 @@ namespace Veldario.Example
             ModulesApiServicesScenario.Run();
             ModulesApiStoreScenario.Run();
             ModulesApiMergeScenario.Run();
+            ModulesApiSharingScenario.Run();
             return 0;
         }
     }
