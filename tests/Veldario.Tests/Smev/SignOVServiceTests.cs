@@ -15,8 +15,25 @@ namespace Veldario.Tests.Smev
         private const string Envelope = "<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:smev=\"http://smev.gosuslugi.ru/rev120315\">"
             + "<soapenv:Header/><soapenv:Body><smev:Request><smev:AppData a=\"1\">Запрос</smev:AppData></smev:Request></soapenv:Body></soapenv:Envelope>";
 
+        /// <summary>
+        /// Mono's ServiceHost leaves an ambient transaction on the thread that opens it, which breaks database work
+        /// of later tests on that thread (NHibernate enlists in it): the host runs on a thread of its own.
+        /// </summary>
         [Fact]
         public void SignOVReturnsEnvelopeSignedWithCertificateOfThumbprint()
+        {
+            Exception failure = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                try { SignOVOverWcf(); }
+                catch (Exception e) { failure = e; }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        private static void SignOVOverWcf()
         {
             var gost = new GostTestCert();
             var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
