@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
@@ -33,11 +32,7 @@ namespace Veldario.Example.Host
 
         public string RootPath => "memory";
 
-        public static string VersionIdOf(byte[] bytes)
-        {
-            using (var sha = SHA1.Create())
-                return string.Concat(sha.ComputeHash(bytes).Select(b => b.ToString("x2")));
-        }
+        public static string VersionIdOf(byte[] bytes) => string.Concat(Utils.MD5(bytes).Select(b => b.ToString("x2")));
 
         internal List<InMemoryCommit> Commits(string fileId)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
@@ -65,11 +64,11 @@ namespace Veldario.Example.Host
             return entryVersionId == null ? null : repository.GetEntryContent(FileId, entryId, entryVersionId);
         }
 
-        public string ComputeVersionId(IStreamSource bytes) => InMemoryFileRepository.VersionIdOf(Read(bytes));
+        public string ComputeVersionId(IStreamSource bytes) => InMemoryFileRepository.VersionIdOf(bytes.GetBytes());
 
-        public void CreateEntry(string entryId, IStreamSource getBytes) => Write(entryId, Read(getBytes));
+        public void CreateEntry(string entryId, IStreamSource getBytes) => Write(entryId, getBytes.GetBytes());
 
-        public void UpdateEntry(string entryId, IStreamSource getBytes) => Write(entryId, Read(getBytes));
+        public void UpdateEntry(string entryId, IStreamSource getBytes) => Write(entryId, getBytes.GetBytes());
 
         public void RemoveEntry(string entryId)
         {
@@ -141,16 +140,6 @@ namespace Veldario.Example.Host
         {
             if (ReadOnly) throw new InvalidOperationException("Соединение только для чтения");
             working[entryId] = bytes;
-        }
-
-        private static byte[] Read(IStreamSource source)
-        {
-            using (var stream = source.GetStream())
-            using (var copy = new MemoryStream())
-            {
-                stream.CopyTo(copy);
-                return copy.ToArray();
-            }
         }
 
         private static IEnumerable<IFileRepositoryEntryChange> Diff(InMemoryCommit older, IDictionary<string, byte[]> newer)
