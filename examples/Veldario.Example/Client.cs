@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using CommonServiceLocator;
 using Veldario.Example.Host;
@@ -20,12 +25,15 @@ namespace Veldario.Example
 {
     /// <summary>
     /// The desktop client's part for 004: the container built from the project's modules, the caller's services
-    /// (Host/) and the defaults; while started, the single-instance lock is held and the services run.
+    /// (Host/) and the defaults; while started, the single-instance lock is held, the services run and each periodic
+    /// job (IJob) runs every Period seconds.
     /// </summary>
     public sealed class Client : IDisposable
     {
         private readonly Pid pid;
         private readonly ServiceHost serviceHost;
+        private readonly List<Timer> jobTimers = new List<Timer>();
+        private readonly Dictionary<IJob, Task> jobRuns = new Dictionary<IJob, Task>();
 
         private Client(IContainer container)
         {
@@ -39,17 +47,23 @@ namespace Veldario.Example
             }
             serviceHost = new ServiceHost(container.Resolve<IEnumerable<IService>>());
             serviceHost.Start();
+            foreach (var job in container.Resolve<IEnumerable<IJob>>())
+            {
+                var period = TimeSpan.FromSeconds(job.Period);
+                jobTimers.Add(new Timer(_ => { lock (jobRuns) jobRuns[job] = job.StartNewTask(); }, null, period, period));
+            }
         }
 
         public IContainer Container { get; }
 
-        /// <summary>Builds the container, takes the Pid lock and starts the services.</summary>
+        /// <summary>Builds the container, takes the Pid lock, starts the services and the periodic jobs.</summary>
         public static Client Start(UserInfo user) => new Client(BuildContainer(user));
 
         /// <summary>
         /// The project's modules and the caller's services first; then DefaultAutofacModule adds the defaults for
         /// the services still missing, and the container itself is registered for the folders that resolve from it.
-        /// The service locator (read by AttachmentJsonConverter) is set over the container.
+        /// The service locator (read by AttachmentJsonConverter) is set over the container. Module settings are kept in
+        /// the user's folder for the program, encrypted by the caller's cryptography with a key of the user's.
         /// </summary>
         public static IContainer BuildContainer(UserInfo user, Action<ContainerBuilder> register = null)
         {
@@ -76,6 +90,10 @@ namespace Veldario.Example
             builder.RegisterGeneric(typeof(HostDictionaryResponse<>)).As(typeof(IDictionaryResponse<>));
             builder.RegisterType<InMemoryMessagingService>().As<IMessagingService>().AsSelf().SingleInstance();
             builder.RegisterType<InMemoryHandshakeProtocol>().As<IHandshakeProtocol>().AsSelf().SingleInstance();
+            builder.Register(c => new DefaultHomeFolderProvider(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Veldario", user.RecId)))
+                .As<IHomeFolderProvider>().SingleInstance();
+            builder.RegisterGeneric(typeof(DefaultModuleConfigProvider<>)).As(typeof(IModuleConfigProvider<>)).SingleInstance();
+            builder.Register(c => new InMemoryCryptography(SHA256.Create().ComputeHash(user.CertificateRawData))).As<ICryptography>().SingleInstance();
             register?.Invoke(builder);
             var container = builder.Build();
 
@@ -90,6 +108,9 @@ namespace Veldario.Example
 
         public void Dispose()
         {
+            jobTimers.ForEach(timer => timer.Dispose());
+            lock (jobRuns)
+                foreach (var run in jobRuns) run.Key.Cancel(run.Value);
             serviceHost.Close();
             pid.Dispose();
             Container.Dispose();

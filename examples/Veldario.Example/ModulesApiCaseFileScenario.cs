@@ -38,12 +38,13 @@ namespace Veldario.Example
                 file.CommitChanges();
 
                 var serializer = container.Resolve<IDataSerializer<File>>();
-                var json = Encoding.UTF8.GetString(serializer.SerializeObject(file));
-                Console.WriteLine("004 case file JSON:");
+                var crypto = container.Resolve<ICryptography>();
+                var json = Encoding.UTF8.GetString(crypto.Decrypt(serializer.SerializeObject(file)));
+                Console.WriteLine("004 case file JSON (kept encrypted by the caller's cryptography, decrypted here):");
                 Console.WriteLine(json);
-                var loaded = serializer.DeserializeObject(Encoding.UTF8.GetBytes(json));
+                var loaded = serializer.DeserializeObject(crypto.Encrypt(Encoding.UTF8.GetBytes(json)));
                 Console.WriteLine("004 read back: " + loaded.CommonInfo.Title + "; " + string.Join("; ", loaded.GetAttachments().Select(x => x.Name + " = " + Encoding.UTF8.GetString(x.Bytes.GetBytes()))) +
-                    "; same JSON " + (Encoding.UTF8.GetString(serializer.SerializeObject(loaded)) == json));
+                    "; same JSON " + (Encoding.UTF8.GetString(crypto.Decrypt(serializer.SerializeObject(loaded))) == json));
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Veldario.Example
                 file.CommonInfo.Title = "Заявка 17";
                 var bytes = serializer.SerializeObject(file, typeof(File));
                 var back = (File)serializer.DeserializeObject(bytes, typeof(File));
-                Console.WriteLine("004 data serializer: File as {0} bytes of JSON, read back: \"{1}\", {2} log record(s)", bytes.Length, back.CommonInfo.Title, back.GetLogs().Count());
+                Console.WriteLine("004 data serializer: File as {0} bytes of encrypted JSON, read back: \"{1}\", {2} log record(s)", bytes.Length, back.CommonInfo.Title, back.GetLogs().Count());
 
                 Console.WriteLine("004 SHA-1 of \"abc\": " + BitConverter.ToString(Utils.MD5(Encoding.ASCII.GetBytes("abc"))).Replace("-", "").ToLowerInvariant());
 

@@ -24,15 +24,10 @@ namespace Veldario.Example
             Console.WriteLine("004 delay file: '{0}', then '{1}'", runtime.GetStartFileAtCurrentRun(), runtime.GetStartFileAtCurrentRun());
 
             var home = Path.Combine(Path.GetTempPath(), "veldario-home-" + Guid.NewGuid().ToString("N"));
-            var crypto = new InMemoryCryptography();
-            var builder = new ContainerBuilder();
-            builder.RegisterModule<DefaultAutofacModule>();
-            builder.RegisterInstance(runtime).As<IApplicationRuntimeConfig>();
-            builder.RegisterInstance(new DefaultHomeFolderProvider(home)).As<IHomeFolderProvider>();
-            builder.RegisterInstance(crypto).As<ICryptography>();
-            builder.RegisterGeneric(typeof(DefaultModuleConfigProvider<>)).As(typeof(IModuleConfigProvider<>)).SingleInstance();
-            using (var container = builder.Build())
+            ICryptography crypto;
+            using (var container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterInstance(new DefaultHomeFolderProvider(home)).As<IHomeFolderProvider>()))
             {
+                crypto = container.Resolve<ICryptography>();
                 Console.WriteLine("004 instance id (config/SoltaVelInstanceConfig.json in the install path): "
                     + container.Resolve<IApplicationConfigProvider<SoltaVelInstanceConfig>>().Config.InstanceId);
                 var pre = container.Resolve<IApplicationConfigProvider<PreconfigurationConfig>>().Config;

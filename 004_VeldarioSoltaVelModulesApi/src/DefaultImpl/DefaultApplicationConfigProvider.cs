@@ -36,10 +36,11 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         }
 
         /// <summary>
-        /// Dispose writes the in-memory value back to the file.
+        /// Dispose writes the in-memory value back to the file, when it was loaded or set.
         /// </summary>
         public void Dispose()
         {
+            if (config == null) return;
             Save(config);
         }
 

@@ -48,6 +48,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             builder.RegisterType<DefaultFileBuilder>().As<IFileBuilder>().As<IFileRepositoryFileUpdateSubscriber>().As<IOneTimeJobPerformer>().As<IMergeConflictResolver>().SingleInstance();
             builder.RegisterType<Jobs.PushJobPerformer>().As<IOneTimeJobPerformer>().SingleInstance();
             builder.RegisterType<Messaging.SendMessageTask>();
+            builder.RegisterType<DefaultFileCommitQueue>().As<IFileCommitQueue>().SingleInstance();
             
             builder.RegisterType<DefaultApplicationSectionCollection>().As<IApplicationSectionCollection>().SingleInstance();
             

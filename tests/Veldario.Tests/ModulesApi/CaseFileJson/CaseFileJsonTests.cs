@@ -53,7 +53,8 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
                 var json = serializer.SerializeObject(file);
                 var loaded = serializer.DeserializeObject(json);
 
-                Assert.Equal(Encoding.UTF8.GetString(json), Encoding.UTF8.GetString(serializer.SerializeObject(loaded)));
+                var crypto = container.Resolve<ICryptography>();
+                Assert.Equal(Encoding.UTF8.GetString(crypto.Decrypt(json)), Encoding.UTF8.GetString(crypto.Decrypt(serializer.SerializeObject(loaded))));
                 Assert.True(loaded.IsExisting);
                 Assert.False(loaded.CommonInfoChanged);
                 Assert.Equal(new object[] { "file-6", "Заявка", "срочно", "В-17" },

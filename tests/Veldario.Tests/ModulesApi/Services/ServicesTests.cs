@@ -53,9 +53,9 @@ namespace Veldario.Tests.ModulesApi.Services
         [Fact]
         public void DataSerializerUsesTheCallersCryptographyAndBuildsTypesWithoutAFactory()
         {
-            var cryptography = new InMemoryCryptography();
-            using (var container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterInstance(cryptography).As<ICryptography>()))
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
             {
+                var cryptography = container.Resolve<ICryptography>();
                 var serializer = container.Resolve<IDataSerializer>();
                 var bytes = serializer.SerializeObject(new List<int> { 1, 7 }, typeof(List<int>));
                 Assert.Equal("[1,7]", Regex.Replace(Encoding.UTF8.GetString(cryptography.Decrypt(bytes)), @"\s", ""));

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Autofac;
+using Veldario.Example;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules;
 using Veldario.SoltaVel.Modules.Api;
@@ -50,14 +51,12 @@ namespace Veldario.Tests.ModulesApi.Settings
         [Fact]
         public void ModuleSettingsSetThroughTheConfiguratorAreKeptEncryptedInTheHomeFolder()
         {
-            var crypto = new InMemoryCryptography();
-            var builder = new ContainerBuilder();
-            builder.RegisterModule<DefaultAutofacModule>();
-            builder.RegisterInstance(new DefaultHomeFolderProvider(root)).As<IHomeFolderProvider>();
-            builder.RegisterInstance(crypto).As<ICryptography>();
-            builder.RegisterGeneric(typeof(DefaultModuleConfigProvider<>)).As(typeof(IModuleConfigProvider<>)).SingleInstance();
-            using (var container = builder.Build()) // saved when the container closes
+            ICryptography crypto;
+            using (var container = Client.BuildContainer(HostUsers.Anna(), b => b.RegisterInstance(new DefaultHomeFolderProvider(root)).As<IHomeFolderProvider>())) // saved when the container closes
+            {
+                crypto = container.Resolve<ICryptography>();
                 container.Resolve<IConfigurator>().SetOption(typeof(SampleSettings).FullName + ", Veldario.Tests", "Name", "secret-host");
+            }
 
             var bytes = File.ReadAllBytes(ConfigFile("SampleSettings"));
             Assert.DoesNotContain("secret-host", Encoding.UTF8.GetString(bytes));
@@ -115,6 +114,23 @@ namespace Veldario.Tests.ModulesApi.Settings
                         pre.PreconfigurationStepInfos.Select(s => s.RecId == "db" ? s.Version + " " + s.PerformedWithSuccess + " " + s.Exception?.Message : "?"));
                 }
             }
+        }
+
+        [Fact]
+        public void SettingsSurviveALaterRunThatNeverReadsThem()
+        {
+            var module = ModuleProvider(null);
+            module.Config.Name = "kept";
+            module.Dispose();
+            var application = new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime());
+            application.Config.InstanceId = "kept";
+            application.Dispose();
+
+            ModuleProvider(null).Dispose();
+            new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime()).Dispose();
+
+            Assert.Equal("kept", ModuleProvider(null).Config.Name);
+            Assert.Equal("kept", new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime()).Config.InstanceId);
         }
 
         [Theory]

@@ -55,17 +55,19 @@ namespace Veldario.Tests.ModulesApi.Store
         [Fact]
         public void CommitQueueRunsOneFilesCommitsInOrderAndOtherFilesBesideThem()
         {
-            var files = new InMemoryRepository<File>();
             using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var files = container.Resolve<IRepositoryCache<File>>();
                 files.Create("a", container.Resolve<File>());
-            var queue = new DefaultFileCommitQueue(files, null);
-            var order = new List<int>();
-            var other = new ManualResetEventSlim();
-            var first = queue.CommitAsync("a", f => { Assert.True(other.Wait(TimeSpan.FromSeconds(10))); Assert.Same(files.Read("a"), f); lock (order) order.Add(1); });
-            var second = queue.CommitAsync("a", f => { lock (order) order.Add(2); });
-            queue.CommitAsync("b", f => other.Set()).Wait(TimeSpan.FromSeconds(10));
-            Assert.True(Task.WaitAll(new[] { first, second }, TimeSpan.FromSeconds(10)));
-            Assert.Equal(new[] { 1, 2 }, order);
+                var queue = container.Resolve<IFileCommitQueue>();
+                var order = new List<int>();
+                var other = new ManualResetEventSlim();
+                var first = queue.CommitAsync("a", f => { Assert.True(other.Wait(TimeSpan.FromSeconds(10))); Assert.Same(files.Read("a"), f); lock (order) order.Add(1); });
+                var second = queue.CommitAsync("a", f => { lock (order) order.Add(2); });
+                queue.CommitAsync("b", f => other.Set()).Wait(TimeSpan.FromSeconds(10));
+                Assert.True(Task.WaitAll(new[] { first, second }, TimeSpan.FromSeconds(10)));
+                Assert.Equal(new[] { 1, 2 }, order);
+            }
         }
 
         [Fact]

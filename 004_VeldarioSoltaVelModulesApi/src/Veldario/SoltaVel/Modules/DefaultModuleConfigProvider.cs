@@ -51,6 +51,7 @@ namespace Veldario.SoltaVel.Modules
 
         public void Dispose()
         {
+            if (config == null) return;
             Save(config);
         }
 
