@@ -23,7 +23,7 @@ namespace Veldario.Example
                 Console.WriteLine("004 log:      " + record.Author.UserName + ", " + string.Join(", ", record.Modifications.SelectMany(x => x.Modifications).Select(x => x.TypeId)));
                 file.RecID = Guid.NewGuid().ToString("N");
                 file.CommitChanges();
-                Console.WriteLine("004 saved:    revision " + file.Revision + ", common info changed " + file.CommonInfoChanged);
+                Console.WriteLine("004 saved:    revision " + file.Revision + ", identificator " + file.CommonInfo.Identificator);
                 file.CommonInfo.Title = "Заявка";
                 Console.WriteLine("004 title:    common info changed " + file.CommonInfoChanged);
             }

@@ -15,9 +15,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             return id;
         }
 
-        public void AssignIdentificator(File file, string userId, string performerId)
+        public void AssignIdentificator(File file, string userId, string templateId)
         {
-            
+            file.CommonInfo.Identificator = GetFileIdentificator(userId, templateId);
         }
     }
 }

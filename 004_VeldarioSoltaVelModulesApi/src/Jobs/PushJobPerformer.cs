@@ -90,7 +90,7 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 					{
 						return OneTimeJobResult.Complete;
 					}
-					fileRepository.Push();
+					fileRepository.Push(fileRepository.GetRemoteNameByInstanceId(data.DestinationInstanceId));
 				}
 				return OneTimeJobResult.Complete;
 			}

@@ -32,6 +32,20 @@ namespace Veldario.Tests.ModulesApi
             }
         }
 
+        [Fact]
+        public void CommittedNewFileGetsAnIdentificatorOfItsUser()
+        {
+            var user = HostUsers.Anna();
+            using (var container = Client.BuildContainer(user))
+            {
+                var file = container.Resolve<File>();
+                file.RecID = "file-1";
+                file.CommitChanges();
+
+                Assert.Matches("^[0-9]+ - " + user.RecId + "$", file.CommonInfo.Identificator);
+            }
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -42,6 +56,7 @@ namespace Veldario.Tests.ModulesApi
                 var file = container.Resolve<File>();
                 file.RecID = "file-1";
                 file.CommitChanges();
+                file.CommitChanges(); // the identificator given after the first commit is stored by the next
                 Assert.False(file.CommonInfoChanged);
 
                 if (title) file.CommonInfo.Title = "Заявка";

@@ -152,6 +152,26 @@ namespace Veldario.Tests.ModulesApi.Sharing
         }
 
         [Fact]
+        public void PushToAnInstanceGoesToThatInstanceNotToTheServer()
+        {
+            using (var container = Client.BuildContainer(Anna))
+            {
+                var store = (InMemoryFileRepository)container.Resolve<IFileRepository>();
+                var version = Commit(store, "b");
+                var server = Store();
+                var instance = Store();
+                store.AddRemote(InMemoryFileRepository.Origin, "server", server);
+                store.AddRemote("x", "pc-1", instance);
+
+                var job = new PushJob { FileId = "f", FileRevision = version, DestinationInstanceId = "pc-1", PerformerId = PushJobPerformer.Id };
+                Assert.Equal(OneTimeJobResult.Complete, Performer(container).Perform(job));
+
+                Assert.False(server.ExistFile("f"));
+                Assert.Equal(version, instance.GetFileVersion("f"));
+            }
+        }
+
+        [Fact]
         public void DiscoveredEndpointIsReachableWhileAnnouncedAndItsHandshakeConfirmsTheUser()
         {
             using (var container = Client.BuildContainer(Anna))
