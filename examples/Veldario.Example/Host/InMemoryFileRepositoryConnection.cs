@@ -89,11 +89,11 @@ namespace Veldario.Example.Host
 
         public FileRepositoryHistoryRecord GetRevisionInfo(string revisionId) => InMemoryFileRepository.HistoryOf(repository.Find(FileId, revisionId));
 
-        /// <summary>Changes that lead from oldRevision (null: an empty file) to newRevision.</summary>
+        /// <summary>Changes that lead from oldRevision (null: an empty file) to newRevision; the entries left as they were are listed as Unmodified.</summary>
         public IEnumerable<IFileRepositoryEntryChange> GetChanges(string newRevision, string oldRevision)
         {
             var older = oldRevision == null ? null : repository.Find(FileId, oldRevision);
-            return Diff(older, repository.Find(FileId, newRevision).Entries.ToDictionary(x => x.Key, x => x.Value));
+            return Diff(older, repository.Find(FileId, newRevision).Entries.ToDictionary(x => x.Key, x => x.Value), true);
         }
 
         public IEnumerable<IFileRepositoryEntryChange> GetEntriesAtRevision(string newRevision)
@@ -142,7 +142,7 @@ namespace Veldario.Example.Host
             working[entryId] = bytes;
         }
 
-        private static IEnumerable<IFileRepositoryEntryChange> Diff(InMemoryCommit older, IDictionary<string, byte[]> newer)
+        private static IEnumerable<IFileRepositoryEntryChange> Diff(InMemoryCommit older, IDictionary<string, byte[]> newer, bool unmodified = false)
         {
             var before = older?.Entries ?? new Dictionary<string, byte[]>();
             var result = new List<IFileRepositoryEntryChange>();
@@ -153,6 +153,8 @@ namespace Veldario.Example.Host
                     result.Add(new EntryChange { Change = FileRepositoryEntryChange.Created, EntryId = entry.Key, VersionId = version });
                 else if (InMemoryFileRepository.VersionIdOf(old) != version)
                     result.Add(new EntryChange { Change = FileRepositoryEntryChange.Updated, EntryId = entry.Key, VersionId = version });
+                else if (unmodified)
+                    result.Add(new EntryChange { Change = FileRepositoryEntryChange.Unmodified, EntryId = entry.Key, VersionId = version });
             }
             foreach (var entry in before.Where(x => !newer.ContainsKey(x.Key)))
                 result.Add(new EntryChange { Change = FileRepositoryEntryChange.Deleted, EntryId = entry.Key, VersionId = null });

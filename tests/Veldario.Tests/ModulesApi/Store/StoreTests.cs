@@ -12,6 +12,7 @@ using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities.Components;
+using Veldario.SoltaVel.Modules.Api.Jobs;
 using Veldario.SoltaVel.Modules.Api.Modules;
 using Veldario.SoltaVel.Modules.Api.Search;
 using Xunit;
@@ -91,7 +92,31 @@ namespace Veldario.Tests.ModulesApi.Store
                             "Deleted attachmentinfo/a.txt", "Deleted attachments/a.txt", "Deleted signature/attachmentinfo/a.txt",
                             "Deleted signature/attachments/a.txt", "Updated _file.json", "Updated signature/_file.json",
                         },
-                        connection.GetChanges(file.Revision, before).Select(x => x.Change + " " + x.EntryId.Replace('\\', '/')).OrderBy(x => x, StringComparer.Ordinal));
+                        connection.GetChanges(file.Revision, before).Where(x => x.Change != FileRepositoryEntryChange.Unmodified).Select(x => x.Change + " " + x.EntryId.Replace('\\', '/')).OrderBy(x => x, StringComparer.Ordinal));
+            }
+        }
+
+        [Fact]
+        public void RebuildKeepsAnUnchangedCommentAndTakesAChangeOfAnAttachmentsContentAlone()
+        {
+            using (var c = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var file = StoredFile(c);
+                var builder = (IOneTimeJobPerformer)c.Resolve<IFileBuilder>();
+                var rebuilt = c.Resolve<IRepository<File>>();
+                file.GetComments().Add(new Comment { Body = "первый" });
+                file.CommitChanges();
+                builder.Perform(new BuildFileJob { FileId = "case-1" });
+                file.GetComments().Add(new Comment { Body = "второй" });
+                file.CommitChanges();
+                builder.Perform(new BuildFileJob { FileId = "case-1" });
+                Assert.Equal(new[] { "второй", "первый" }, rebuilt.Read("case-1").GetComments().Select(x => x.Body).OrderBy(x => x));
+
+                file.GetAttachments().Single().Bytes = new ByteArrayStreamSource(Encoding.UTF8.GetBytes("новый текст"));
+                file.CommitChanges();
+                builder.Perform(new BuildFileJob { FileId = "case-1" });
+                Assert.Equal(file.Revision, rebuilt.Read("case-1").Revision);
+                Assert.Equal("новый текст", Encoding.UTF8.GetString(rebuilt.Read("case-1").GetAttachments().Single().Bytes.GetBytes()));
             }
         }
 
