@@ -14,7 +14,7 @@ namespace Veldario.Example.Host
     /// <summary>
     /// In-memory version of the caller's versioned file store: per file a chain of commits, each holding all entries.
     /// Other stores are its remotes (AddRemote): push sends the commits a remote lacks, pull fast-forwards to the remote's.
-    /// It has no locks or archive form: clone, export, import and entry history are not supported.
+    /// It has no locks or archive form: clone, export and import are not supported.
     /// </summary>
     public class InMemoryFileRepository : IFileRepository
     {

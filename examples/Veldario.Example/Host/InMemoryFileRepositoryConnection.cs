@@ -130,7 +130,8 @@ namespace Veldario.Example.Host
 
         public string GetRemoteRevisionByInstanceId(string instanceId) => null;
 
-        public IEnumerable<IEntryHistoryRecord> GetEntryHistory(string combine) => throw new NotSupportedException("The in-memory store keeps no entry history.");
+        /// <summary>The entry's history from the head: a record per commit that changed it (VersionId null where it was deleted), its parent the next older one.</summary>
+        public IEnumerable<IEntryHistoryRecord> GetEntryHistory(string combine) => EntryHistory(head, combine);
 
         public void Dispose()
         {
@@ -141,6 +142,18 @@ namespace Veldario.Example.Host
             if (ReadOnly) throw new InvalidOperationException("Соединение только для чтения");
             working[entryId] = bytes;
         }
+
+        /// <summary>The newest commit from commit down that changed the entry, as a record over the older ones; none when no commit did.</summary>
+        private static IEntryHistoryRecord[] EntryHistory(InMemoryCommit commit, string entryId)
+        {
+            for (; commit != null; commit = commit.Parent)
+                if (VersionOf(commit, entryId) != VersionOf(commit.Parent, entryId))
+                    return new IEntryHistoryRecord[] { new EntryHistoryRecord(new FileRepositoryHistoryRecord(commit.Id, commit.Author, commit.Timestamp)) { VersionId = VersionOf(commit, entryId), Parents = EntryHistory(commit.Parent, entryId) } };
+            return new IEntryHistoryRecord[0];
+        }
+
+        private static string VersionOf(InMemoryCommit commit, string entryId)
+            => commit != null && commit.Entries.TryGetValue(entryId, out var bytes) ? InMemoryFileRepository.VersionIdOf(bytes) : null;
 
         private static IEnumerable<IFileRepositoryEntryChange> Diff(InMemoryCommit older, IDictionary<string, byte[]> newer, bool unmodified = false)
         {

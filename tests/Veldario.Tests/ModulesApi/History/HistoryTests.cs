@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Autofac;
 using Veldario.AttributeSource;
 using Veldario.Example;
@@ -95,6 +96,30 @@ namespace Veldario.Tests.ModulesApi.History
                     "TaskAssignedViewModel:" + anna.UserName + ",Performer,Исполнитель,Задача 1," + boris.UserName,
                     "SignAttachFileViewModel:d.txt",
                 }, shown);
+            }
+        }
+
+        [Fact]
+        public void RemovedAttachmentIsRestoredFromItsHistoryWithItsContentAndLogged()
+        {
+            using (var c = Build())
+            {
+                var file = NewFile(c);
+                file.GetAttachments().Add(new Attachment { Name = "a.txt", Bytes = new ByteArrayStreamSource(Encoding.UTF8.GetBytes("текст")) });
+                file.CommitChanges();
+                file.GetAttachments().Remove(file.GetAttachmentById("a.txt"));
+                var removed = c.Resolve<AttachmentRemoved>().Create("a.txt");
+                file.AddLogRecord(removed);
+                file.CommitChanges();
+
+                ((AttachmentRemovedViewModel)c.Resolve<IModificationTypeCollection>().GetByTypeId(removed.TypeId).GetViewModel(removed, file)).RestoreCommand.Execute(null);
+
+                File stored;
+                using (var history = c.Resolve<HistoricalFileBuilder>(new TypedParameter(typeof(string), file.RecID)))
+                    stored = history.BuildFile(history.GetHistory());
+                Assert.Equal("текст", Encoding.UTF8.GetString(stored.GetAttachmentById("a.txt").Bytes.GetBytes()));
+                var fullRecId = stored.GetAttachments().GetFullEntryId("a.txt");
+                Assert.Equal(typeof(AttachmentAdd).FullName, stored.GetLogs().SelectMany(x => x.Modifications).Single(x => x.FullRecId == fullRecId).Modifications.Single().TypeId);
             }
         }
 
