@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.Entities.Roles;
@@ -20,6 +21,7 @@ namespace Veldario.Example.Host
 
         public UserInfo Performer { get; set; }
 
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)] // read into a new item, not into the shared StatusItem.Opened
         public StatusItem Status { get; set; } = StatusItem.Opened;
 
         public string Comment { get; set; }

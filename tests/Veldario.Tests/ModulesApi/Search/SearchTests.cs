@@ -104,6 +104,22 @@ namespace Veldario.Tests.ModulesApi.Search
         }
 
         [Fact]
+        public void TasksReadBackOnARebuildKeepTheirOwnStatusesInTheSearch()
+        {
+            var file = container.Resolve<File>();
+            file.RecID = "file-3";
+            AddTask(file, "Составить опись");
+            ((HostTask)AddTask(file, "Согласовать опись").Data).Status = StatusItem.Completed;
+            file.CommitChanges();
+            ((IOneTimeJobPerformer)container.Resolve<IFileBuilder>()).Perform(new BuildFileJob { FileId = file.RecID });
+
+            var read = container.Resolve<IRepositoryCache<File>>().Read(file.RecID).GetComponents().Select(x => (HostTask)x.Data).OrderBy(x => x.Title);
+            Assert.Equal(new[] { "Completed", "Opened" }, read.Select(x => x.Status.Key));
+            var index = (InMemorySearchIndex<ComponentElementViewModelBase, TaskSearchDocument>)container.Resolve<IIndexDocument<ComponentElementViewModelBase, TaskSearchDocument>>();
+            Assert.Equal(new[] { true, false }, index.Documents.OrderBy(x => x.Words).Select(x => x.IsClosed));
+        }
+
+        [Fact]
         public void FilterBuiltFromAnExpressionRunsWithTheGivenArguments()
         {
             var provider = container.Resolve<ISearchProvider<UserInfo, UserGroupSearchArguments, UserGroupSearchDocument>>();
