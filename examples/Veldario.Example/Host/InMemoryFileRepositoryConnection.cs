@@ -89,11 +89,11 @@ namespace Veldario.Example.Host
 
         public FileRepositoryHistoryRecord GetRevisionInfo(string revisionId) => InMemoryFileRepository.HistoryOf(repository.Find(FileId, revisionId));
 
-        /// <summary>Changes that lead from oldRevision (null: an empty file) to newRevision.</summary>
+        /// <summary>Changes that lead from oldRevision (null: an empty file) to newRevision; the entries left as they were are listed as Unmodified.</summary>
         public IEnumerable<IFileRepositoryEntryChange> GetChanges(string newRevision, string oldRevision)
         {
             var older = oldRevision == null ? null : repository.Find(FileId, oldRevision);
-            return Diff(older, repository.Find(FileId, newRevision).Entries.ToDictionary(x => x.Key, x => x.Value));
+            return Diff(older, repository.Find(FileId, newRevision).Entries.ToDictionary(x => x.Key, x => x.Value), true);
         }
 
         public IEnumerable<IFileRepositoryEntryChange> GetEntriesAtRevision(string newRevision)
@@ -130,7 +130,8 @@ namespace Veldario.Example.Host
 
         public string GetRemoteRevisionByInstanceId(string instanceId) => null;
 
-        public IEnumerable<IEntryHistoryRecord> GetEntryHistory(string combine) => throw new NotSupportedException("The in-memory store keeps no entry history.");
+        /// <summary>The entry's history from the head: a record per commit that changed it (VersionId null where it was deleted), its parent the next older one.</summary>
+        public IEnumerable<IEntryHistoryRecord> GetEntryHistory(string combine) => EntryHistory(head, combine);
 
         public void Dispose()
         {
@@ -142,7 +143,19 @@ namespace Veldario.Example.Host
             working[entryId] = bytes;
         }
 
-        private static IEnumerable<IFileRepositoryEntryChange> Diff(InMemoryCommit older, IDictionary<string, byte[]> newer)
+        /// <summary>The newest commit from commit down that changed the entry, as a record over the older ones; none when no commit did.</summary>
+        private static IEntryHistoryRecord[] EntryHistory(InMemoryCommit commit, string entryId)
+        {
+            for (; commit != null; commit = commit.Parent)
+                if (VersionOf(commit, entryId) != VersionOf(commit.Parent, entryId))
+                    return new IEntryHistoryRecord[] { new EntryHistoryRecord(new FileRepositoryHistoryRecord(commit.Id, commit.Author, commit.Timestamp)) { VersionId = VersionOf(commit, entryId), Parents = EntryHistory(commit.Parent, entryId) } };
+            return new IEntryHistoryRecord[0];
+        }
+
+        private static string VersionOf(InMemoryCommit commit, string entryId)
+            => commit != null && commit.Entries.TryGetValue(entryId, out var bytes) ? InMemoryFileRepository.VersionIdOf(bytes) : null;
+
+        private static IEnumerable<IFileRepositoryEntryChange> Diff(InMemoryCommit older, IDictionary<string, byte[]> newer, bool unmodified = false)
         {
             var before = older?.Entries ?? new Dictionary<string, byte[]>();
             var result = new List<IFileRepositoryEntryChange>();
@@ -153,6 +166,8 @@ namespace Veldario.Example.Host
                     result.Add(new EntryChange { Change = FileRepositoryEntryChange.Created, EntryId = entry.Key, VersionId = version });
                 else if (InMemoryFileRepository.VersionIdOf(old) != version)
                     result.Add(new EntryChange { Change = FileRepositoryEntryChange.Updated, EntryId = entry.Key, VersionId = version });
+                else if (unmodified)
+                    result.Add(new EntryChange { Change = FileRepositoryEntryChange.Unmodified, EntryId = entry.Key, VersionId = version });
             }
             foreach (var entry in before.Where(x => !newer.ContainsKey(x.Key)))
                 result.Add(new EntryChange { Change = FileRepositoryEntryChange.Deleted, EntryId = entry.Key, VersionId = null });
