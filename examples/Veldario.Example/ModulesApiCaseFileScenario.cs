@@ -39,10 +39,11 @@ namespace Veldario.Example
 
                 var serializer = container.Resolve<IDataSerializer<File>>();
                 var crypto = container.Resolve<ICryptography>();
-                var json = Encoding.UTF8.GetString(crypto.Decrypt(serializer.SerializeObject(file)));
+                var bytes = serializer.SerializeObject(file);
+                var json = Encoding.UTF8.GetString(crypto.Decrypt(bytes));
                 Console.WriteLine("004 case file JSON (kept encrypted by the caller's cryptography, decrypted here):");
                 Console.WriteLine(json);
-                var loaded = serializer.DeserializeObject(crypto.Encrypt(Encoding.UTF8.GetBytes(json)));
+                var loaded = serializer.DeserializeObject(bytes);
                 Console.WriteLine("004 read back: " + loaded.CommonInfo.Title + "; " + string.Join("; ", loaded.GetAttachments().Select(x => x.Name + " = " + Encoding.UTF8.GetString(x.Bytes.GetBytes()))) +
                     "; same JSON " + (Encoding.UTF8.GetString(crypto.Decrypt(serializer.SerializeObject(loaded))) == json));
             }
