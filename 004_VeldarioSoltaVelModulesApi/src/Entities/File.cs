@@ -224,13 +224,13 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
                     this.GetLogs().Remove(logRecord);
             }
 
-            // A new file creates its repository and gets an identifier; an existing one is updated
+            // A new file gets an identifier and creates its repository; an existing one is updated
             // against the revision it was loaded from.
             if (isExisting == null)
             {
-                fileBuilder.CreateRepositoryByFile(fileRepository, this);
-
                 fileIdentificatorProvider.AssignIdentificator(this, currentUser.CurrentUser.RecId, "");
+
+                fileBuilder.CreateRepositoryByFile(fileRepository, this);
 
                 isExisting = ExistingMarker.Instance;
             }

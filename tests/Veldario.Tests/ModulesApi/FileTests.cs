@@ -5,7 +5,9 @@ using Veldario.Example;
 using Veldario.Example.Host;
 using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.Entities;
+using Veldario.SoltaVel.Modules.Api.Jobs;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
+using Veldario.SoltaVel.Modules.Api.Modules;
 using Xunit;
 
 namespace Veldario.Tests.ModulesApi
@@ -43,6 +45,8 @@ namespace Veldario.Tests.ModulesApi
                 file.CommitChanges();
 
                 Assert.Matches("^[0-9]+ - " + user.RecId + "$", file.CommonInfo.Identificator);
+                ((IOneTimeJobPerformer)container.Resolve<IFileBuilder>()).Perform(new BuildFileJob { FileId = "file-1" });
+                Assert.Equal(file.CommonInfo.Identificator, container.Resolve<IRepository<File>>().Read("file-1").CommonInfo.Identificator);
             }
         }
 
@@ -56,7 +60,6 @@ namespace Veldario.Tests.ModulesApi
                 var file = container.Resolve<File>();
                 file.RecID = "file-1";
                 file.CommitChanges();
-                file.CommitChanges(); // the identificator given after the first commit is stored by the next
                 Assert.False(file.CommonInfoChanged);
 
                 if (title) file.CommonInfo.Title = "Заявка";
