@@ -69,13 +69,14 @@ namespace Veldario.SoltaVel.Api.Merge
         }
 
         /// <summary>
-        /// Non-generic entry point; each argument must be castable to T, and null fails for value
-        /// types.
+        /// Non-generic entry point; each present argument must be castable to T, and null fails for value
+        /// types; an absent one is read as default(T).
         /// </summary>
         public object Resolve(bool hasBranch, object branch, bool hasOrigin, object origin, bool hasRemote,
             object remote)
         {
-            return Resolve(hasBranch, (T) branch, hasOrigin, (T) origin, hasRemote, (T) remote);
+            return Resolve(hasBranch, hasBranch ? (T) branch : default(T), hasOrigin, hasOrigin ? (T) origin : default(T), hasRemote,
+                hasRemote ? (T) remote : default(T));
         }
     }
 }

@@ -260,7 +260,7 @@ namespace Veldario.SoltaVel.Modules.Api
         {
             T previous = default(T);
             bool initialized = false;
-            var enumerator = items.GetEnumerator();
+            using var enumerator = items.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 T current = enumerator.Current;

@@ -13,8 +13,7 @@ namespace Veldario.SoltaVel.Modules.Api
             if (head.Revision == revisionId)
                 return head;
 
-            // Nothing is added to this set, so revisions reached by several paths are examined
-            // again.
+            // Each revision is examined once, even when several paths reach it.
             var processedRevisions = new HashSet<FileRepositoryHistoryRecord>();
 
             bool hasParents = true;
@@ -24,7 +23,7 @@ namespace Veldario.SoltaVel.Modules.Api
             {
                 // Walks the history breadth-first one generation at a time, returning the first
                 // revision whose id matches, or null.
-                var list = queue.Where(x => !processedRevisions.Contains(x)).ToList();
+                var list = queue.Where(x => processedRevisions.Add(x)).ToList();
                 hasParents = list.Count > 0;
 
                 foreach (var rev in list)
@@ -52,7 +51,7 @@ namespace Veldario.SoltaVel.Modules.Api
             {
                 // Each generation drops revisions already collected, so merges are visited once
                 // and the loop ends when a generation adds nothing new.
-                var list = queue.Where(x => !reachableRevisions.Contains(x)).ToList();
+                var list = queue.Where(x => !reachableRevisions.Contains(x)).Distinct().ToList();
 
                 // The next generation is built lazily from list, before list's items enter the
                 // set.

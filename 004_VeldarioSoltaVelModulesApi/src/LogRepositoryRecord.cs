@@ -80,7 +80,7 @@ namespace Veldario.SoltaVel.Modules.Api
 		/// </summary>
 		public static string GetMd5Hash(byte[] value)
 		{
-			var md5Hash = MD5.Create();
+			using var md5Hash = MD5.Create();
 			var data = md5Hash.ComputeHash(value);
 			var sBuilder = new StringBuilder();
 

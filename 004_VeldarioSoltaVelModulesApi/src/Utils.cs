@@ -19,7 +19,7 @@ namespace Veldario.SoltaVel.Modules.Api
 
             // The output path is quoted so a path with spaces stays one argument; args is appended
             // as is.
-            Process proc = Process.Start(exePath, "--output \"" + outputFilePath + "\" " + args);
+            using Process proc = Process.Start(exePath, "--output \"" + outputFilePath + "\" " + args);
 
             // Blocks the caller until the utility exits.
             proc.WaitForExit();

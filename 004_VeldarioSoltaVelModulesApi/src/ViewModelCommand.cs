@@ -11,12 +11,14 @@ namespace Veldario.SoltaVel.Modules.Api
 		public abstract void Execute(object parameter);
 
 		/// <summary>
-		/// About a second after construction, CanExecuteChanged is raised once on a thread-pool
-		/// thread, so bound controls query CanExecute again.
+		/// About a second after construction, CanExecuteChanged is raised once on the constructing
+		/// thread's synchronization context (a thread-pool thread when it has none), so bound
+		/// controls query CanExecute again.
 		/// </summary>
 		protected ViewModelCommand()
 		{
-			Task.Delay(TimeSpan.FromSeconds(1)).ContinueWith(t2 => Task.Factory.StartNew(ResetCanExecute));
+			Task.Delay(TimeSpan.FromSeconds(1)).ContinueWith(t2 => ResetCanExecute(),
+				SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default);
 		}
 
 		private void ResetCanExecute()

@@ -116,7 +116,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         /// </summary>
         public static void BuildDefaultsConfiguration(IContainer context, ContainerBuilder builder)
         {
-            if (!context.IsRegistered<WebRequest>())
+            if (!context.IsRegistered<Func<Uri, WebRequest>>())
             {
                 // Registers a factory rather than a WebRequest, so each call creates a fresh
                 // request for the given URI.

@@ -499,8 +499,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             if (!String.IsNullOrEmpty(ext))
             {
                 format += "{2}";
-                // Every occurrence of the extension text is removed, not only the one at the end.
-                fileName = fileName.Replace(ext, String.Empty);
+                // Only the extension at the end is removed.
+                fileName = fileName.Substring(0, fileName.Length - ext.Length);
             }
 
             string newName = String.Format(CultureInfo.InvariantCulture, format, fileName, postFix, ext);

@@ -43,7 +43,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
                 // If another process already holds the file for writing, this call throws and the
                 // catch marks the instance as a duplicate.
-                file = File.Open(pidFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
+                file = File.Open(pidFile, FileMode.Create, FileAccess.Write, FileShare.Read);
 
                 byte[] bytes = Encoding.UTF8.GetBytes(Process.GetCurrentProcess().Id.ToString(CultureInfo.InvariantCulture));
 

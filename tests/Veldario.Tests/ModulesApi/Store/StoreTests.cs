@@ -148,6 +148,28 @@ namespace Veldario.Tests.ModulesApi.Store
             }
         }
 
+        [Fact]
+        public void RevisionDifferenceOverAHistoryOfManyMergesEnds()
+        {
+            // Each merge joins two edits made on the one before it: 40 merges, 2^40 paths back to r0.
+            var head = new FileRepositoryHistoryRecord("r0", "anna", DateTime.Now);
+            for (var i = 1; i <= 40; i++)
+            {
+                var before = new[] { head };
+                head = new FileRepositoryHistoryRecord("m" + i, "anna", DateTime.Now)
+                {
+                    Parents = new[]
+                    {
+                        new FileRepositoryHistoryRecord("l" + i, "anna", DateTime.Now) { Parents = before },
+                        new FileRepositoryHistoryRecord("r" + i, "boris", DateTime.Now) { Parents = before },
+                    },
+                };
+            }
+            var difference = System.Threading.Tasks.Task.Run(() => head.GetRevisionDifference(null, "l1"));
+            Assert.True(difference.Wait(TimeSpan.FromSeconds(10)), "timed out");
+            Assert.Equal(119, difference.Result.Count);
+        }
+
         /// <summary>A stored file with one task component and one attachment.</summary>
         private static File StoredFile(IContainer c)
         {
