@@ -3,6 +3,7 @@ namespace Veldario.AttributeSource.Json
     using System;
     using System.Collections.Generic;
     using System.Collections.Specialized;
+    using System.Linq;
     using System.Text;
     using Newtonsoft.Json;
     using Veldario.AttributeSource;
@@ -34,6 +35,7 @@ namespace Veldario.AttributeSource.Json
         {
             attributeLists.Clear();
             map.Clear();
+            unknowns.Clear();
         }
 
         public void CopyFrom(JsonSerializableAttributeSource attributes)
@@ -45,8 +47,9 @@ namespace Veldario.AttributeSource.Json
             }
             foreach (var attributeList in attributes.unknowns)
             {
-                unknowns.Add(attributeList.Key, attributeList.Value);
+                this.EnsureUnknownByKey(attributeList.Key).CopyFrom(attributeList.Value);
             }
+            this.RaiseCollectionChanged();
         }
 
         public bool Equals(JsonSerializableAttributeSource other)
@@ -240,15 +243,31 @@ namespace Veldario.AttributeSource.Json
             {
                 return false;
             }
-            if (this.attributeLists.Count != other.attributeLists.Count)
+            if (this.attributeLists.Count != other.attributeLists.Count || this.unknowns.Count != other.unknowns.Count)
             {
                 return false;
             }
-            if (this.attributeLists.Count == 0 && other.attributeLists.Count == 0)
+            if (this.attributeLists.Count == 0 && other.attributeLists.Count == 0 && this.unknowns.Count == 0)
             {
                 return true;
             }
-            return false;
+            JsonSerializableAttributeSourceByType otherList;
+            foreach (var attributeList in this.attributeLists)
+            {
+                if (!other.map.TryGetValue(attributeList.Type.ToString(), out otherList) || !SameValues(attributeList, otherList))
+                    return false;
+            }
+            foreach (var attributeList in this.unknowns)
+            {
+                if (!other.unknowns.TryGetValue(attributeList.Key, out otherList) || !SameValues(attributeList.Value, otherList))
+                    return false;
+            }
+            return true;
+        }
+
+        private static bool SameValues(JsonSerializableAttributeSourceByType list, JsonSerializableAttributeSourceByType other)
+        {
+            return list.Inherit == other.Inherit && list.Cast<object>().SequenceEqual(other.Cast<object>());
         }
 
         private IEnumerable<T> GetMyAndParent<T>(JsonSerializableAttributeSourceByType<T> my)

@@ -2,6 +2,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Veldario.AttributeSource;
 using Veldario.AttributeSource.Json;
+using Veldario.SoltaVel.Modules.Api;
 using Xunit;
 
 namespace Veldario.Tests.AttributeSource
@@ -27,6 +28,24 @@ namespace Veldario.Tests.AttributeSource
 
             Assert.Equal("m", loaded.GetAttribute<Marker>().Name);
             Assert.Equal(json, JsonConvert.SerializeObject(loaded));
+        }
+
+        [Fact]
+        public void ReadingIntoASourceReplacesWhatItHeld()
+        {
+            var json = "{" + Unknown + "}";
+            var loaded = JsonConvert.DeserializeObject<JsonSerializableAttributeSource>(json);
+            loaded.PopulateViaConverter(json, new JsonSerializerSettings());
+            Assert.Equal(json, JsonConvert.SerializeObject(loaded));
+        }
+
+        [Fact]
+        public void SourcesWithTheSameAttributesAreEqual()
+        {
+            var json = "{\"System.String, mscorlib\":{\"inherit\":true,\"values\":[{\"System.String, mscorlib\":\"a\"}]}," + Unknown + "}";
+            var first = JsonConvert.DeserializeObject<JsonSerializableAttributeSource>(json);
+            Assert.Equal(first, JsonConvert.DeserializeObject<JsonSerializableAttributeSource>(json));
+            Assert.NotEqual(first, JsonConvert.DeserializeObject<JsonSerializableAttributeSource>(json.Replace("\"a\":1", "\"a\":2")));
         }
 
         [Fact]
@@ -66,7 +85,7 @@ namespace Veldario.Tests.AttributeSource
             Assert.Equal(new[] { "a" }, copy.GetAttributes<string>());
             copy.ExtendAttribute("b");
             copy.InheritAttributes<int>();
-            Assert.Equal(2, raised);
+            Assert.Equal(3, raised);
         }
     }
 }
