@@ -462,10 +462,11 @@ namespace Veldario.SoltaVel.Smev.Sign
             ref int pcbProvName);
 
         /// <summary>
-        /// Returns null when the algorithm identifier has no known OID. The string is read as ANSI.
+        /// Returns IntPtr.Zero when the algorithm identifier has no known OID. The ANSI string belongs
+        /// to Crypt32: read it with Marshal.PtrToStringAnsi and never free it.
         /// </summary>
         [DllImport("Crypt32", CharSet = CharSet.Ansi)]
-        internal static extern string CertAlgIdToOID(int dwAlgId);
+        internal static extern IntPtr CertAlgIdToOID(int dwAlgId);
 
         /// <summary>
         /// Returns 0 when the OID is not known, so 0 must be treated as "no algorithm" rather than
