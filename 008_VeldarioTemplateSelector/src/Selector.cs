@@ -59,8 +59,8 @@ namespace Veldario.TemplateSelector
         }
 
         /// <summary>
-        /// Element resources first, then application resources; a null key or a non-selector
-        /// resource yields null.
+        /// The element's and its ancestors' resources first, then application resources; a null
+        /// key or a non-selector resource yields null.
         /// </summary>
         private static DataTemplateSelector FindTemplateSelector(object key, FrameworkElement element)
         {
@@ -70,7 +70,7 @@ namespace Veldario.TemplateSelector
             DataTemplateSelector selector;
             if (element != null)
             {
-                selector = element.Resources[key] as DataTemplateSelector;
+                selector = element.TryFindResource(key) as DataTemplateSelector;
                 if (selector != null)
                     return selector;
             }
