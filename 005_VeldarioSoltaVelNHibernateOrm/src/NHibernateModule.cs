@@ -46,8 +46,8 @@ namespace Veldario.SoltaVel.NHibernateOrm
             if (Logger.IsDebugEnabled) 
                 Logger.Debug("Создаём ISessionFactory");
 
-            // With no connection setup registered, the factory resolves to null and no database
-            // work is done.
+            // With no connection setup registered no database work is done; Autofac refuses the
+            // null returned here, so resolving ISessionFactory throws DependencyResolutionException.
             var providers = componentContext.Resolve<IEnumerable<INHibernateConnectionProvider>>();
             if (!providers.Any())
                 return null;
