@@ -48,8 +48,6 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
             }
 
-            reader.Read();
-
             // A freshly read item counts as stored, so it is not reported as modified.
             fileItem.ItemState = FileItemValueState.Unchanged;
 

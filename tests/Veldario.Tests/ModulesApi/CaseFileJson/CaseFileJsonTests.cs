@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Autofac;
@@ -87,6 +88,19 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
                 Assert.Equal("a.txt", loaded.Name);
                 Assert.Equal("проверено", loaded.Attributes.GetAttribute<string>());
                 Assert.Same(container.Resolve<IAttributeResolver>(), loaded.Attributes.AttributeResolver);
+            }
+        }
+
+        [Fact]
+        public void AttachmentsInAListReadBackEach()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var attachments = new[] { "a.txt", "b.txt", "c.txt" }.Select(x => { var a = container.Resolve<Attachment>(); a.RecId = x; a.Name = x; return a; }).ToList();
+
+                var loaded = JsonConvert.DeserializeObject<List<Attachment>>(JsonConvert.SerializeObject(attachments));
+
+                Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, loaded.Select(x => x.Name));
             }
         }
 
