@@ -11,7 +11,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
     {
         public override bool CanConvert(Type objectType)
         {
-            if (objectType == typeof (FileItemWithAttributesJsonConverter))
+            if (typeof (FileItemWithAttributes).IsAssignableFrom(objectType))
             {
                 return true;
             }

@@ -23,6 +23,11 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
             public int Sheets { get; set; }
         }
 
+        [JsonConverter(typeof(FileItemWithAttributesJsonConverter))]
+        public class Sticker : FileItemWithAttributes
+        {
+        }
+
         [Fact]
         public void CaseFileSavedByTheDataSerializerReadsBackEqual()
         {
@@ -102,6 +107,18 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
 
                 Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, loaded.Select(x => x.Name));
             }
+        }
+
+        [Fact]
+        public void ItemWithAttributesReadThroughItsConverterComesBackStored()
+        {
+            var sticker = new Sticker { RecId = "s1" };
+            sticker.Attributes.ExtendAttribute("красный");
+
+            var loaded = new Sticker();
+            loaded.PopulateViaConverter(JsonConvert.SerializeObject(sticker), new JsonSerializerSettings());
+
+            Assert.Equal(new object[] { "s1", "красный", FileItemValueState.Unchanged }, new object[] { loaded.RecId, loaded.Attributes.GetAttribute<string>(), loaded.ItemState });
         }
 
         [Theory]
