@@ -46,14 +46,16 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			this.context = context;
 		}
 
-		public override JsonContract ResolveContract(Type type)
+		protected override JsonContract CreateContract(Type type)
 		{
-			var result = base.ResolveContract(type);
+			var result = base.CreateContract(type);
 
 			var defaultCreator = result.DefaultCreator;
-			// The captured default creator is wrapped; it may be null for types that have no
-			// default constructor.
-			result.DefaultCreator = () => this.TryResolve(type, defaultCreator);
+			// The captured default creator of an object contract is wrapped once, when the contract
+			// is made; an object with no default constructor that the container cannot create keeps
+			// Json.NET's constructor selection.
+			if (result is JsonObjectContract && (defaultCreator != null || (this.context != null && this.context.IsRegistered(type))))
+				result.DefaultCreator = () => this.TryResolve(type, defaultCreator);
 			return result;
 		}
 

@@ -23,6 +23,13 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
             public int Sheets { get; set; }
         }
 
+        public class Sheet
+        {
+            public Sheet(string number) { Number = number; }
+            public string Number { get; }
+            public IEnumerable<string> Pages { get; set; }
+        }
+
         [JsonConverter(typeof(FileItemWithAttributesJsonConverter))]
         public class Sticker : FileItemWithAttributes
         {
@@ -119,6 +126,35 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
             loaded.PopulateViaConverter(JsonConvert.SerializeObject(sticker), new JsonSerializerSettings());
 
             Assert.Equal(new object[] { "s1", "красный", FileItemValueState.Unchanged }, new object[] { loaded.RecId, loaded.Attributes.GetAttribute<string>(), loaded.ItemState });
+        }
+
+        [Fact]
+        public void ContainersSerializerSettingsLookUpTheContainerAsOftenOnEachRead()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var settings = container.Resolve<JsonSerializerSettings>();
+                var lookups = 0;
+                container.ResolveOperationBeginning += (s, e) => lookups++;
+
+                var counts = Enumerable.Range(0, 3).Select(_ => { lookups = 0; JsonConvert.DeserializeObject<Stamp>("{\"Number\":\"В-1\"}", settings); return lookups; }).ToList();
+
+                Assert.Equal(Enumerable.Repeat(counts[0], 3), counts);
+            }
+        }
+
+        [Fact]
+        public void ContainersSerializerSettingsTakeRegisteredObjectsFromTheContainerAndOthersFromTheirConstructors()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna(), b => b.Register(x => new Stamp { Sheets = 9 })))
+            {
+                var settings = container.Resolve<JsonSerializerSettings>();
+
+                var stamp = JsonConvert.DeserializeObject<Stamp>("{\"Number\":\"В-1\"}", settings);
+                var sheet = JsonConvert.DeserializeObject<Sheet>("{\"Number\":\"Л-2\",\"Pages\":[\"1\",\"2\"]}", settings);
+
+                Assert.Equal(new object[] { "В-1", 9, "Л-2", "1,2" }, new object[] { stamp.Number, stamp.Sheets, sheet.Number, string.Join(",", sheet.Pages) });
+            }
         }
 
         [Theory]
