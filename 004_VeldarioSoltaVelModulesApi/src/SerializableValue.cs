@@ -199,9 +199,9 @@ namespace Veldario.SoltaVel.Modules.Api
             if (type != GetType().FullName)
             {
                 Type valueType = Type.GetType(type);
-                // A type that resolves but is not assignable to T is rejected, so the payload
+                // A type that does not resolve or is not assignable to T is rejected, so the payload
                 // cannot produce a value of another hierarchy.
-                if (valueType != null && !typeof(T).IsAssignableFrom(valueType))
+                if (valueType == null || !typeof(T).IsAssignableFrom(valueType))
                 {
                     throw new FormatException("unexpected type attribute!");
                 }
@@ -227,8 +227,8 @@ namespace Veldario.SoltaVel.Modules.Api
                 writer.WriteAttributeString("type", "null");
                 return;
             }
-            writer.WriteAttributeString("type", typeof(T).AssemblyQualifiedName);
-            Serializer.Serialize(writer, Value);
+            writer.WriteAttributeString("type", Value.GetType().AssemblyQualifiedName);
+            new XmlSerializer(Value.GetType()).Serialize(writer, Value);
         }
         #endregion
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml;
+using System.Xml.Serialization;
 using Autofac;
 using Veldario.Example;
 using Veldario.Example.Host;
@@ -170,6 +171,19 @@ namespace Veldario.Tests.ModulesApi.History
                 Assert.IsType<HostTask>(Assert.Single(file.GetComponents()).Data);
                 Assert.Equal(new[] { boris.RecId, anna.RecId }, file.GetParticipants().Select(x => x.RecId));
             }
+        }
+
+        [Fact]
+        public void ParticipantTemplateKeptAsXmlKeepsItsData()
+        {
+            var anna = HostUsers.Anna();
+            var serializer = new XmlSerializer(typeof(ParticipantTemplate));
+            var xml = new StringWriter();
+            serializer.Serialize(xml, new ParticipantTemplate { TypeId = "host-users", Data = new[] { anna.RecId } });
+
+            var loaded = (ParticipantTemplate)serializer.Deserialize(new StringReader(xml.ToString()));
+
+            Assert.Equal(new[] { anna.RecId }, loaded.Data.Value);
         }
 
         [Fact]
