@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Autofac;
@@ -20,6 +21,18 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
         {
             public string Number { get; set; }
             public int Sheets { get; set; }
+        }
+
+        public class Sheet
+        {
+            public Sheet(string number) { Number = number; }
+            public string Number { get; }
+            public IEnumerable<string> Pages { get; set; }
+        }
+
+        [JsonConverter(typeof(FileItemWithAttributesJsonConverter))]
+        public class Sticker : FileItemWithAttributes
+        {
         }
 
         [Fact]
@@ -87,6 +100,60 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
                 Assert.Equal("a.txt", loaded.Name);
                 Assert.Equal("проверено", loaded.Attributes.GetAttribute<string>());
                 Assert.Same(container.Resolve<IAttributeResolver>(), loaded.Attributes.AttributeResolver);
+            }
+        }
+
+        [Fact]
+        public void AttachmentsInAListReadBackEach()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var attachments = new[] { "a.txt", "b.txt", "c.txt" }.Select(x => { var a = container.Resolve<Attachment>(); a.RecId = x; a.Name = x; return a; }).ToList();
+
+                var loaded = JsonConvert.DeserializeObject<List<Attachment>>(JsonConvert.SerializeObject(attachments));
+
+                Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, loaded.Select(x => x.Name));
+            }
+        }
+
+        [Fact]
+        public void ItemWithAttributesReadThroughItsConverterComesBackStored()
+        {
+            var sticker = new Sticker { RecId = "s1" };
+            sticker.Attributes.ExtendAttribute("красный");
+
+            var loaded = new Sticker();
+            loaded.PopulateViaConverter(JsonConvert.SerializeObject(sticker), new JsonSerializerSettings());
+
+            Assert.Equal(new object[] { "s1", "красный", FileItemValueState.Unchanged }, new object[] { loaded.RecId, loaded.Attributes.GetAttribute<string>(), loaded.ItemState });
+        }
+
+        [Fact]
+        public void ContainersSerializerSettingsLookUpTheContainerAsOftenOnEachRead()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var settings = container.Resolve<JsonSerializerSettings>();
+                var lookups = 0;
+                container.ResolveOperationBeginning += (s, e) => lookups++;
+
+                var counts = Enumerable.Range(0, 3).Select(_ => { lookups = 0; JsonConvert.DeserializeObject<Stamp>("{\"Number\":\"В-1\"}", settings); return lookups; }).ToList();
+
+                Assert.Equal(Enumerable.Repeat(counts[0], 3), counts);
+            }
+        }
+
+        [Fact]
+        public void ContainersSerializerSettingsTakeRegisteredObjectsFromTheContainerAndOthersFromTheirConstructors()
+        {
+            using (var container = Client.BuildContainer(HostUsers.Anna(), b => b.Register(x => new Stamp { Sheets = 9 })))
+            {
+                var settings = container.Resolve<JsonSerializerSettings>();
+
+                var stamp = JsonConvert.DeserializeObject<Stamp>("{\"Number\":\"В-1\"}", settings);
+                var sheet = JsonConvert.DeserializeObject<Sheet>("{\"Number\":\"Л-2\",\"Pages\":[\"1\",\"2\"]}", settings);
+
+                Assert.Equal(new object[] { "В-1", 9, "Л-2", "1,2" }, new object[] { stamp.Number, stamp.Sheets, sheet.Number, string.Join(",", sheet.Pages) });
             }
         }
 
