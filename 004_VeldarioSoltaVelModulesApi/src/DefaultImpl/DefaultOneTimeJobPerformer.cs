@@ -185,6 +185,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			}
 			// Marked in progress before starting so the next poll does not pick it up again.
 			repository.Reschedule(job.RecId, OneTimeJob.InProgressDateMarker);
+			job.Date = OneTimeJob.InProgressDateMarker;
 			Task<OneTimeJobResult> t = Task.Factory.StartNew(() => p.Perform(job));
 #pragma warning disable 4014
 			t.ConfigureAwait(false);

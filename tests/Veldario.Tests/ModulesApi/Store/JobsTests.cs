@@ -47,9 +47,10 @@ namespace Veldario.Tests.ModulesApi.Store
             Assert.True(jobs.Done.Wait(TimeSpan.FromSeconds(10)));
             performer.Stop();
 
-            if (result == OneTimeJobResult.Complete) Assert.Empty(jobs.Inner.Jobs);
-            else if (result == OneTimeJobResult.Retry) Assert.InRange(job.Date, DateTime.UtcNow.AddSeconds(50), DateTime.UtcNow.AddMinutes(1));
-            else Assert.Equal(OneTimeJob.InProgressDateMarker, job.Date);
+            var stored = jobs.Inner.Jobs.SingleOrDefault();
+            if (result == OneTimeJobResult.Complete) Assert.Null(stored);
+            else if (result == OneTimeJobResult.Retry) Assert.InRange(stored.Date, DateTime.UtcNow.AddSeconds(50), DateTime.UtcNow.AddMinutes(1));
+            else Assert.Equal(OneTimeJob.InProgressDateMarker, stored.Date);
         }
 
         [Fact]
@@ -124,7 +125,7 @@ namespace Veldario.Tests.ModulesApi.Store
             public OneTimeJobResult Perform(OneTimeJob job) => result ?? throw new InvalidOperationException("fails");
         }
 
-        /// <summary>The in-memory job store, telling when a performed job was filed (updated or removed).</summary>
+        /// <summary>The in-memory job store handing out copies, as a store reading its rows does, and telling when a performed job was filed (updated or removed).</summary>
         private class Jobs : IOneTimeJobRepository
         {
             public readonly InMemoryOneTimeJobRepository Inner = new InMemoryOneTimeJobRepository();
@@ -137,7 +138,8 @@ namespace Veldario.Tests.ModulesApi.Store
             }
 
             public void Add(OneTimeJob job) => Inner.Add(job);
-            public IEnumerable<OneTimeJob> Get(DateTime dueUtc, int max) => Inner.Get(dueUtc, max);
+            public IEnumerable<OneTimeJob> Get(DateTime dueUtc, int max)
+                => Inner.Get(dueUtc, max).Select(x => new OneTimeJob { RecId = x.RecId, PerformerId = x.PerformerId, Date = x.Date, Attempts = x.Attempts }).ToArray();
             public void Reschedule(string recId, DateTime date) => Inner.Reschedule(recId, date);
             public void Reset() => Inner.Reset();
 
