@@ -52,12 +52,12 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
 
         /// <summary>
-        /// Adds a new item. It returns early when the item is already in this collection, and it
-        /// assigns a RecId from the generator when the item has none.
+        /// Adds a new item. It returns early when the item is already in this collection and not
+        /// marked Removed, and it assigns a RecId from the generator when the item has none.
         /// </summary>
         public void Add(T value)
         {
-            if (value.Collection == this) return;
+            if (value.Collection == this && value.ItemState != FileItemValueState.Removed) return;
             value.Collection = this;
             var id = value.RecId;
 
@@ -213,6 +213,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
         public override void Clear()
         {
+            foreach (var kv in values) kv.Value.Collection = null;
             values.Clear();
         }
 

@@ -91,9 +91,10 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
         }
 
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void RemovedNewItemDisappearsAndRemovedStoredOneIsHiddenAndMarkedRemoved(bool stored)
+        [InlineData(false, false)]
+        [InlineData(true, false)]
+        [InlineData(true, true)]
+        public void RemovedNewItemDisappearsAndRemovedStoredOneIsHiddenAndMarkedRemoved(bool stored, bool sameAgain)
         {
             using (var container = Client.BuildContainer(HostUsers.Anna()))
             {
@@ -113,7 +114,7 @@ namespace Veldario.Tests.ModulesApi.CaseFileJson
                 Assert.Equal(stored ? FileItemValueState.Removed : FileItemValueState.Created, comment.ItemState);
                 Assert.Equal(stored ? comments : null, comment.Collection);
 
-                var again = new Comment { RecId = comment.RecId, Body = "второй" };
+                var again = sameAgain ? comment : new Comment { RecId = comment.RecId, Body = "второй" };
                 comments.Add(again);
                 Assert.Equal(stored ? FileItemValueState.Changed : FileItemValueState.Created, again.ItemState);
                 Assert.Same(again, Assert.Single(comments));
