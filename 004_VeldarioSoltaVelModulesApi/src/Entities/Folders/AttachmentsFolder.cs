@@ -96,10 +96,10 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
             // the same parent as the attachments folder.
             var folder = ResolveAttachmentFolder(mergeTreeNode, parent, attachmentInfoNode, parent);
             // A null folder means the attachments folder merged to the null node; then there is
-            // nothing to check. The later First lookup is case-sensitive, unlike the one above.
+            // nothing to check.
             if (folder != null)
-                AttachmentSanityCheck(folder.ChildNodes,
-                    folder.Root.ChildNodes.First(a => a.Name == AttachmentsCollection.AttachmentInfoFolder).ChildNodes);
+                AttachmentSanityCheck(folder.ChildNodes, folder.Root.ChildNodes.First(a =>
+                    string.Equals(a.Name, AttachmentsCollection.AttachmentInfoFolder, StringComparison.InvariantCultureIgnoreCase)).ChildNodes);
             return folder;
         }
 
@@ -266,6 +266,8 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
             Attachment local = DeserializeObject<Attachment>(attachment.Branch, out hasLocal);
             Attachment remote = DeserializeObject<Attachment>(attachment.Remote, out hasRemote);
             Attachment org = DeserializeObject<Attachment>(attachment.Origin, out hasOrg);
+            // An entry deleted on either side stays deleted, as its attachment does.
+            if (hasOrg && (!hasLocal || !hasRemote)) return;
 
             // The has-flags tell the resolver which sides exist, since a missing side comes back
             // as default(T).

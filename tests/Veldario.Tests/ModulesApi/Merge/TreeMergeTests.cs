@@ -169,6 +169,23 @@ namespace Veldario.Tests.ModulesApi.Merge
             }
         }
 
+        [Fact]
+        public void AttachmentDeletedOnOneSideStaysDeletedWithItsInfoWhileTheOtherSideEditedAnotherInfo()
+        {
+            const string b = "attachments/b=2;signature/attachments/b=s2;signature/attachmentinfo/b=i2;";
+            const string a = "attachments/a=1;attachmentinfo/a={};signature/attachments/a=s1;signature/attachmentinfo/a=i1;";
+            var tree = InMemoryMergeTreeNode.Build("f", Commit("o", a + b + "attachmentinfo/b={}"), Commit("b", b + "attachmentinfo/b={}"),
+                Commit("r", a + b + "attachmentinfo/b={\"Name\":\"b\"}"));
+            using (var container = Client.BuildContainer(HostUsers.Anna()))
+            {
+                var merged = InMemoryMergeTreeNode.Entries(((DefaultFileBuilder)container.Resolve<IMergeConflictResolver>()).ResolveConflicts(tree));
+
+                Assert.Equal("attachmentinfo/b;attachments/b;signature/attachmentinfo/b;signature/attachments/b",
+                    string.Join(";", merged.Keys.Select(x => x.Replace('\\', '/')).OrderBy(x => x, StringComparer.Ordinal)));
+                Assert.Equal("b", JsonConvert.DeserializeObject<Attachment>(Text(merged[Path.Combine("attachmentinfo", "b")])).Name);
+            }
+        }
+
         [Theory]
         [InlineData("attachments/a.txt", "1", "2", "3", "attachments/a(local).txt=2;attachments/a(remote).txt=3")]
         [InlineData("docs/readme", "1", "2", "3", "docs/readme(local)=2;docs/readme(remote)=3")]
