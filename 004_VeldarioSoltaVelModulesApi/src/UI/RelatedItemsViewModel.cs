@@ -67,6 +67,9 @@ namespace Veldario.SoltaVel.Modules.Api.UI
             if (_component == null) return;
             _component = file.GetComponentById(_component.RecId);
             _items = new ComponentItemCollection(_component);
+            OnPropertyChanged("RelatedAttachments");
+            OnPropertyChanged("RelatedForms");
+            OnPropertyChanged("RelatedTasks");
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

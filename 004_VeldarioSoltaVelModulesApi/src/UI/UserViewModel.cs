@@ -77,8 +77,7 @@ namespace Veldario.SoltaVel.Modules.Api.UI
 
 		public override string ToString()
 		{
-			// Throws when no user info was given.
-			return string.Format("{0} <{1}>", userInfo.UserName, userInfo.Email);
+			return string.Format("{0} <{1}>", UserName, Email);
 		}
 	}
 

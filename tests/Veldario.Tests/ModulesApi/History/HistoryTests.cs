@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -9,6 +10,7 @@ using Veldario.SoltaVel.Modules.Api;
 using Veldario.SoltaVel.Modules.Api.DefaultImpl;
 using Veldario.SoltaVel.Modules.Api.Entities;
 using Veldario.SoltaVel.Modules.Api.Entities.Components;
+using Veldario.SoltaVel.Modules.Api.Entities.Roles;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes;
 using Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel;
 using Veldario.SoltaVel.Modules.Api.Services;
@@ -187,6 +189,26 @@ namespace Veldario.Tests.ModulesApi.History
                 var sent = Assert.IsType<SelectFileItemMessage>(Assert.Single(messenger.Sent));
                 Assert.Equal(file.GetAttachments().GetFullEntryId("b.txt"), sent.FullRecId);
                 Assert.Equal(file.RecID, sent.FileId);
+
+                var changed = new List<string>();
+                related.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                file.GetAttachments().Ensure<Attachment>("c.txt").Name = "c.txt";
+                related.Reset(file);
+                Assert.Equal(new[] { "RelatedAttachments", "RelatedForms", "RelatedTasks" }, changed);
+                Assert.Equal(new[] { "b.txt", "c.txt" }, related.RelatedAttachments.Select(x => x.Name).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
+        public void UserIsShownAsNameAndEmailOrEmptyWithoutUserInfo()
+        {
+            using (var c = Build())
+            {
+                var users = c.Resolve<Func<UserInfo, UserViewModel>>();
+                var anna = HostUsers.Anna();
+
+                Assert.Equal(anna.UserName + " <" + anna.Email + ">", users(anna).ToString());
+                Assert.Equal(" <>", users(null).ToString());
             }
         }
 
