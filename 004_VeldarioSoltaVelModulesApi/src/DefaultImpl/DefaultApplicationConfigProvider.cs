@@ -17,6 +17,11 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         private readonly String configFolder;
 
         private T config;
+        /// <summary>
+        /// Set when the existing file failed to load, so the defaults given instead are not
+        /// written over it until settings are saved on purpose.
+        /// </summary>
+        private bool loadFailed;
         private readonly Func<T> factory;
 
         public DefaultApplicationConfigProvider(IApplicationRuntimeConfig application,
@@ -36,11 +41,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         }
 
         /// <summary>
-        /// Dispose writes the in-memory value back to the file, when it was loaded or set.
+        /// Dispose writes the in-memory value back to the file, when it was loaded or set, and not
+        /// after the existing file failed to load.
         /// </summary>
         public void Dispose()
         {
-            if (config == null) return;
+            if (config == null || loadFailed) return;
             Save(config);
         }
 
@@ -51,7 +57,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                 T result;
                 // A missing, unreadable or unparsable file, or one holding JSON null, falls back
                 // to a fresh factory instance. That instance is written back so the file exists
-                // next time.
+                // next time, unless the file is there but failed to load.
                 if (File.Exists(configFile))
                 {
                     try
@@ -70,10 +76,11 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                     catch (Exception ex)
                     {
                         System.Diagnostics.Trace.WriteLine(ex);
+                        loadFailed = true;
                     }
                 }
                 result = factory();
-                Save(result);
+                if (!loadFailed) Save(result);
                 return result;
             }
         }
@@ -89,6 +96,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                 var serializeObject = JsonConvert.SerializeObject(config, Formatting.Indented,
                     new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.None});
                 File.WriteAllBytes(configFile, Encoding.UTF8.GetBytes(serializeObject));
+                loadFailed = false;
             }
         }
 

@@ -133,6 +133,32 @@ namespace Veldario.Tests.ModulesApi.Settings
             Assert.Equal("kept", new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime()).Config.InstanceId);
         }
 
+        [Fact]
+        public void SettingsFileThatFailsToReadOnceIsNotWrittenOverByDefaults()
+        {
+            var module = ModuleProvider(null);
+            module.Config.Name = "kept";
+            module.Dispose();
+            var application = new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime());
+            application.Config.InstanceId = "kept";
+            application.Dispose();
+
+            // another program reads the files and lets no one else read them meanwhile
+            using (File.Open(ConfigFile("SampleSettings"), FileMode.Open, FileAccess.Read, FileShare.Write))
+            using (File.Open(ConfigFile("SoltaVelInstanceConfig"), FileMode.Open, FileAccess.Read, FileShare.Write))
+            {
+                module = ModuleProvider(null);
+                application = new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime());
+                Assert.Equal("default", module.Config.Name);
+                Assert.NotEqual("kept", application.Config.InstanceId);
+            }
+            module.Dispose();
+            application.Dispose();
+
+            Assert.Equal("kept", ModuleProvider(null).Config.Name);
+            Assert.Equal("kept", new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime()).Config.InstanceId);
+        }
+
         [Theory]
         [InlineData(null, "Name", "set")]
         [InlineData(null, "name", "set")]

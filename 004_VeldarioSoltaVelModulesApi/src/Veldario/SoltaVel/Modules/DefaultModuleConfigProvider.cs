@@ -20,6 +20,11 @@ namespace Veldario.SoltaVel.Modules
         private string configFolder = "config";
 
         private T config;
+        /// <summary>
+        /// Set when the existing file failed to load, so the defaults given instead are not
+        /// written over it until settings are saved on purpose.
+        /// </summary>
+        private bool loadFailed;
         private ICryptography cryptography;
         private Func<T> factory;
         private IHomeFolderProvider homeFolder;
@@ -51,7 +56,7 @@ namespace Veldario.SoltaVel.Modules
 
         public void Dispose()
         {
-            if (config == null) return;
+            if (config == null || loadFailed) return;
             Save(config);
         }
 
@@ -91,12 +96,13 @@ namespace Veldario.SoltaVel.Modules
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
+                    loadFailed = true;
                 }
             }
             // Reached when the file is missing, unreadable, undecryptable or null; the new default
-            // is written back.
+            // is written back unless the file is there but failed to load.
             result = factory();
-            Save(result);
+            if (!loadFailed) Save(result);
             return result;
         }
 
@@ -134,6 +140,7 @@ namespace Veldario.SoltaVel.Modules
                 {
                     File.WriteAllBytes(configFile, encrypted);
                 }
+                loadFailed = false;
             }
         }
 
