@@ -18,8 +18,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
         private T config;
         /// <summary>
-        /// Set when the existing file failed to load, so the defaults given instead are not
-        /// written over it until settings are saved on purpose.
+        /// Set when the existing file could not be read (for example, another program holds it), so
+        /// the defaults given instead are not written over it until settings are saved on purpose.
         /// </summary>
         private bool loadFailed;
         private readonly Func<T> factory;
@@ -42,7 +42,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
         /// <summary>
         /// Dispose writes the in-memory value back to the file, when it was loaded or set, and not
-        /// after the existing file failed to load.
+        /// after the existing file could not be read.
         /// </summary>
         public void Dispose()
         {
@@ -57,7 +57,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                 T result;
                 // A missing, unreadable or unparsable file, or one holding JSON null, falls back
                 // to a fresh factory instance. That instance is written back so the file exists
-                // next time, unless the file is there but failed to load.
+                // next time, unless the file is there but could not be read.
                 if (File.Exists(configFile))
                 {
                     try
@@ -76,7 +76,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                     catch (Exception ex)
                     {
                         System.Diagnostics.Trace.WriteLine(ex);
-                        loadFailed = true;
+                        loadFailed = ex is IOException;
                     }
                 }
                 result = factory();

@@ -21,8 +21,8 @@ namespace Veldario.SoltaVel.Modules
 
         private T config;
         /// <summary>
-        /// Set when the existing file failed to load, so the defaults given instead are not
-        /// written over it until settings are saved on purpose.
+        /// Set when the existing file could not be read (for example, another program holds it), so
+        /// the defaults given instead are not written over it until settings are saved on purpose.
         /// </summary>
         private bool loadFailed;
         private ICryptography cryptography;
@@ -96,11 +96,11 @@ namespace Veldario.SoltaVel.Modules
                 catch (Exception ex)
                 {
                     Trace.WriteLine(ex);
-                    loadFailed = true;
+                    loadFailed = ex is IOException;
                 }
             }
             // Reached when the file is missing, unreadable, undecryptable or null; the new default
-            // is written back unless the file is there but failed to load.
+            // is written back unless the file is there but could not be read.
             result = factory();
             if (!loadFailed) Save(result);
             return result;
