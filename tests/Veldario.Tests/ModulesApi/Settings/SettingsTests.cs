@@ -117,7 +117,7 @@ namespace Veldario.Tests.ModulesApi.Settings
         }
 
         [Fact]
-        public void SettingsSurviveALaterRunThatNeverReadsThem()
+        public void SettingsSurviveALaterRunThatNeverReadsThemOrCannotReadThem()
         {
             var module = ModuleProvider(null);
             module.Config.Name = "kept";
@@ -128,20 +128,6 @@ namespace Veldario.Tests.ModulesApi.Settings
 
             ModuleProvider(null).Dispose();
             new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime()).Dispose();
-
-            Assert.Equal("kept", ModuleProvider(null).Config.Name);
-            Assert.Equal("kept", new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime()).Config.InstanceId);
-        }
-
-        [Fact]
-        public void SettingsFileThatFailsToReadOnceIsNotWrittenOverByDefaults()
-        {
-            var module = ModuleProvider(null);
-            module.Config.Name = "kept";
-            module.Dispose();
-            var application = new DefaultApplicationConfigProvider<SoltaVelInstanceConfig>(Runtime());
-            application.Config.InstanceId = "kept";
-            application.Dispose();
 
             // another program reads the files and lets no one else read them meanwhile
             using (File.Open(ConfigFile("SampleSettings"), FileMode.Open, FileAccess.Read, FileShare.Write))
