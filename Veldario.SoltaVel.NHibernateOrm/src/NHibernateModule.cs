@@ -63,12 +63,12 @@ namespace Veldario.SoltaVel.NHibernateOrm
                 // database settings.
                 cfg.DataBaseIntegration(c => nHibernateConnectionProvider.Configure(c));
                 
-                foreach (var defaultHibernateMap in componentContext.Resolve<IEnumerable<INHibernateConfigurationProvider>>())
+                foreach (var configurationProvider in componentContext.Resolve<IEnumerable<INHibernateConfigurationProvider>>())
                 {
-                    var d = Path.GetDirectoryName(defaultHibernateMap.GetType().Assembly.Location);
-                    using (new DirectoryScope(d))
+                    var configurationDir = Path.GetDirectoryName(configurationProvider.GetType().Assembly.Location);
+                    using (new DirectoryScope(configurationDir))
                     {
-                        defaultHibernateMap.Configure(cfg);
+                        configurationProvider.Configure(cfg);
                     }
                 }
 
