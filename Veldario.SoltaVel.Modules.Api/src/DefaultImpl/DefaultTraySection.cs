@@ -13,28 +13,28 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		public abstract IEnumerable<object> LoadRows(string filter);
 		public abstract IEnumerable<object> LoadHeaders();
 
-		private EventHandler<TrayRowsChangedEventArgs> cq;
+		private EventHandler<TrayRowsChangedEventArgs> rowsChanged;
 		public event EventHandler<TrayRowsChangedEventArgs> RowsChanged
 		{
 			add
 			{
-				EventHandler<TrayRowsChangedEventArgs> original, value2;
-				// Lock-free add: retry the compare-and-swap until the handler list was not
+				EventHandler<TrayRowsChangedEventArgs> original, updated;
+				// Lock-free add: retry the compare-and-swap until the ev list was not
 				// replaced concurrently.
 				do
 				{
-					original = cq;
-					value2 = (EventHandler<TrayRowsChangedEventArgs>)Delegate.Combine(original, value);
-				} while (original != System.Threading.Interlocked.CompareExchange(ref cq, value2, original));
+					original = rowsChanged;
+					updated = (EventHandler<TrayRowsChangedEventArgs>)Delegate.Combine(original, value);
+				} while (original != System.Threading.Interlocked.CompareExchange(ref rowsChanged, updated, original));
 			}
 			remove
 			{
-				EventHandler<TrayRowsChangedEventArgs> original, value2;
+				EventHandler<TrayRowsChangedEventArgs> original, updated;
 				do
 				{
-					original = cq;
-					value2 = (EventHandler<TrayRowsChangedEventArgs>)Delegate.Remove(original, value);
-				} while (original != System.Threading.Interlocked.CompareExchange(ref cq, value2, original));
+					original = rowsChanged;
+					updated = (EventHandler<TrayRowsChangedEventArgs>)Delegate.Remove(original, value);
+				} while (original != System.Threading.Interlocked.CompareExchange(ref rowsChanged, updated, original));
 			}
 		}
 
@@ -47,12 +47,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		}
 
 		/// <summary>
-		/// The handler list is copied to a local first, so a concurrent unsubscribe cannot null it
+		/// The ev list is copied to a local first, so a concurrent unsubscribe cannot null it
 		/// between the check and the call.
 		/// </summary>
 		protected virtual void OnRowsChanged(TrayRowsChangedEventArgs args)
 		{
-			EventHandler<TrayRowsChangedEventArgs> ev = cq;
+			EventHandler<TrayRowsChangedEventArgs> ev = rowsChanged;
 			if (ev != null)
 			{
 				ev(this, args);
@@ -64,31 +64,31 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		/// </summary>
 		public double Order
 		{
-			get { return cr; }
-			set { cr = value; }
+			get { return order; }
+			set { order = value; }
 		}
 
 		public string Title
 		{
-			get { return cs; }
-			set { cs = value; }
+			get { return title; }
+			set { title = value; }
 		}
 
 		public string ButtonName
 		{
-			get { return ct; }
-			set { ct = value; }
+			get { return buttonName; }
+			set { buttonName = value; }
 		}
 
 		public ICommand ButtonClickCommand
 		{
-			get { return cu; }
-			set { cu = value; }
+			get { return buttonClickCommand; }
+			set { buttonClickCommand = value; }
 		}
 
-		private double cr;
-		private string cs;
-		private string ct;
-		private ICommand cu;
+		private double order;
+		private string title;
+		private string buttonName;
+		private ICommand buttonClickCommand;
 	}
 }
