@@ -26,12 +26,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		{
 			private readonly Uri _endpoint;
 			private readonly string _instanceId;
-			private readonly string _userInfo;
+			private readonly string _userId;
 
 			public DiscoveredServerEndpointKey(string serverId, string userId, Uri uri)
 			{
 				_instanceId = serverId;
-				_userInfo = userId;
+				_userId = userId;
 				_endpoint = uri;
 			}
 
@@ -45,9 +45,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 				get { return _instanceId; }
 			}
 
-			public string UserInfo
+			public string UserId
 			{
-				get { return _userInfo; }
+				get { return _userId; }
 			}
 
 
@@ -63,7 +63,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
 			public bool Equals(DiscoveredServerEndpointKey other)
 			{
-				return Equals(other._instanceId, _instanceId) && Equals(other._userInfo, _userInfo) && Equals(other._endpoint, _endpoint);
+				return Equals(other._instanceId, _instanceId) && Equals(other._userId, _userId) && Equals(other._endpoint, _endpoint);
 			}
 
 			public override bool Equals(object obj)
@@ -82,7 +82,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 					// The instance id and endpoint are hashed without a null check, so both must
 					// be non-null when the key is stored; a null user id is skipped.
 					int result = _instanceId.GetHashCode();
-					if (_userInfo != null) result = (result*397) ^ _userInfo.GetHashCode();
+					if (_userId != null) result = (result*397) ^ _userId.GetHashCode();
 					result = (result*397) ^ _endpoint.GetHashCode();
 					return result;
 				}
@@ -130,7 +130,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 				.Select(x => x.Value) // из мапы
 				.Where(x => x.RefCounter > 0 && x.HasHandshakes) // выбираем только живые и верифицированные
 // ReSharper disable once PossibleNullReferenceException
-				.ToLookup(x => new Tuple<string, string>(x.Key.InstanceId, x.Key.UserInfo)) // Группируем по идентификатору инстанса и пользователю
+				.ToLookup(x => new Tuple<string, string>(x.Key.InstanceId, x.Key.UserId)) // Группируем по идентификатору инстанса и пользователю
 // ReSharper disable once PossibleNullReferenceException
 				.Select(x => BuildServerInfo(x)) // строим результирующие объекты
 				.ToArray();
@@ -160,7 +160,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		public IEnumerable<Uri> GetUserEndpoints(string userId)
 		{
 			return endpointMap
-				.Where(x => x.Key.UserInfo == userId && x.Value.HasHandshakes)
+				.Where(x => x.Key.UserId == userId && x.Value.HasHandshakes)
 				.Select(x => x.Key.Endpoint)
 				.ToArray();
 		}
@@ -182,8 +182,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			// discovery has just counted.
 			lock (counterGate)
 			{
-				var k = new DiscoveredServerEndpointKey(serverId, userId, endpoint);
-				server = endpointMap.GetOrAdd(k, x => new DiscoveredServerEndpoint(k));
+				var key = new DiscoveredServerEndpointKey(serverId, userId, endpoint);
+				server = endpointMap.GetOrAdd(key, x => new DiscoveredServerEndpoint(key));
 				server.IncRefCounter();
 			}
 
@@ -231,28 +231,28 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		{
 			// Delay is non-null only when a confirmed handshake exists, so this means "has a
 			// verified endpoint", not just "was announced".
-			return endpointMap.Any(x => x.Key.UserInfo == userId && x.Value.Delay != null);
+			return endpointMap.Any(x => x.Key.UserId == userId && x.Value.Delay != null);
 		}
 
 		#endregion
 
-		private void CompleteHandshake(DiscoveredServerEndpoint server, HandshakeResult h, IHandshakeProtocol a)
+		private void CompleteHandshake(DiscoveredServerEndpoint server, HandshakeResult handshakeResult, IHandshakeProtocol protocol)
 		{
-			if (h == null) return;
+			if (handshakeResult == null) return;
 			// A handshake counts only if the remote side reports the same user id as the
 			// announcement; unconfirmed results are stored but filtered out of resultsArray.
-			h.UserConfirmed = h.UserInfo.RecId == server.Key.UserInfo;
-			server.AddHandshake(h);
+			handshakeResult.UserConfirmed = handshakeResult.UserInfo.RecId == server.Key.UserId;
+			server.AddHandshake(handshakeResult);
 
-			if (!h.UserConfirmed) return;
+			if (!handshakeResult.UserConfirmed) return;
 
 			// Contains and Create are paired under one lock so that two concurrent handshakes for
 			// the same new user create it only once.
 			lock (userRepositoryLock)
 			{
-				if (!_userRepository.Contains(h.UserInfo.RecId))
+				if (!_userRepository.Contains(handshakeResult.UserInfo.RecId))
 				{
-					_userRepository.Create(h.UserInfo.RecId, h.UserInfo);
+					_userRepository.Create(handshakeResult.UserInfo.RecId, handshakeResult.UserInfo);
 				}
 			}
 		}
@@ -278,10 +278,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 				logger.Debug("initiate handshake with {0} by {1}", server, handshakeProtocol);
 			}
 			var task = handshakeProtocol.Handshake(server.Key.Endpoint, cancellationToken);
-			var protocol = handshakeProtocol;
 			// The endpoint itself is queued for retries, so a retry's result reaches the entry
 			// held in endpointMap.
-			var discServEndpoint = server;
 			task.ContinueWith(t =>
 			                  	{
 			                  		HandshakeResult handshakeResult;
@@ -298,15 +296,15 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
 			                  			// Contains compares object references, so an endpoint
 			                  			// already waiting in the queue is not queued twice.
-			                  			if (!queueDiscoveryDiscoveredServerEndpoints.Contains(discServEndpoint))
+			                  			if (!queueDiscoveryDiscoveredServerEndpoints.Contains(server))
 			                  			{
-			                  				queueDiscoveryDiscoveredServerEndpoints.Enqueue(discServEndpoint);
+			                  				queueDiscoveryDiscoveredServerEndpoints.Enqueue(server);
 			                  				// The retry budget is keyed by instance id only, so
 			                  				// every user and endpoint of one server share the same
 			                  				// remaining count; it is set once and never reset.
 			                  				if (!dictionaryCountTryEndpoint
-			                  				     .ContainsKey(discServEndpoint.Key.InstanceId))
-			                  					dictionaryCountTryEndpoint.TryAdd(discServEndpoint.Key.InstanceId,countTests);
+			                  				     .ContainsKey(server.Key.InstanceId))
+			                  					dictionaryCountTryEndpoint.TryAdd(server.Key.InstanceId,countTests);
 			                  			}
 
 			                  			return;
@@ -314,7 +312,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			                  		// A cancelled discovery discards a successful result instead
 			                  		// of recording it.
 			                  		if (cancellationToken.IsCancellationRequested) return;
-			                  		CompleteHandshake(server, handshakeResult, protocol);
+			                  		CompleteHandshake(server, handshakeResult, handshakeProtocol);
 			                  	}, cancellationToken);
 		}
 
@@ -399,9 +397,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			protected HandshakeResult[] resultsArray;
 			readonly DiscoveredServerEndpointKey _key;
 
-			public DiscoveredServerEndpoint(DiscoveredServerEndpointKey _key)
+			public DiscoveredServerEndpoint(DiscoveredServerEndpointKey key)
 			{
-				this._key = _key;
+				_key = key;
 			}
 
 			/// <summary>
@@ -413,9 +411,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 				get
 				{
 					if (resultsArray == null) return null;
-					var user = resultsArray.FirstOrDefault();
-					if (user == null) return null;
-					return user.Delay;
+					var fastest = resultsArray.FirstOrDefault();
+					if (fastest == null) return null;
+					return fastest.Delay;
 				}
 			}
 
