@@ -278,7 +278,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             UpdateEntryIfChanged(connection, recId, bytes);
         }
 
-        private IEnumerable<TaskSearchDocument> EnsureIds(Component component)
+        private IEnumerable<TaskSearchDocument> GetTaskDocuments(Component component)
         {
             if (component == null)
                 yield break;
@@ -481,9 +481,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             var logRecord = new LogRecord(currentUserProvider.CurrentUser, DateTime.Now);
             var visitor = new RootMergeResolver(folderCollection, cryptography, jsonConflictResolver, attachmentResolver, logRecord);
 
-            IMergeResultTreeNode resultTree = visitor.Visit(parent);
-
-            return resultTree;
+            return visitor.Visit(parent);
         }
 
         #endregion
@@ -503,8 +501,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                 fileName = fileName.Substring(0, fileName.Length - ext.Length);
             }
 
-            string newName = String.Format(CultureInfo.InvariantCulture, format, fileName, postFix, ext);
-            return newName;
+            return String.Format(CultureInfo.InvariantCulture, format, fileName, postFix, ext);
         }
 
         private Stream ResolveConflict(string filename, Stream localStream, Stream originStream, Stream remoteStream)
@@ -556,7 +553,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             if (!file.CommonInfo.IsArchived)
             {
                 // Only components that implement the task interface contribute documents.
-                List<TaskSearchDocument> taskDocuments = file.GetComponents().SelectMany(EnsureIds).ToList();
+                List<TaskSearchDocument> taskDocuments = file.GetComponents().SelectMany(GetTaskDocuments).ToList();
                 indexDocument.AddDocuments(taskDocuments);
             }
 
@@ -590,12 +587,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
         OneTimeJobResult IOneTimeJobPerformer.Perform(OneTimeJob job)
         {
-            var bfj = job as BuildFileJob;
+            var buildFileJob = job as BuildFileJob;
             // Jobs of any other type are reported failed without running.
-            if (bfj == null)
+            if (buildFileJob == null)
                 return OneTimeJobResult.Failed;
             // The job's revision is not used; the build always reads the store's current revision.
-            OnFileChangedImpl(bfj.FileId, bfj.FileRevision);
+            OnFileChangedImpl(buildFileJob.FileId, buildFileJob.FileRevision);
             return OneTimeJobResult.Complete;
         }
         #endregion
