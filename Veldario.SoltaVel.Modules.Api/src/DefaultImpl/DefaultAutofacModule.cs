@@ -76,7 +76,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             builder.RegisterType<HistoricalFileBuilder>();
             // Resolving the non-generic PdfXmlDocument requires at least one parameter; its
             // value's runtime type picks the closed PdfXmlDocument<T>.
-            builder.Register((arg1, arg2) => CreatePdfXml(arg1, arg2)).As<PdfXmlDocument>();
+            builder.Register((context, parameters) => CreatePdfXml(context, parameters)).As<PdfXmlDocument>();
 
             builder.RegisterType<DefaultDictionaryCollection>().As<IDictionaryCollection>().SingleInstance();
             builder.RegisterType<DefaultFileIdentificatorProvider>().As<IFileIdentificatorProvider>();
@@ -86,7 +86,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         /// Only its single object parameter is used, as the target that CreatePdfXml asks the
         /// supplied Parameter to fill.
         /// </summary>
-        private void CreatePdfXml2(object value)
+        private void PdfXmlValueTarget(object value)
         {            
         }
 
@@ -94,20 +94,20 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         /// Returns null when the first parameter cannot supply an object value. First throws if no
         /// parameters were passed, and a null value makes GetType throw.
         /// </summary>
-        private PdfXmlDocument CreatePdfXml(IComponentContext arg1, System.Collections.Generic.IEnumerable<Parameter> arg2)
+        private PdfXmlDocument CreatePdfXml(IComponentContext context, System.Collections.Generic.IEnumerable<Parameter> parameters)
         {
             System.Func<object> valueProducer;
-            Parameter parameter = System.Linq.Enumerable.First(arg2);
-            if (!parameter.CanSupplyValue(new Action<object>(CreatePdfXml2).Method.GetParameters()[0], arg1, out valueProducer)) return null;
+            Parameter parameter = System.Linq.Enumerable.First(parameters);
+            if (!parameter.CanSupplyValue(new Action<object>(PdfXmlValueTarget).Method.GetParameters()[0], context, out valueProducer)) return null;
 
             var value = valueProducer();
             var type = value.GetType();
 
-            Type pdxXmlDocumentType = typeof(PdfXmlDocument<>).MakeGenericType(type);
+            Type pdfXmlDocumentType = typeof(PdfXmlDocument<>).MakeGenericType(type);
 
             // The value is passed typed by its runtime type so the PdfXmlDocument<T> constructor
             // taking T receives it.
-            return (PdfXmlDocument)arg1.Resolve(pdxXmlDocumentType, new TypedParameter(type, value));
+            return (PdfXmlDocument)context.Resolve(pdfXmlDocumentType, new TypedParameter(type, value));
         }
 
         /// <summary>
@@ -155,8 +155,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
         private static WebRequest CreateWebRequest(Uri uri)
         {
-            var webRequest = WebRequest.Create(uri);           
-            return webRequest;
+            return WebRequest.Create(uri);
         }
     }
 }
