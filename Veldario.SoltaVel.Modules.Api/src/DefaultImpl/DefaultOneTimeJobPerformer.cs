@@ -65,7 +65,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			IsRunning = timer != null;
 		}
 
-		public void StartNewTask(object s, EventArgs a)
+		public void StartNewTask(object sender, EventArgs args)
 		{
 			try
 			{
@@ -175,8 +175,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
 		private void PerformSingleJob(OneTimeJob job)
 		{
-			IOneTimeJobPerformer p = GetPerformer(job.PerformerId);
-			if (p == null)
+			IOneTimeJobPerformer performer = GetPerformer(job.PerformerId);
+			if (performer == null)
 			{
 				// A job with no matching performer is parked with the in-progress marker and not
 				// run.
@@ -186,7 +186,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			// Marked in progress before starting so the next poll does not pick it up again.
 			repository.Reschedule(job.RecId, OneTimeJob.InProgressDateMarker);
 			job.Date = OneTimeJob.InProgressDateMarker;
-			Task<OneTimeJobResult> t = Task.Factory.StartNew(() => p.Perform(job));
+			Task<OneTimeJobResult> t = Task.Factory.StartNew(() => performer.Perform(job));
 #pragma warning disable 4014
 			t.ConfigureAwait(false);
 #pragma warning restore 4014
