@@ -69,33 +69,33 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             return DeserializeObject(bytes);
         }
 
-        public T DeserializeObject(byte[] r)
+        public T DeserializeObject(byte[] bytes)
         {
             JsonSerializerSettings settings = new JsonSerializerSettings();
             // Decrypt comes before decompress to mirror compress-then-encrypt in SerializeObject;
             // changing the order on one side only breaks round trips.
-            if (cryptography != null) r = cryptography.Decrypt(r);
-            if (compression != null) r = compression.Decompress(r);
-            var decompressed = (Encoding.UTF8.GetString(r));
+            if (cryptography != null) bytes = cryptography.Decrypt(bytes);
+            if (compression != null) bytes = compression.Decompress(bytes);
+            var json = Encoding.UTF8.GetString(bytes);
             // With a factory, the JSON is populated into an instance created with
             // ExistingMarker.Instance instead of one built by Json.NET.
             if (factory != null)
             {
                 T resultmodel = factory(ExistingMarker.Instance);                
-                JsonSerializerExt.PopulateViaConverter(resultmodel, decompressed, settings);
+                JsonSerializerExt.PopulateViaConverter(resultmodel, json, settings);
                 return resultmodel;
             }
             else
-                return JsonConvert.DeserializeObject<T>(decompressed);
+                return JsonConvert.DeserializeObject<T>(json);
         }
 
         public byte[] SerializeObject(T instance)
         {
-            var serializeObject = JsonConvert.SerializeObject(instance, Formatting.Indented);
-            var r = Encoding.UTF8.GetBytes(serializeObject);
-            if (compression != null) r = compression.Compress(r);
-            if (cryptography != null) r = cryptography.Encrypt(r);
-            return r;
+            var json = JsonConvert.SerializeObject(instance, Formatting.Indented);
+            var bytes = Encoding.UTF8.GetBytes(json);
+            if (compression != null) bytes = compression.Compress(bytes);
+            if (cryptography != null) bytes = cryptography.Encrypt(bytes);
+            return bytes;
         }
     }
 }
