@@ -55,7 +55,6 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         /// </summary>
         public IEnumerable MatchAll(string query, int skip, int take)
         {
-            var searchProvider = this.searchProvider;
             var queryFactory =
                 searchProvider.GetQueryFactory(
                     (Expression<Func<TArgs, TDoc, bool>>)((a, d) => ((ISearchFileComponentItemDocument)d).Words.StartsWith(((ISearchFileComponentItemArguments)a).Text)));

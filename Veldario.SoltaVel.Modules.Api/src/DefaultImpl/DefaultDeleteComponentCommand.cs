@@ -41,9 +41,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             if (taskComponent == null) return;
             ITask task = component.Data as ITask;
             if (task == null) return;
-            var taskRemoved = new TaskRemoved();
-            Modification r = taskRemoved.Create(task.Title);
-            component.AddLogRecord(r);
+            component.AddLogRecord(new TaskRemoved().Create(task.Title));
         }
     }
 }

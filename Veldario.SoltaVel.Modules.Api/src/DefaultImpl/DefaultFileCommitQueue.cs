@@ -23,8 +23,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         
         public Task CommitAsync(string fileId, Action<File> action)
         {
-            var queue = GetQueueById(fileId);
-            return queue.AddToQueue(action);
+            return GetQueueById(fileId).AddToQueue(action);
         }
 
         public void Dispose()

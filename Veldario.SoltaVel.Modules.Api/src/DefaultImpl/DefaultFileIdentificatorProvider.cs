@@ -18,8 +18,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         {
             lock (rnd)
             {
-                var id = String.Format("{0} - {1}", rnd.Next(), userId);
-                return id;
+                return String.Format("{0} - {1}", rnd.Next(), userId);
             }
         }
 

@@ -11,14 +11,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         /// </summary>
         public string GenerateId()
         {
-            var dateTime = DateTime.Now;
-            return GenerateId(dateTime);
+            return GenerateId(DateTime.Now);
         }
 
         public string GenerateId(LogRecord item)
         {
-            var dateTime = item.CreatedAt;
-            return GenerateId(dateTime);
+            return GenerateId(item.CreatedAt);
         }
 
         /// <summary>

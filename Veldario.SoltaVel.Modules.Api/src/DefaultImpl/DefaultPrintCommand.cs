@@ -28,7 +28,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		/// </summary>
 		public override void Execute(object parameter)
 		{
-			var ent = pdfXmlFactory(parameter);
+			pdfXmlFactory(parameter);
 		}
 
 	}

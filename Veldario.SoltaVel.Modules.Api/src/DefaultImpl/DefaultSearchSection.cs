@@ -103,8 +103,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             var args = new FullTextSearchArguments { SearchString = query, Skip = skip, Take = take };
             // The match expression is handed to the provider, which builds the query from it.
             var queryFactory = this.searchProvider.GetQueryFactory(this.func);
-            var results = this.searchProvider.MatchAll(args, queryFactory);
-            return results;
+            return this.searchProvider.MatchAll(args, queryFactory);
         }
     }
 }

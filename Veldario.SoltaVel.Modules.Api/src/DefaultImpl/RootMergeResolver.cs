@@ -85,7 +85,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		            }
 		            else if (folderDictionary.ContainsKey(child.Name))
 		            {
-		                var rslt = folderDictionary[child.Name].ResolveConflict(child, root);
+		                folderDictionary[child.Name].ResolveConflict(child, root);
 		            }
 		            else
 		                throw new System.NotSupportedException();
@@ -103,9 +103,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             var origin = DeserializeObject<FileCommonInfo>(child.Origin, out originFlag);
             var merge = jsonConflictResolver.Resolve(branchFlag, branch, originFlag, origin, remoteFlag, remote);
             // The new nodes attach themselves to root and to its signature folder through their
-            // parent argument, so the local variable is not needed.
+            // parent argument.
             var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(merge));
-            var mergeResultTreeNode = new MergeResultTreeNode(new NewMergeTreeObject(child.Name, bytes), root);
+            new MergeResultTreeNode(new NewMergeTreeObject(child.Name, bytes), root);
             new MergeResultTreeNode(new NewMergeTreeObject(child.Name, cryptography.Sign(new ByteArrayStreamSource(bytes))), root.SignatureFolder);
         }
 
