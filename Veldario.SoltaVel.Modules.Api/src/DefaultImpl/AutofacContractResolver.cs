@@ -66,8 +66,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 				object instance;
 				// Resolving IComponentContext returns a context usable at resolution time, in
 				// place of the captured one.
-				var wContext = this.context.Resolve<IComponentContext>();
-				if (ResolutionExtensions.TryResolve(wContext, type, out instance))
+				var resolutionContext = this.context.Resolve<IComponentContext>();
+				if (ResolutionExtensions.TryResolve(resolutionContext, type, out instance))
 					return instance;
 			}
 			return defaultCreator();

@@ -101,20 +101,20 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             var items = new List<string>(participants.Length + backups.Length);
             while (participantIndex < participants.Length && backupIndex < backups.Length)
             {
-               var comparer = string.Compare(participants[participantIndex], backups[backupIndex]);
-               if (comparer < 0)
+               var comparison = string.Compare(participants[participantIndex], backups[backupIndex]);
+               if (comparison < 0)
                {
                    items.Add(participants[participantIndex]);
                    ++participantIndex;
                    continue;
                }
-               if (comparer > 0)
+               if (comparison > 0)
                {
                    items.Add(backups[backupIndex]);
                    ++backupIndex;
                    continue;
                }
-               // comparer == 0
+               // comparison == 0
                 items.Add(participants[participantIndex]);
                 ++participantIndex;
                 ++backupIndex;

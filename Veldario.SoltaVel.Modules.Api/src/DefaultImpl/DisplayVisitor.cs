@@ -14,12 +14,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			// The returned node only wraps the root's Branch.
 			return new MergeResultTreeNode(src.Branch, null);
 		}
-		private void Visit(IMergeTreeNode src, int delay)
+		private void Visit(IMergeTreeNode src, int depth)
 		{
-			Trace.WriteLine(string.Format("{0}{1}", new string('\t', delay), src));
+			Trace.WriteLine(string.Format("{0}{1}", new string('\t', depth), src));
 			foreach (IMergeTreeNode node in src.ChildNodes)
 			{
-				Visit(node, delay + 1);
+				Visit(node, depth + 1);
 			}
 		}
 	}

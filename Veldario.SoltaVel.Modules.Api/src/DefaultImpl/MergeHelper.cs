@@ -13,9 +13,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		public static NodeDirectoryStatus IsNodeDirectory(this IMergeTreeNode tree)
 		{
 			IMergeTreeObject[] objects = {tree.Origin, tree.Branch, tree.Remote};
-			var stups = objects.Where(x => !string.IsNullOrEmpty(x.Id)).ToArray();
-			if (stups.All(x => x.IsDirectory)) return NodeDirectoryStatus.Directory;
-			if (stups.All(x => !x.IsDirectory)) return NodeDirectoryStatus.File;
+			var presentSides = objects.Where(x => !string.IsNullOrEmpty(x.Id)).ToArray();
+			if (presentSides.All(x => x.IsDirectory)) return NodeDirectoryStatus.Directory;
+			if (presentSides.All(x => !x.IsDirectory)) return NodeDirectoryStatus.File;
 			return NodeDirectoryStatus.Mixed;
 		}
 
