@@ -392,8 +392,8 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             {
                 if (entryChange.EntryId == "_file.json")
                 {
-                    IStreamSource s = connection.GetEntryContent("_file.json");
-                    using (Stream contents = s.GetStream())
+                    IStreamSource source = connection.GetEntryContent("_file.json");
+                    using (Stream contents = source.GetStream())
                     {
                         file.CommonInfo.PopulateViaConverter(contents, new JsonSerializerSettings());
                         // Loaded data matches the store, so the changed flag is cleared to stop it

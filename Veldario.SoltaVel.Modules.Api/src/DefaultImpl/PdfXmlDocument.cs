@@ -29,9 +29,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         {
             var serializer = new DataContractSerializer(typeof(T));
             var sb = new StringBuilder();
-            using (var wr = new StringWriter(sb))
+            using (var stringWriter = new StringWriter(sb))
             {
-                using (var writer = XmlWriter.Create(wr))
+                using (var writer = XmlWriter.Create(stringWriter))
                 {
                     serializer.WriteObject(writer, value);
                 }
