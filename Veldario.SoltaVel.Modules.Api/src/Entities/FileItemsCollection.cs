@@ -125,7 +125,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
                 yield return item;
             }
 
-            foreach (FileItem item in (IEnumerable)this)
+            foreach (FileItem item in this)
             {
                 if (!keys.ContainsKey(item.RecId))
                 {
@@ -231,35 +231,35 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         /// </summary>
         private void ResetCollection(IFileRepositoryConnection fileConnection)
         {
-            var allowed = new Dictionary<string, bool>();
-            var prepared = new Dictionary<string, bool>();
-            foreach (FileItem item in (IEnumerable)this)
+            var listedIds = new Dictionary<string, bool>();
+            var localIds = new Dictionary<string, bool>();
+            foreach (FileItem item in this)
             {
-                prepared.Add(item.RecId, true);
+                localIds.Add(item.RecId, true);
             }
 
-            var files = fileConnection.GetEntries(FolderName).ToArray();
-            foreach (var file in files)
+            var entryIds = fileConnection.GetEntries(FolderName).ToArray();
+            foreach (var entryId in entryIds)
             {
                 // Add throws if the repository lists the same entry twice.
-                allowed.Add(file, true);
-                if (prepared.ContainsKey(file))
+                listedIds.Add(entryId, true);
+                if (localIds.ContainsKey(entryId))
                 {
-                   UpdateEntryByRepo(fileConnection, file);
+                   UpdateEntryByRepo(fileConnection, entryId);
                 }
                 else
                 {
-                    CreateEntryByRepo(fileConnection,file);
+                    CreateEntryByRepo(fileConnection,entryId);
                 }
             }
 
             // Deletions happen while this collection is being enumerated, so the enumerator must
             // tolerate removal.
-            foreach (FileItem file in (IEnumerable)this)
+            foreach (FileItem item in this)
             {
-                if (!allowed.ContainsKey(file.RecId))
+                if (!listedIds.ContainsKey(item.RecId))
                 {
-                    DeleteEntryByRepo(fileConnection,file.RecId);
+                    DeleteEntryByRepo(fileConnection,item.RecId);
                 }
             }
         }
@@ -268,15 +268,15 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         /// An update for an unknown id falls back to creation. The two methods call each other, but
         /// each path ends after at most one hop, because the other side's check then succeeds.
         /// </summary>
-        private void UpdateEntryByRepo(IFileRepositoryConnection fileConnection, string file)
+        private void UpdateEntryByRepo(IFileRepositoryConnection fileConnection, string entryId)
         {
-            var item = Get(file);
+            var item = Get(entryId);
             if (item == null)
             {
-                CreateEntryByRepo(fileConnection, file);
+                CreateEntryByRepo(fileConnection, entryId);
                 return;
             }
-            var addItem = DeserializeObject(fileConnection, file);
+            var addItem = DeserializeObject(fileConnection, entryId);
             addItem.ItemState = FileItemValueState.Unchanged;
             // DeserializeObject normally populates the existing instance and returns it, so the
             // item is swapped only when a different instance comes back.

@@ -35,7 +35,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             // Removed, so the caller can write out deletions as well as edits.
             get { return values.Where(x =>
             {
-                var item = (T) x.Value;
+                var item = x.Value;
                 return item.ItemState != FileItemValueState.Unchanged;
             }).Select(x => x.Value).ToArray(); }
         }
@@ -206,8 +206,8 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         {
             return values.Any(x =>
             {
-                var t = (T) x.Value;
-                return t.RecId == recId;
+                var item = x.Value;
+                return item.RecId == recId;
             });
         }
 
@@ -241,7 +241,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         /// </summary>
         public IEnumerable<FileItemHistory> GetHistory(string entryId)
         {
-            using (var conn = (IFileRepositoryConnection) File.Repository.Connect(File.RecID))
+            using (var conn = File.Repository.Connect(File.RecID))
             {
                 foreach (var rec in conn.GetEntryHistory(GetFullEntryId(entryId)).VisitAllNodesByWave())
                 {
