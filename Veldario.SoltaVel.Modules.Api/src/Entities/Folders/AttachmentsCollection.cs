@@ -62,24 +62,24 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         {
             var attachmentsList = fileRepositoryEntryChange.First(x => x.Item1 == AttachmentsFolder).Item2;
             var infoList = fileRepositoryEntryChange.First(x => x.Item1 == AttachmentInfoFolder).Item2.ToDictionary(x=>x.EntryId);
-            foreach (var fileRepositoryEntryChange1 in attachmentsList)
+            foreach (var attachmentChange in attachmentsList)
             {
-                switch (fileRepositoryEntryChange1.Change)
+                switch (attachmentChange.Change)
                 {
                     case FileRepositoryEntryChange.Created:
                     case FileRepositoryEntryChange.Updated:
                     case FileRepositoryEntryChange.Deleted:
-                        yield return fileRepositoryEntryChange1;
+                        yield return attachmentChange;
                         break;
                     // Unchanged bytes with changed metadata must still be reported, so the info
                     // entry's change replaces the content entry's Unmodified state while keeping
                     // the content entry's VersionId.
                     case FileRepositoryEntryChange.Unmodified:
 
-                        if (infoList.ContainsKey(fileRepositoryEntryChange1.EntryId))
+                        if (infoList.ContainsKey(attachmentChange.EntryId))
                         {
-                            var changeItem = infoList[fileRepositoryEntryChange1.EntryId];
-                            switch (changeItem.Change)
+                            var infoChange = infoList[attachmentChange.EntryId];
+                            switch (infoChange.Change)
                             {
                                 case FileRepositoryEntryChange.Created:
                                 case FileRepositoryEntryChange.Updated:
@@ -87,20 +87,20 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
 
                                     yield return new DefaultImpl.EntryChange
                                     {
-                                        Change = changeItem.Change,
-                                        EntryId = fileRepositoryEntryChange1.EntryId,
-                                        VersionId = fileRepositoryEntryChange1.VersionId
+                                        Change = infoChange.Change,
+                                        EntryId = attachmentChange.EntryId,
+                                        VersionId = attachmentChange.VersionId
                                     };
                                     break;
 
                                 // A deleted info entry under unchanged content is passed through
                                 // as Unmodified.
                                 default:
-                                    yield return fileRepositoryEntryChange1;
+                                    yield return attachmentChange;
                                     break;
                             }
                         }
-                        else yield return fileRepositoryEntryChange1;
+                        else yield return attachmentChange;
                         break;
 
                     default:
@@ -129,57 +129,56 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         /// </summary>
         protected override FileItem DeserializeObject(IFileRepositoryConnection fileConnection, string entryId)
         {
-            var attEntryId = Path.Combine(AttachmentsFolder, entryId);
-            IFileRepositoryEntry attFEntry = fileConnection.GetEntry(Path.Combine(AttachmentsFolder, entryId));
+            var attachmentEntryId = Path.Combine(AttachmentsFolder, entryId);
+            IFileRepositoryEntry attachmentEntry = fileConnection.GetEntry(Path.Combine(AttachmentsFolder, entryId));
 
-            Attachment att = null;
+            Attachment attachment = null;
             // Если .att есть, грузим из него
             var infoEntryId = Path.Combine(AttachmentInfoFolder, entryId);
             if (fileConnection.GetEntry(infoEntryId) != null)
             {
-                var s2 = fileConnection.GetEntryContent(infoEntryId, null);
-                if (s2 != null)
-                    using (var stream = s2.GetStream())
-                    using (var sr = new StreamReader(stream))
+                var infoContent = fileConnection.GetEntryContent(infoEntryId, null);
+                if (infoContent != null)
+                    using (var stream = infoContent.GetStream())
+                    using (var reader = new StreamReader(stream))
                     {
-                        att = JsonConvert.DeserializeObject<Attachment>(sr.ReadToEnd(), 
+                        attachment = JsonConvert.DeserializeObject<Attachment>(reader.ReadToEnd(), 
                             new JsonSerializerSettings()).GetCopy(entryId);
                     }
             }
 
             // No metadata entry or empty content: falls back to a fresh attachment bound to the
             // working folder.
-            if (att == null)
-                att = new Attachment(workingFolder);
+            if (attachment == null)
+                attachment = new Attachment(workingFolder);
 
 
             // Author stays null when no signature entry exists, overwriting any author read from
             // the metadata JSON.
             UserInfo userInfo = null;
-            var fEntry = fileConnection.GetEntry(Path.Combine(signatureFolder, attEntryId));
+            var signatureEntry = fileConnection.GetEntry(Path.Combine(signatureFolder, attachmentEntryId));
 
-            if (fEntry != null)
+            if (signatureEntry != null)
             {
-                var s3 = fileConnection.GetEntryContent(Path.Combine(signatureFolder, attEntryId), null);
-                var signature = s3.GetBytes();
+                var signatureContent = fileConnection.GetEntryContent(Path.Combine(signatureFolder, attachmentEntryId), null);
+                var signature = signatureContent.GetBytes();
                 userInfo = cryptography.GetUserFromSignature(signature);
             }
 
             // The entry id always wins over the RecId stored in the JSON, and Name defaults to it
             // when the JSON had none.
-            att.RecId = entryId;
-            att.Author = userInfo;
-            att.Name = att.Name ?? entryId;
-            att.Title = att.Title;
-            att.FileId = fileConnection.FileId;
+            attachment.RecId = entryId;
+            attachment.Author = userInfo;
+            attachment.Name = attachment.Name ?? entryId;
+            attachment.FileId = fileConnection.FileId;
             // Size and write time come from the content entry when present, otherwise the values
             // in the metadata are kept.
-            att.FileSize = attFEntry != null ? attFEntry.Size : att.FileSize;
-            att.LastWriteTime = attFEntry != null ? attFEntry.LastWriteTime : att.LastWriteTime;
+            attachment.FileSize = attachmentEntry != null ? attachmentEntry.Size : attachment.FileSize;
+            attachment.LastWriteTime = attachmentEntry != null ? attachmentEntry.LastWriteTime : attachment.LastWriteTime;
             
             // Marked Unchanged so that loading is not counted as a modification on the next save.
-            att.ItemState = FileItemValueState.Unchanged;
-            return att;
+            attachment.ItemState = FileItemValueState.Unchanged;
+            return attachment;
         }
 
     }
