@@ -108,8 +108,8 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         {
             // A folder not in conflict is merged as a whole; otherwise every attachment is rebuilt
             // one by one.
-            var isAttachments = mergeTreeNode.IsInConflict();
-            if (!isAttachments)
+            var isInConflict = mergeTreeNode.IsInConflict();
+            if (!isInConflict)
             {
                 return ResolveNonAttachmentConflict(mergeTreeNode, parent, attachmentInfoNode, attachmentInfoParent);
             }
@@ -119,18 +119,18 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         private IMergeResultTreeNode ResolveTotalConflict(IMergeTreeNode mergeTreeNode, IMergeResultTreeNode parent,
             IMergeTreeNode attachmentInfoNode, IMergeResultTreeNode attachmentInfoParent)
         {
-            return DirectoryTotalConfilct(mergeTreeNode, parent, attachmentInfoNode, attachmentInfoParent);
+            return DirectoryTotalConflict(mergeTreeNode, parent, attachmentInfoNode, attachmentInfoParent);
         }
 
-        private IMergeResultTreeNode DirectoryTotalConfilct(IMergeTreeNode mergeTreeNode, IMergeResultTreeNode parent, IMergeTreeNode attachmentInfoNode,
+        private IMergeResultTreeNode DirectoryTotalConflict(IMergeTreeNode mergeTreeNode, IMergeResultTreeNode parent, IMergeTreeNode attachmentInfoNode,
             IMergeResultTreeNode attachmentInfoParent)
         {
             // The result folder takes its object from the first side that exists, in the order
             // branch, remote, origin.
-            var branch = NotNullMergeResultTreeNode(mergeTreeNode);
-            var remote = NotNullMergeResultTreeNode(attachmentInfoNode);
-            var newFolder = new MergeResultTreeNode(branch, parent) {Name = branch.Name};
-            var newAttachmentInfoFolder = new MergeResultTreeNode(remote, attachmentInfoParent) {Name = remote.Name};
+            var folderObject = NotNullMergeTreeObject(mergeTreeNode);
+            var attachmentInfoObject = NotNullMergeTreeObject(attachmentInfoNode);
+            var newFolder = new MergeResultTreeNode(folderObject, parent) {Name = folderObject.Name};
+            var newAttachmentInfoFolder = new MergeResultTreeNode(attachmentInfoObject, attachmentInfoParent) {Name = attachmentInfoObject.Name};
             foreach (IMergeTreeNode child in mergeTreeNode.ChildNodes)
             {
                 // Every attachment must have an info entry with the same name, ignoring case;
@@ -201,7 +201,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
             }
         }
 
-        private static IMergeTreeObject NotNullMergeResultTreeNode(IMergeTreeNode mergeTreeNode)
+        private static IMergeTreeObject NotNullMergeTreeObject(IMergeTreeNode mergeTreeNode)
         {
             // Throws when all three sides are null, because then there is no object to build the
             // folder from.
@@ -248,30 +248,30 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
             return mergeResultTreeNode;
         }
 
-        private void ResolveAttachmentInfo(IMergeTreeNode child, IMergeResultTreeNode attachmentInfoFolder)
+        private void ResolveAttachmentInfo(IMergeTreeNode attachmentInfoNode, IMergeResultTreeNode attachmentInfoParent)
         {
-            var mergeTreeObject = NotNullMergeResultTreeNode(child);
-            var newFolder = new MergeResultTreeNode(mergeTreeObject, attachmentInfoFolder) { Name = child.Name };
+            var mergeTreeObject = NotNullMergeTreeObject(attachmentInfoNode);
+            var newFolder = new MergeResultTreeNode(mergeTreeObject, attachmentInfoParent) { Name = attachmentInfoNode.Name };
 
             // Only directory nodes have child entries to resolve; for any other node only the
             // empty folder node is created.
-            if (child.IsNodeDirectory() == MergeHelper.NodeDirectoryStatus.Directory)
-                foreach (var attachment in child.ChildNodes)
+            if (attachmentInfoNode.IsNodeDirectory() == MergeHelper.NodeDirectoryStatus.Directory)
+                foreach (var attachment in attachmentInfoNode.ChildNodes)
                     ResolveAttachmentInfoWithResolver(attachment, newFolder);
         }
 
         private void ResolveAttachmentInfoWithResolver(IMergeTreeNode attachment, MergeResultTreeNode parentAttachment)
         {
-            bool hasLocal, hasRemote, hasOrg;
+            bool hasLocal, hasRemote, hasOrigin;
             Attachment local = DeserializeObject<Attachment>(attachment.Branch, out hasLocal);
             Attachment remote = DeserializeObject<Attachment>(attachment.Remote, out hasRemote);
-            Attachment org = DeserializeObject<Attachment>(attachment.Origin, out hasOrg);
+            Attachment origin = DeserializeObject<Attachment>(attachment.Origin, out hasOrigin);
             // An entry deleted on either side stays deleted, as its attachment does.
-            if (hasOrg && (!hasLocal || !hasRemote)) return;
+            if (hasOrigin && (!hasLocal || !hasRemote)) return;
 
             // The has-flags tell the resolver which sides exist, since a missing side comes back
             // as default(T).
-            var resolved = attachmentInfoResolver.Resolve(hasLocal, local, hasOrg, org, hasRemote, remote);
+            var resolved = attachmentInfoResolver.Resolve(hasLocal, local, hasOrigin, origin, hasRemote, remote);
 
             // The resolved metadata is written as new UTF-8 JSON and signed over exactly those
             // bytes; the old signatures no longer fit changed content.
@@ -287,14 +287,14 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
             new MergeResultTreeNode(signatureMergeTreeObject, parentAttachment.SignatureFolder);
         }
 
-        private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool hasBranch)
+        private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool exists)
             where T : new()
         {
             var result = default(T);
             // A side with the null id is absent: the result stays default(T) and the stream is
             // never opened.
-            hasBranch = mergeTreeObject.Id != NullMergeTreeObject.NullMergeTreeObjectId;
-            if (hasBranch)
+            exists = mergeTreeObject.Id != NullMergeTreeObject.NullMergeTreeObjectId;
+            if (exists)
             {
                 using (var stream = mergeTreeObject.GetStream())
                 {
@@ -319,31 +319,28 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
             var remoteName = AttachmentRename(name, remoteUserName);
 
             var signatureParent = parent.SignatureFolder;
-            var attachmentInfoNode = mergeTreeNode.SignatureFolder;
+            var signatureNode = mergeTreeNode.SignatureFolder;
             
             // The origin copy keeps the plain name; local and remote copies get their author
             // suffix. Each copy is added with a signature taken from the same side.
             if (mergeTreeNode.Origin.Id != NullMergeTreeObject.NullMergeTreeObjectId)
             {
                 var origin = new MergeResultTreeNode(mergeTreeNode.Origin, parent) { Name = originName };
-                var origFolder = attachmentInfoNode.Origin;
-                var originSignature = new MergeResultTreeNode(origFolder, signatureParent) { Name = originName };
+                new MergeResultTreeNode(signatureNode.Origin, signatureParent) { Name = originName };
                 result.Add(origin);
             }
 
             if (mergeTreeNode.Branch.Id != NullMergeTreeObject.NullMergeTreeObjectId)
             {
                 var local = new MergeResultTreeNode(mergeTreeNode.Branch, parent) { Name = localName };
-                var localFolder = attachmentInfoNode.Branch;
-                var localSignature = new MergeResultTreeNode(localFolder, signatureParent) { Name = localName };
+                new MergeResultTreeNode(signatureNode.Branch, signatureParent) { Name = localName };
                 result.Add(local);
             }
 
             if (mergeTreeNode.Remote.Id != NullMergeTreeObject.NullMergeTreeObjectId)
             {
                 var remote = new MergeResultTreeNode(mergeTreeNode.Remote, parent) { Name = remoteName };
-                var remoteFolder = attachmentInfoNode.Remote;
-                var remoteSignature = new MergeResultTreeNode(remoteFolder, signatureParent) { Name = remoteName };
+                new MergeResultTreeNode(signatureNode.Remote, signatureParent) { Name = remoteName };
                 result.Add(remote);
             }
             
