@@ -20,10 +20,10 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         {
             
          
-            var p = (Participant)value;
+            var participant = (Participant)value;
             // A participant added during loading starts with every log record but one counted as
             // read. Two logs give 1, and zero logs give 0 instead of -1.
-            p.ReadCount = Math.Max(File.GetLogs().Count() - 1, 0);
+            participant.ReadCount = Math.Max(File.GetLogs().Count() - 1, 0);
 
             base.Add(value);
         }
