@@ -98,12 +98,12 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 			set { description = value; }
 		}
 
-		private StatusCharacteristic _statusСharacteristic = StatusCharacteristic.Unset;
+		private StatusCharacteristic characteristic = StatusCharacteristic.Unset;
 
 		public StatusCharacteristic Characteristic
 		{
-			get { return _statusСharacteristic; }
-			set { _statusСharacteristic = value; }
+			get { return characteristic; }
+			set { characteristic = value; }
 		}
 
 		/// <summary>
