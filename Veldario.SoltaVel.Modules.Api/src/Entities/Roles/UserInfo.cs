@@ -87,26 +87,26 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Roles
         /// </summary>
         private void ParseSubjectName(string subjectName)
         {
-            foreach (var tmp in subjectName.Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries))
+            foreach (var part in subjectName.Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries))
             {
-                var t = tmp.Split(new[] {'='}, StringSplitOptions.RemoveEmptyEntries);
+                var keyValue = part.Split(new[] {'='}, StringSplitOptions.RemoveEmptyEntries);
                 // A part with nothing after '=' yields one token and is skipped.
-                if (t.Length <= 1) continue;
-                if (t[0].Trim().ToUpper() == "CN")
+                if (keyValue.Length <= 1) continue;
+                if (keyValue[0].Trim().ToUpper() == "CN")
                 {
-                    UserName = t[1].Trim();
+                    UserName = keyValue[1].Trim();
                 }
-                else if (t[0].Trim().ToUpper() == "O")
+                else if (keyValue[0].Trim().ToUpper() == "O")
                 {
-                    Organisation = t[1].Trim();
+                    Organisation = keyValue[1].Trim();
                 }
-                else if (t[0].Trim().ToUpper() == "E")
+                else if (keyValue[0].Trim().ToUpper() == "E")
                 {
-                    Email = t[1].Trim();
+                    Email = keyValue[1].Trim();
                 }
-                else if (t[0].Trim().ToUpper() == "L")
+                else if (keyValue[0].Trim().ToUpper() == "L")
                 {
-                    ContactInfo = t[1].Trim();
+                    ContactInfo = keyValue[1].Trim();
                 }
             }
         }
