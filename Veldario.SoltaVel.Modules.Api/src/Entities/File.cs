@@ -275,12 +275,10 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         /// <returns>содержимое полнотекстового индекса.</returns>
         public string FetchFullTextSearchContent()
         {
-            var resultFileContensList = Folders.
+            var itemContents = Folders.
                 SelectMany(folder => folder.Cast<FileItem>(), (folder, item) => item.FetchFullTextSearchContent()).
                 Where(a => !string.IsNullOrEmpty(a));
-            var resultFileContent = string.Join(" ", resultFileContensList);
-
-            return resultFileContent;
+            return string.Join(" ", itemContents);
         }
 
         /// <summary>
@@ -324,17 +322,17 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             if (fullRecId == null)
                 return null;
 
-            var srr = fullRecId.Split(new[] { '\\', '/', System.IO.Path.DirectorySeparatorChar }, 2);
+            var parts = fullRecId.Split(new[] { '\\', '/', System.IO.Path.DirectorySeparatorChar }, 2);
 
-            if (srr.Length != 2)
+            if (parts.Length != 2)
                 return null;
 
-            var folder = (Folders.Get(srr[0]));
+            var folder = Folders.Get(parts[0]);
 
             if (folder == null)
                 return null;
 
-            return folder.Get(srr[1]);
+            return folder.Get(parts[1]);
         }
 
         /// <summary>
