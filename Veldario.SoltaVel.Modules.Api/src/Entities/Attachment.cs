@@ -62,7 +62,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 			// With no bytes assigned, each read builds a new source over the repository entry at
 			// AttachmentsFolder/Name for this FileId, so the data is read lazily from the stored
 			// file.
-			get { return bytes ?? new RepositoryStreamSource(File.Repository??null, FileId, Path.Combine(AttachmentsCollection.AttachmentsFolder, Name)); }
+			get { return bytes ?? new RepositoryStreamSource(File.Repository, FileId, Path.Combine(AttachmentsCollection.AttachmentsFolder, Name)); }
 			set
 			{
 				// Assigning the same instance again does not call Invalidate; only a different

@@ -13,8 +13,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
         public static void AddLogRecord(this FileItem fileItem, Modification modification)
         {
-            var file = fileItem.File;
-            file.LogRecord[fileItem.GetFullRecId()].Add(modification);
+            fileItem.File.LogRecord[fileItem.GetFullRecId()].Add(modification);
         }
 
         public static void CommitChanges(this File file)

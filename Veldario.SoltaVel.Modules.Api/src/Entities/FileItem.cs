@@ -141,10 +141,9 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
         public override string ToString()
         {
-            var fileItemsCollection = collection;
             // Gives the plain RecId, which may be null, when there is no collection instead of
             // throwing as GetFullRecId does.
-            if (fileItemsCollection == null) return recId;
+            if (collection == null) return recId;
             return GetFullRecId();
         }
     }

@@ -36,12 +36,11 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             builder.RegisterType<UserInfo>().As<UserInfo>().ExternallyOwned();
         }
 
-        private static string GetUserWords(UserInfo x)
+        private static string GetUserWords(UserInfo user)
         {
             // Null parts become empty strings, so missing fields leave extra spaces. With all four
             // null the result is three spaces.
-            var words = String.Join(" ", new[]{x.UserName, x.Organisation, x.Email, x.ContactInfo});
-            return words;
+            return String.Join(" ", new[]{user.UserName, user.Organisation, user.Email, user.ContactInfo});
         }
     }
 }
