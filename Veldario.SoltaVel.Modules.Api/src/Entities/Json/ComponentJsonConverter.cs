@@ -38,11 +38,11 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Json
             writer.WritePropertyName("Data");
             writer.WriteStartObject();
 
-            var container = component.Data;
+            var data = component.Data;
 
-            if (container != null)
+            if (data != null)
             {
-                var valueType = container.GetType();
+                var valueType = data.GetType();
 
                 string valueKey;
 
@@ -58,7 +58,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Json
                 }
 
                 writer.WritePropertyName(valueKey);
-                serializer.Serialize(writer, container);
+                serializer.Serialize(writer, data);
             }
 
             writer.WriteEndObject();
