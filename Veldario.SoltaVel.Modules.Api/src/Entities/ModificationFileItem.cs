@@ -76,9 +76,9 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             }
         }
 
-        public void Add(Modification create)
+        public void Add(Modification modification)
         {
-            Modifications.Add(create);
+            Modifications.Add(modification);
         }
 
 
