@@ -200,11 +200,11 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         {
             foreach (var component in this.GetComponents())
             {
-                var taskType = component.FileComponent as ITaskComponent;
+                var taskComponent = component.FileComponent as ITaskComponent;
 
-                if (taskType != null)
+                if (taskComponent != null)
                 {
-                    if (taskType.CheckIfHasUnassigned(component))
+                    if (taskComponent.CheckIfHasUnassigned(component))
                         return true;
                 }
             }
@@ -301,12 +301,12 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
                 if (taskComponent == null)
                     continue;
 
-                var compl = taskComponent.GetComplitness(component);
+                var completeness = taskComponent.GetComplitness(component);
 
-                if (!compl.HasValue) 
+                if (!completeness.HasValue) 
                     continue; 
 
-                result += compl.Value;
+                result += completeness.Value;
                 count++;
             }
 
