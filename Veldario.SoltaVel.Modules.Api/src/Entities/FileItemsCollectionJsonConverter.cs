@@ -22,9 +22,9 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 		{
 			// An existing collection is cleared and refilled; otherwise a new one is created,
 			// which needs a public parameterless constructor on objectType.
-			var value = (FileItemsCollection)existingValue;
-			if (value == null) value = (FileItemsCollection)Activator.CreateInstance(objectType);
-			else value.Clear();
+			var collection = (FileItemsCollection)existingValue;
+			if (collection == null) collection = (FileItemsCollection)Activator.CreateInstance(objectType);
+			else collection.Clear();
 			if (reader.TokenType != JsonToken.StartArray) throw new JsonReaderException();
 			reader.Read();
 			while (reader.TokenType != JsonToken.EndArray)
@@ -36,9 +36,9 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 				reader.Read();
 				// The item is added before it is populated, so it belongs to the collection while
 				// its fields are read.
-				var item = value.CreateItem();
+				var item = collection.CreateItem();
 				item.RecId = id;
-				value.Add(item);
+				collection.Add(item);
 				JsonSerializerExt.PopulateViaConverter(item, reader, serializer);
 				// Loaded items are marked unchanged after population, overriding any state set
 				// while populating.
@@ -48,7 +48,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 				if (reader.TokenType == JsonToken.EndObject) reader.Read();
 				if (reader.TokenType == JsonToken.EndObject) reader.Read();
 			}
-			return value;
+			return collection;
 		}
 
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
