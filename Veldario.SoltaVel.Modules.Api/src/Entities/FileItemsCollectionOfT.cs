@@ -63,9 +63,8 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
             if (id == null)
             {
-                var generated = idGenerator.GenerateId(value);
-                id = generated;
-                value.RecId = generated;
+                id = idGenerator.GenerateId(value);
+                value.RecId = id;
             }
             
 
