@@ -67,10 +67,10 @@ namespace Veldario.SoltaVel.Modules.Api
         {
             if (ExtensionMethods.IsInConflict(mergeTreeNode))
             {
-                var branchObject = RestoreFileItem(mergeTreeNode.Origin, out var hasOrigin);
+                var originObject = RestoreFileItem(mergeTreeNode.Origin, out var hasOrigin);
                 var remoteObject = RestoreFileItem(mergeTreeNode.Remote, out var hasRemote);
-                var originObject = RestoreFileItem(mergeTreeNode.Branch, out var hasBranch);
-                var nodeObject = ResolveFileItemConflict(mergeTreeNode, parent, hasBranch, originObject, hasOrigin, branchObject, hasRemote, remoteObject);
+                var branchObject = RestoreFileItem(mergeTreeNode.Branch, out var hasBranch);
+                var nodeObject = ResolveFileItemConflict(mergeTreeNode, parent, hasBranch, branchObject, hasOrigin, originObject, hasRemote, remoteObject);
 
                 // The signature is computed over exactly these bytes, so the stored JSON and its
                 // signature stay consistent.
