@@ -80,8 +80,8 @@ namespace Veldario.SoltaVel.Modules.Api
                     new NewMergeTreeObject(mergeTreeNode.Name, bytes), parent);
 
                 // Constructing the node attaches the signature beside the result, under the
-                // parent's signature folder. The variable itself is not read afterwards.
-                var resultSignature = new MergeResultTreeNode(
+                // parent's signature folder.
+                new MergeResultTreeNode(
                     new NewMergeTreeObject(mergeTreeNode.Name, 
                         signCryptography.Sign(new ByteArrayStreamSource(bytes))), parent.SignatureFolder);
                 return result;
@@ -90,7 +90,7 @@ namespace Veldario.SoltaVel.Modules.Api
 
             var resolvedNode = SimpleMerger.Instance.ResolveConflict(mergeTreeNode, parent);
             // The signature folder is merged alongside the node so that both trees stay in step.
-            var resolvedSignature = SimpleMerger.Instance.ResolveConflict(mergeTreeNode.SignatureFolder, parent.SignatureFolder);
+            SimpleMerger.Instance.ResolveConflict(mergeTreeNode.SignatureFolder, parent.SignatureFolder);
 
             return resolvedNode;
         }
@@ -104,8 +104,7 @@ namespace Veldario.SoltaVel.Modules.Api
         protected virtual T ResolveFileItemConflict(IMergeTreeNode mergeTreeNode, IMergeResultTreeNode parent, bool hasBranch, T branch, bool hasOrigin, T origin, bool hasRemote, T remote)
         {
             var resolver = container.Resolve<Veldario.SoltaVel.Api.Merge.IConflictResolver<T>>();
-            var nodeObject = resolver.Resolve(hasBranch, branch, hasOrigin, origin, hasRemote, remote);
-            return nodeObject;
+            return resolver.Resolve(hasBranch, branch, hasOrigin, origin, hasRemote, remote);
         }
 
         /// <summary>
@@ -190,7 +189,7 @@ namespace Veldario.SoltaVel.Modules.Api
                     using (var stream = mergeTreeObject.GetStream())
                     {
                         if (stream == null) return null;
-                        var result = (FileItem) CreateItem();
+                        var result = CreateItem();
                         result.PopulateViaConverter(stream, new JsonSerializerSettings());
                         return (T) result;
                     }
