@@ -44,9 +44,9 @@ namespace Veldario.SoltaVel.Modules.Api
         public static byte[] MD5(Stream stream)
         {
             // Despite the method name, the hash is SHA-1, so the result is 20 bytes.
-            using (var md5 = new SHA1Managed())
+            using (var sha1 = new SHA1Managed())
             {
-                return md5.ComputeHash(stream);
+                return sha1.ComputeHash(stream);
             }
         }
 
@@ -55,9 +55,9 @@ namespace Veldario.SoltaVel.Modules.Api
         /// </summary>
         public static byte[] MD5(byte[] bytes)
         {
-            using (var md5 = new SHA1Managed())
+            using (var sha1 = new SHA1Managed())
             {
-                return md5.ComputeHash(bytes);
+                return sha1.ComputeHash(bytes);
             }
         }
     }
