@@ -36,13 +36,13 @@ namespace Veldario.SoltaVel.Modules.Api
         protected override Component ResolveFileItemConflict(IMergeTreeNode mergeTreeNode, IMergeResultTreeNode parent, bool hasBranch, Component branch, bool hasOrigin, Component origin, bool hasRemote,
             Component remote)
         {
-            Component nnn = null;
-            if (remote != null) nnn = remote;
-            else if (branch != null) nnn = branch;
-            else if (origin != null) nnn = origin;
+            Component template = null;
+            if (remote != null) template = remote;
+            else if (branch != null) template = branch;
+            else if (origin != null) template = origin;
 
             // All three sides null means there is nothing to merge.
-            if (nnn == null)
+            if (template == null)
             {
                 throw new ArgumentNullException();
             }
@@ -50,13 +50,13 @@ namespace Veldario.SoltaVel.Modules.Api
 
             // With no Data there is nothing to resolve. Only RecId and ComponentTypeId are kept,
             // and FileId is left unset.
-            if (nnn.Data == null)
+            if (template.Data == null)
             {
                 return new Component()
                 {
-                    RecId = nnn.RecId,
+                    RecId = template.RecId,
                     Data = null,
-                    ComponentTypeId = nnn.ComponentTypeId
+                    ComponentTypeId = template.ComponentTypeId
                 };
             }
             else
@@ -64,20 +64,19 @@ namespace Veldario.SoltaVel.Modules.Api
                 
                 // Needs a registered IConflictResolver<T> for every Data type. Otherwise Autofac
                 // throws when resolving.
-                var resolverValueType = typeof(IConflictResolver<>).MakeGenericType(nnn.Data.GetType());
+                var resolverValueType = typeof(IConflictResolver<>).MakeGenericType(template.Data.GetType());
                 var resolver = (Veldario.SoltaVel.Api.Merge.IConflictResolver) container.Resolve(resolverValueType);
                
                 
-                var mergeResult = new Component()
+                return new Component()
                 {
-                    FileId = nnn.FileId,
-                    RecId = nnn.RecId,
+                    FileId = template.FileId,
+                    RecId = template.RecId,
 
                     Data = resolver.Resolve(hasBranch, branch != null ? branch.Data : null, hasOrigin,
                         origin != null ? origin.Data : null, hasRemote, remote != null ? remote.Data : null),
-                    ComponentTypeId = nnn.ComponentTypeId
+                    ComponentTypeId = template.ComponentTypeId
                 };
-                return mergeResult;
             }
         }
     }
