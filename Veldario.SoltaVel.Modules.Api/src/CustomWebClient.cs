@@ -19,10 +19,10 @@ namespace Veldario.SoltaVel.Modules.Api
 
         protected override WebRequest GetWebRequest(System.Uri uri)
         {
-            WebRequest lWebRequest = base.GetWebRequest(uri);
+            WebRequest request = base.GetWebRequest(uri);
             // Replaces the request's 100-second default. It applies to synchronous calls only.
-            lWebRequest.Timeout = _timeout;
-            return lWebRequest;
+            request.Timeout = _timeout;
+            return request;
         }
     }
 }
