@@ -36,23 +36,23 @@ namespace Veldario.SoltaVel.Modules.Api
 
             // The open generic is closed over the resolved type, so only an IModuleConfigProvider
             // registered for exactly that type is found.
-            Type configTypeType = typeof (IModuleConfigProvider<>);
+            Type openProviderType = typeof (IModuleConfigProvider<>);
 
-            Type configType = configTypeType.MakeGenericType(type);
-            object provider = context.ResolveOptional(configType);
+            Type providerType = openProviderType.MakeGenericType(type);
+            object provider = context.ResolveOptional(providerType);
             if (provider == null)
             {
                 Logger.Warn("Can't resolver IModuleConfigProvider<> for type {0}", type);
                 return;
             }
 
-            PropertyDescriptorCollection providerProperties = TypeDescriptor.GetProperties(configType);
+            PropertyDescriptorCollection providerProperties = TypeDescriptor.GetProperties(providerType);
 
             // The lookup ignores case, so "config" also matches.
             PropertyDescriptor providerConfigProperty = providerProperties.Find("Config", true);
             if (providerConfigProperty == null)
             {
-                Logger.Warn("Can't get 'Config' property from config provider of type {0}.", configType);
+                Logger.Warn("Can't get 'Config' property from config provider of type {0}.", providerType);
                 return;
             }
 
