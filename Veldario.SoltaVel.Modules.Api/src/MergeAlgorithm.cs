@@ -13,44 +13,44 @@ namespace Veldario.SoltaVel.Modules.Api
         /// </summary>
         public static void MergeIndices<T>(IEnumerable<T> entries, Func<T, string> key, IEnumerable<T> indexEntries, Action<T, T> onMatch, Action<T> newValue, Action<T> oldValue)
         {
-            var en1 = entries.OrderBy(key).GetEnumerator();
-            var en2 = indexEntries.OrderBy(key).GetEnumerator();
-            var c1 = en1.MoveNext();
-            var c2 = en2.MoveNext();
-            while (c1 && c2)
+            var entriesEnumerator = entries.OrderBy(key).GetEnumerator();
+            var indexEnumerator = indexEntries.OrderBy(key).GetEnumerator();
+            var hasEntry = entriesEnumerator.MoveNext();
+            var hasIndexEntry = indexEnumerator.MoveNext();
+            while (hasEntry && hasIndexEntry)
             {
                 // This comparison is culture-sensitive, while OrderBy uses the default comparer.
                 // The two must agree for the walk to pair keys correctly.
-                var compare = string.Compare(key(en1.Current), key(en2.Current));
+                var compare = string.Compare(key(entriesEnumerator.Current), key(indexEnumerator.Current));
                 if (compare == 0)
                 {
                     // A match advances both sides. If one side repeats a key, only the first copy
                     // pairs, and the rest are reported as new or old.
-                    onMatch(en1.Current, en2.Current);
-                    c1 = en1.MoveNext();
-                    c2 = en2.MoveNext();
+                    onMatch(entriesEnumerator.Current, indexEnumerator.Current);
+                    hasEntry = entriesEnumerator.MoveNext();
+                    hasIndexEntry = indexEnumerator.MoveNext();
                 }
                 else if (compare < 0)
                 {
-                    newValue(en1.Current);
-                    c1 = en1.MoveNext();
+                    newValue(entriesEnumerator.Current);
+                    hasEntry = entriesEnumerator.MoveNext();
                 }
                 else
                 {
-                    oldValue(en2.Current);
-                    c2 = en2.MoveNext();
+                    oldValue(indexEnumerator.Current);
+                    hasIndexEntry = indexEnumerator.MoveNext();
                 }
             }
             // Whatever is left after one side runs out exists only on that side.
-            while (c1)
+            while (hasEntry)
             {
-                newValue(en1.Current);
-                c1 = en1.MoveNext();
+                newValue(entriesEnumerator.Current);
+                hasEntry = entriesEnumerator.MoveNext();
             }
-            while (c2)
+            while (hasIndexEntry)
             {
-                oldValue(en2.Current);
-                c2 = en2.MoveNext();
+                oldValue(indexEnumerator.Current);
+                hasIndexEntry = indexEnumerator.MoveNext();
             }
         }
 
