@@ -34,29 +34,27 @@ namespace Veldario.SoltaVel.Modules.Api
         /// </summary>
         public void UpdateOnSuccess(IPreconfigurationStepBase step)
         {
-            var recoNewEntryStepInfo = StepInfoFromStep(step);
-            recoNewEntryStepInfo.PerformedWithSuccess = true;
-            PreconfigurationStepInfos.Add(recoNewEntryStepInfo);
+            var stepInfo = StepInfoFromStep(step);
+            stepInfo.PerformedWithSuccess = true;
+            PreconfigurationStepInfos.Add(stepInfo);
         }
 
         public void UpdateOnFailure(IPreconfigurationStepBase step, Exception ex)
         {
-            var recoNewEntryStepInfo = StepInfoFromStep(step);
-            recoNewEntryStepInfo.PerformedWithSuccess = false;
-            recoNewEntryStepInfo.Exception = ex;
-            PreconfigurationStepInfos.Add(recoNewEntryStepInfo);
+            var stepInfo = StepInfoFromStep(step);
+            stepInfo.PerformedWithSuccess = false;
+            stepInfo.Exception = ex;
+            PreconfigurationStepInfos.Add(stepInfo);
         }
 
         private static PreconfigurationStepInfo StepInfoFromStep (IPreconfigurationStepBase step)
         {
-            var recoNewEntryStepInfo = new PreconfigurationStepInfo
+            return new PreconfigurationStepInfo
             {
                 RecId = step.RecId,
                 Version = step.Version,
                 LastAttemptDate = DateTime.Now
             };
-
-            return recoNewEntryStepInfo;
         }
     }
 }
