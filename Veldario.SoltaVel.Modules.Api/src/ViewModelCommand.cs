@@ -17,42 +17,42 @@ namespace Veldario.SoltaVel.Modules.Api
 		/// </summary>
 		protected ViewModelCommand()
 		{
-			Task.Delay(TimeSpan.FromSeconds(1)).ContinueWith(t2 => ResetCanExecute(),
+			Task.Delay(TimeSpan.FromSeconds(1)).ContinueWith(task => ResetCanExecute(),
 				SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default);
 		}
 
 		private void ResetCanExecute()
 		{
-			EventHandler can = co;
-			if (can != null)
+			EventHandler handler = canExecuteChanged;
+			if (handler != null)
 			{
-				can(this, new EventArgs());
+				handler(this, new EventArgs());
 			}
 		}
 
-		private EventHandler co;
+		private EventHandler canExecuteChanged;
 
 		public event EventHandler CanExecuteChanged
 		{
 			add
 			{
-				EventHandler original, value2;
+				EventHandler original, updated;
 				// Lock-free subscribe: retry until no other thread replaced the handler list
 				// between the read and the swap.
 				do
 				{
-					original = co;
-					value2 = (EventHandler)Delegate.Combine(original, value);
-				} while (original != Interlocked.CompareExchange(ref co, value2, original));
+					original = canExecuteChanged;
+					updated = (EventHandler)Delegate.Combine(original, value);
+				} while (original != Interlocked.CompareExchange(ref canExecuteChanged, updated, original));
 			}
 			remove
 			{
-				EventHandler original, value2;
+				EventHandler original, updated;
 				do
 				{
-					original = co;
-					value2 = (EventHandler)Delegate.Remove(original, value);
-				} while (original != Interlocked.CompareExchange(ref co, value2, original));
+					original = canExecuteChanged;
+					updated = (EventHandler)Delegate.Remove(original, value);
+				} while (original != Interlocked.CompareExchange(ref canExecuteChanged, updated, original));
 			}
 		}
 	}
