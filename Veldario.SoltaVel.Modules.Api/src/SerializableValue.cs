@@ -97,9 +97,9 @@ namespace Veldario.SoltaVel.Modules.Api
             return Equals(left, right);
         }
 
-        public static bool operator ==(T right, SerializableValue<T> left)
+        public static bool operator ==(T left, SerializableValue<T> right)
         {
-            return Equals(left, right);
+            return Equals(right, left);
         }
 
         public static bool operator ==(SerializableValue<T> left, T right)
@@ -129,9 +129,9 @@ namespace Veldario.SoltaVel.Modules.Api
             return !Equals(left, right);
         }
 
-        public static bool operator !=(T right, SerializableValue<T> left)
+        public static bool operator !=(T left, SerializableValue<T> right)
         {
-            return !Equals(left, right);
+            return !Equals(right, left);
         }
 
         public static bool operator !=(SerializableValue<T> left, T right)
@@ -147,8 +147,8 @@ namespace Veldario.SoltaVel.Modules.Api
             // of the same content.
             if (typeof(T).IsAssignableFrom(obj.GetType()))
             {
-                var v2 = (T) obj;
-                return EqualityComparer<T>.Default.Equals(Value, v2);
+                var otherValue = (T) obj;
+                return EqualityComparer<T>.Default.Equals(Value, otherValue);
             }
             if (obj.GetType() != this.GetType()) return false;
             return Equals((SerializableValue<T>)obj);
