@@ -7,18 +7,18 @@ namespace Veldario.SoltaVel.Modules.Api
 	/// Wraps a conversion delegate together with a lazily resolved index; the index is created only
 	/// on the first read of IndexDocument or Index.
 	/// </summary>
-	public class DocumentConverter<SOURCE, DOCUMENT> : IDocumentConverter<SOURCE, DOCUMENT> where DOCUMENT : ISearchDocument
+	public class DocumentConverter<TSource, TDocument> : IDocumentConverter<TSource, TDocument> where TDocument : ISearchDocument
 	{
-		private readonly Func<SOURCE, DOCUMENT> func;
-		private readonly Lazy<IIndexDocument<SOURCE, DOCUMENT>> indexDocument;
+		private readonly Func<TSource, TDocument> func;
+		private readonly Lazy<IIndexDocument<TSource, TDocument>> indexDocument;
 
-		public DocumentConverter(Func<SOURCE, DOCUMENT> func, Lazy<IIndexDocument<SOURCE, DOCUMENT>> indexDocument)
+		public DocumentConverter(Func<TSource, TDocument> func, Lazy<IIndexDocument<TSource, TDocument>> indexDocument)
 		{
 			this.func = func;
 			this.indexDocument = indexDocument;
 		}
 
-		public DOCUMENT Convert(SOURCE source)
+		public TDocument Convert(TSource source)
 		{
 			return func(source);
 		}
@@ -30,15 +30,15 @@ namespace Veldario.SoltaVel.Modules.Api
 			return func.ToString();
 		}
 
-		public IIndexDocument<SOURCE, DOCUMENT> IndexDocument
+		public IIndexDocument<TSource, TDocument> IndexDocument
 		{
 			get { return indexDocument.Value; }
 		}
 
 		/// <summary>
-		/// Exposes the same lazily created index through the narrower IIndex&lt;SOURCE&gt; view.
+		/// Exposes the same lazily created index through the narrower IIndex&lt;TSource&gt; view.
 		/// </summary>
-		public IIndex<SOURCE> Index
+		public IIndex<TSource> Index
 		{
 			get { return IndexDocument; }
 		}
