@@ -18,8 +18,8 @@ namespace Veldario.SoltaVel.Modules.Api
         /// </summary>
         string ComputeVersionId(IStreamSource bytes);
 
-        void CreateEntry(string entryId, IStreamSource getBytes);
-        void UpdateEntry(string entryId, IStreamSource getBytes);
+        void CreateEntry(string entryId, IStreamSource content);
+        void UpdateEntry(string entryId, IStreamSource content);
         void RemoveEntry(string entryId);
         
         /// <summary>
@@ -60,6 +60,6 @@ namespace Veldario.SoltaVel.Modules.Api
         IEnumerable<IFileRepositoryEntryChange> GetEntriesAtRevision(string newRevision);
         FileRepositoryHistoryRecord GetRevisionInfo(string revisionId);
 
-        IEnumerable<IEntryHistoryRecord> GetEntryHistory(string combine);
+        IEnumerable<IEntryHistoryRecord> GetEntryHistory(string entryId);
     }
 }

@@ -66,9 +66,9 @@ namespace Veldario.Example.Host
 
         public string ComputeVersionId(IStreamSource bytes) => InMemoryFileRepository.VersionIdOf(bytes.GetBytes());
 
-        public void CreateEntry(string entryId, IStreamSource getBytes) => Write(entryId, getBytes.GetBytes());
+        public void CreateEntry(string entryId, IStreamSource content) => Write(entryId, content.GetBytes());
 
-        public void UpdateEntry(string entryId, IStreamSource getBytes) => Write(entryId, getBytes.GetBytes());
+        public void UpdateEntry(string entryId, IStreamSource content) => Write(entryId, content.GetBytes());
 
         public void RemoveEntry(string entryId)
         {
@@ -131,7 +131,7 @@ namespace Veldario.Example.Host
         public string GetRemoteRevisionByInstanceId(string instanceId) => null;
 
         /// <summary>The entry's history from the head: a record per commit that changed it (VersionId null where it was deleted), its parent the next older one.</summary>
-        public IEnumerable<IEntryHistoryRecord> GetEntryHistory(string combine) => EntryHistory(head, combine);
+        public IEnumerable<IEntryHistoryRecord> GetEntryHistory(string entryId) => EntryHistory(head, entryId);
 
         public void Dispose()
         {
