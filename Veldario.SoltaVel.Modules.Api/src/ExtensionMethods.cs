@@ -6,7 +6,6 @@ namespace Veldario.SoltaVel.Modules.Api
 	using System.Linq;
     using System.IO;
 	using Newtonsoft.Json.Linq;
-	using ASP = System.Runtime.Serialization;
     using Veldario.SoltaVel.Modules.Api.Entities;
     using NHibernate;
 
