@@ -26,8 +26,7 @@ namespace Veldario.SoltaVel.Modules.Api
 		public static FileTemplateComponent BuildFileTemplateComponent( this IFileComponent container )
 		{
 			string componentId = System.Guid.NewGuid().ToString();
-			FileTemplateComponent component = container.BuildFileTemplateComponent(componentId);
-			return component;
+			return container.BuildFileTemplateComponent(componentId);
 		}
 
 		/// <summary>
