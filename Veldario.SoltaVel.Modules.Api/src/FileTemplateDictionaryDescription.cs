@@ -13,16 +13,16 @@ namespace Veldario.SoltaVel.Modules.Api
     {
         private readonly Func<ISynchronizer<FileTemplate>> synchronizerFactory;
         private readonly Func<IRepoSync<FileTemplate>> repoSyncFactory;
-        private readonly Func<IDictionary<string, string>, IDictionaryResponse<FileTemplate>> func;
+        private readonly Func<IDictionary<string, string>, IDictionaryResponse<FileTemplate>> responseFactory;
 
         public FileTemplateDictionaryDescription(
             Func<ISynchronizer<FileTemplate>> synchronizerFactory,
             Func<IRepoSync<FileTemplate>> repoSyncFactory,
-            Func<IDictionary<string, string>, IDictionaryResponse<FileTemplate>> func)
+            Func<IDictionary<string, string>, IDictionaryResponse<FileTemplate>> responseFactory)
         {
             this.synchronizerFactory = synchronizerFactory;
             this.repoSyncFactory = repoSyncFactory;
-            this.func = func;
+            this.responseFactory = responseFactory;
 
             // The full type name serves as the identifier, so it changes if the class is renamed
             // or moved.
@@ -76,7 +76,7 @@ namespace Veldario.SoltaVel.Modules.Api
             // Answers only requests for the FileTemplate type name and returns null for any other,
             // so several descriptions can be asked in turn.
             if (Type.Name == typeName)
-                return func.Invoke(queries);
+                return responseFactory.Invoke(queries);
             return null;
         }
 
