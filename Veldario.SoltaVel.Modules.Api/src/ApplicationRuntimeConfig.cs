@@ -85,13 +85,13 @@ namespace Veldario.SoltaVel.Modules.Api
             try
             {
                 stream = System.IO.File.Open(delayFile, FileMode.Create, FileAccess.Write, FileShare.None);
-                using (var reader = new StreamWriter(stream))
+                using (var writer = new StreamWriter(stream))
                 {
                     // Once the writer owns the stream, nulling the local stops the finally block
                     // from disposing it again. The finally disposes it only if the StreamWriter
                     // constructor threw.
                     stream = null;
-                    reader.WriteLine(startfilePath);
+                    writer.WriteLine(startfilePath);
                 }
             }
             finally
