@@ -11,8 +11,8 @@ namespace Veldario.SoltaVel.Modules.Api
     {
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            var pv = value as ISerializableValue;
-            if (pv == null || pv.Value == null)
+            var serializableValue = value as ISerializableValue;
+            if (serializableValue == null || serializableValue.Value == null)
             {
                 writer.WriteNull();
             }
@@ -20,8 +20,8 @@ namespace Veldario.SoltaVel.Modules.Api
             {
                 writer.WriteStartObject();
 
-                writer.WritePropertyName(pv.Key);
-                serializer.Serialize(writer, pv.Value);
+                writer.WritePropertyName(serializableValue.Key);
+                serializer.Serialize(writer, serializableValue.Value);
 
                 writer.WriteEndObject();
             }
