@@ -136,12 +136,12 @@ namespace Veldario.SoltaVel.Modules.Api
 		/// Walks breadth-first from the node upward through Parents. A node reachable by several
 		/// paths is yielded once per path, because visited nodes are not tracked.
 		/// </summary>
-		public static IEnumerable<T> VisitAllNodesByWave<T>(this T values)
+		public static IEnumerable<T> VisitAllNodesByWave<T>(this T node)
 			where T : IDirectedAcyclicGraphNode<T>
 		{
 			var queue = new Queue<T>(16);
-			if(values != null)
-				queue.Enqueue(values);
+			if(node != null)
+				queue.Enqueue(node);
 
 			while (queue.Count > 0)
 			{
