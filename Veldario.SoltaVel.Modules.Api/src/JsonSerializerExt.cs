@@ -38,9 +38,9 @@ namespace Veldario.SoltaVel.Modules.Api
         /// <summary>
         /// Reads the stream as UTF-8 and disposes it together with the reader.
         /// </summary>
-        public static void PopulateViaConverter(this object target, Stream value, JsonSerializerSettings settings)
+        public static void PopulateViaConverter(this object target, Stream stream, JsonSerializerSettings settings)
         {
-            using (var streamReader = new StreamReader(value, Encoding.UTF8))
+            using (var streamReader = new StreamReader(stream, Encoding.UTF8))
             {
                 PopulateViaConverter(target, streamReader, settings);
             }
@@ -50,10 +50,10 @@ namespace Veldario.SoltaVel.Modules.Api
         /// Throws when anything other than a comment follows the object, so trailing text is
         /// rejected.
         /// </summary>
-        public static void PopulateViaConverter(this object target, TextReader sr, JsonSerializerSettings settings)
+        public static void PopulateViaConverter(this object target, TextReader textReader, JsonSerializerSettings settings)
         {
             var serializer = JsonSerializer.Create(settings);
-            using (JsonReader jsonReader = new JsonTextReader(sr))
+            using (JsonReader jsonReader = new JsonTextReader(textReader))
             {
                 PopulateViaConverter(target, jsonReader, serializer);
                 if (jsonReader.Read() && jsonReader.TokenType != JsonToken.Comment)
