@@ -20,10 +20,10 @@ namespace Veldario.SoltaVel.Modules.Api
         IFileRepositoryConnection Connect(string fileId, TimeSpan? timeout = null, bool readOnly = false);
         IDictionary<string, IFileRepositoryInfo> GetStatistic();
         void Clone(string fileId, string instanceId);
-        void CreateFile(string generateFileId);
-        bool ExistFile(string generateFileId);
+        void CreateFile(string fileId);
+        bool ExistFile(string fileId);
         void DeleteFiles(IEnumerable<File> files);
-        void DeleteFile(string generateFileId);
+        void DeleteFile(string fileId);
 
         IEnumerable<IFileRepositoryEntry> GetEntries(string recId, string name);
         IStreamSource GetEntryContent(string fileId, string fullEntryId, string entryRevisionId);

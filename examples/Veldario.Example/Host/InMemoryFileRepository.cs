@@ -120,19 +120,19 @@ namespace Veldario.Example.Host
 
         public void Clone(string fileId, string instanceId) => throw new NotSupportedException("The in-memory store has no remotes to clone from.");
 
-        public void CreateFile(string generateFileId)
+        public void CreateFile(string fileId)
         {
-            if (!files.TryAdd(generateFileId, new List<InMemoryCommit>())) throw new ArgumentException("Дело уже есть: " + generateFileId);
+            if (!files.TryAdd(fileId, new List<InMemoryCommit>())) throw new ArgumentException("Дело уже есть: " + fileId);
         }
 
-        public bool ExistFile(string generateFileId) => files.ContainsKey(generateFileId);
+        public bool ExistFile(string fileId) => files.ContainsKey(fileId);
 
         public void DeleteFiles(IEnumerable<File> deleted)
         {
             foreach (var file in deleted) DeleteFile(file.RecID);
         }
 
-        public void DeleteFile(string generateFileId) => files.TryRemove(generateFileId, out _);
+        public void DeleteFile(string fileId) => files.TryRemove(fileId, out _);
 
         /// <summary>The entries of one folder at the newest revision, named without the folder.</summary>
         public IEnumerable<IFileRepositoryEntry> GetEntries(string recId, string name)
