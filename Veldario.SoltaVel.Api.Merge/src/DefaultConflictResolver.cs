@@ -49,8 +49,7 @@ namespace Veldario.SoltaVel.Api.Merge
                     dialog.ShowDialog();
                     // The cast throws if the dialog's selection is not a T, and a null selection
                     // fails for value types.
-                    var selected = (T)dialog.SelectedItem;
-                    return selected;
+                    return (T)dialog.SelectedItem;
                 case ConflictResolverBehaviour.TakeBranch:
                     if (hasBranch) return branch;
                     if (hasRemote) return remote;

@@ -25,12 +25,11 @@ namespace Veldario.SoltaVel.Api.Merge
 
             // Builds a property resolver closed over the property's type, passing the PropertyInfo
             // as a typed constructor argument.
-            builder.Register<Func<PropertyInfo, IPropertyConflictResolver>>(c => (PropertyInfo s) =>
+            builder.Register<Func<PropertyInfo, IPropertyConflictResolver>>(c => (PropertyInfo property) =>
             {
                 try
                 {
-                    var rslv = c.Resolve(typeof (PropertyConflictResolver<>).MakeGenericType(s.PropertyType), TypedParameter.From(s));
-                    return (IPropertyConflictResolver) rslv;
+                    return (IPropertyConflictResolver) c.Resolve(typeof (PropertyConflictResolver<>).MakeGenericType(property.PropertyType), TypedParameter.From(property));
                 }
                 catch (DependencyResolutionException)
                 {
@@ -40,10 +39,9 @@ namespace Veldario.SoltaVel.Api.Merge
             });
 
             // Same as above for fields, closing over the field type.
-            builder.Register<Func<FieldInfo, IPropertyConflictResolver>>(c => (FieldInfo s) =>
+            builder.Register<Func<FieldInfo, IPropertyConflictResolver>>(c => (FieldInfo field) =>
             {
-                var rslv = c.Resolve(typeof (FieldConflictResolver<>).MakeGenericType(s.FieldType), TypedParameter.From(s));
-                return (IPropertyConflictResolver) rslv;
+                return (IPropertyConflictResolver) c.Resolve(typeof (FieldConflictResolver<>).MakeGenericType(field.FieldType), TypedParameter.From(field));
             });
 
             // Singleton per closed T, so every member of one type shares a resolver and the shared
