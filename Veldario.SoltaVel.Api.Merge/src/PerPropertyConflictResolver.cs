@@ -31,18 +31,18 @@ namespace Veldario.SoltaVel.Api.Merge
                 }
             }
             var fields = typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public);
-            foreach (FieldInfo p in fields.Where(x => FilterProperty(x)))
+            foreach (FieldInfo field in fields.Where(x => FilterProperty(x)))
             {
-                resolvers.Add(fieldFactory.Invoke(p));
+                resolvers.Add(fieldFactory.Invoke(field));
             }
         }
 
         /// <summary>
         /// Members marked JsonIgnore are left out of the merge as well as out of serialization.
         /// </summary>
-        private bool FilterProperty(MemberInfo propertyInfo)
+        private bool FilterProperty(MemberInfo member)
         {
-            if (Attribute.IsDefined(propertyInfo, typeof (JsonIgnoreAttribute))) return false;
+            if (Attribute.IsDefined(member, typeof (JsonIgnoreAttribute))) return false;
             return true;
         }
 

@@ -31,11 +31,11 @@ namespace Veldario.SoltaVel.Api.Merge
         /// Any getter exception is swallowed and read as default(P), which may then look equal to
         /// other default values.
         /// </summary>
-        public P TryGetValue(object branch)
+        public P TryGetValue(object source)
         {
             try
             {
-               return (P) property.GetValue(branch); 
+               return (P) property.GetValue(source); 
             }
             catch (Exception)
             {
