@@ -181,7 +181,7 @@ namespace Veldario.AttributeSource.Json
                 writer.WritePropertyName("values");
 
                 writer.WriteStartArray();
-                foreach (UnknownValueContainer value in (System.Collections.IEnumerable)item.Value)
+                foreach (UnknownValueContainer value in item.Value)
                 {
                     writer.WriteStartObject();
                     writer.WritePropertyName(value.Key);
