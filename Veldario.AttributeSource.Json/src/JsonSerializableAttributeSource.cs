@@ -18,7 +18,7 @@ namespace Veldario.AttributeSource.Json
         private readonly List<JsonSerializableAttributeSourceByType> attributeLists = new List<JsonSerializableAttributeSourceByType>();
         private readonly Dictionary<string, JsonSerializableAttributeSourceByType> map = new Dictionary<string, JsonSerializableAttributeSourceByType>();
         private readonly Dictionary<string, JsonSerializableAttributeSourceByType> unknowns = new Dictionary<string, JsonSerializableAttributeSourceByType>();
-        private NotifyCollectionChangedEventHandler _collectionChaged;
+        private NotifyCollectionChangedEventHandler _collectionChanged;
         private IAttributeSource _parent;
 
         public JsonSerializableAttributeSource(IAttributeResolver attributeResolver)
@@ -355,7 +355,7 @@ namespace Veldario.AttributeSource.Json
 
         protected virtual void RaiseCollectionChanged()
         {
-            NotifyCollectionChangedEventHandler handler = _collectionChaged;
+            NotifyCollectionChangedEventHandler handler = _collectionChanged;
             if (handler != null)
             {
                 handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
@@ -380,25 +380,25 @@ namespace Veldario.AttributeSource.Json
         {
             add
             {
-                NotifyCollectionChangedEventHandler handler2;
-                var handler = _collectionChaged;
+                NotifyCollectionChangedEventHandler expected;
+                var handler = _collectionChanged;
                 do
                 {
-                    handler2 = handler;
-                    var handler3 = (NotifyCollectionChangedEventHandler)Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _collectionChaged, handler3, handler2);
-                } while (handler != handler2);
+                    expected = handler;
+                    var updated = (NotifyCollectionChangedEventHandler)Delegate.Combine(expected, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _collectionChanged, updated, expected);
+                } while (handler != expected);
             }
             remove
             {
-                NotifyCollectionChangedEventHandler handler2;
-                var handler = _collectionChaged;
+                NotifyCollectionChangedEventHandler expected;
+                var handler = _collectionChanged;
                 do
                 {
-                    handler2 = handler;
-                    var handler3 = (NotifyCollectionChangedEventHandler)Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _collectionChaged, handler3, handler2);
-                } while (handler != handler2);
+                    expected = handler;
+                    var updated = (NotifyCollectionChangedEventHandler)Delegate.Remove(expected, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _collectionChanged, updated, expected);
+                } while (handler != expected);
             }
         }
         public static bool operator ==(JsonSerializableAttributeSource left, JsonSerializableAttributeSource right)
