@@ -27,11 +27,11 @@
                 return GetType(key);
             }
 
-            private Type GetType(string type)
+            private Type GetType(string typeName)
             {
-                if (string.IsNullOrEmpty(type))
+                if (string.IsNullOrEmpty(typeName))
                     return null;
-                return Type.GetType(type);
+                return Type.GetType(typeName);
             }
 
             public virtual string GetCollectionKey(Type type)

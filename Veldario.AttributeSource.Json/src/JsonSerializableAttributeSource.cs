@@ -120,9 +120,9 @@ namespace Veldario.AttributeSource.Json
         /// <param name="values"></param>
         public void OverrideAttributes<T>(IEnumerable<T> values)
         {
-            JsonSerializableAttributeSourceByType<T> implementations =
+            JsonSerializableAttributeSourceByType<T> byType =
                 (JsonSerializableAttributeSourceByType<T>)this.EnsureSourceByType(typeof(T));
-            implementations.OverrideAttributes(values);
+            byType.OverrideAttributes(values);
             this.RaiseCollectionChanged();
         }
 
