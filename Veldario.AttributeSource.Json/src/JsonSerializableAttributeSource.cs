@@ -42,8 +42,7 @@ namespace Veldario.AttributeSource.Json
         {
             foreach (var attributeList in attributes.attributeLists)
             {
-                var copy = this.EnsureSourceByType(attributeList.Type);
-                copy.CopyFrom(attributeList);
+                this.EnsureSourceByType(attributeList.Type).CopyFrom(attributeList);
             }
             foreach (var attributeList in attributes.unknowns)
             {
