@@ -6,7 +6,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 	public class AddParticipantModifiedViewModel
 	{
 		private readonly Modification modification;
-		private readonly ParticipantModifyAttribute attachmentModAttribute;
+		private readonly ParticipantModifyAttribute participantModifyAttribute;
 		private readonly string caption = "Добавлен участник к делу";
 
 		/// <summary>
@@ -16,7 +16,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		public AddParticipantModifiedViewModel(Modification modification, string Caption = null)
 		{
 			this.modification = modification;
-			attachmentModAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
+			participantModifyAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
 			if (Caption != null) caption = Caption;
 		}
 
@@ -28,7 +28,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		public string UserName
 		{
 			// Null when the stored data does not hold participant details.
-			get { return attachmentModAttribute == null ? null : attachmentModAttribute.UserName; }
+			get { return participantModifyAttribute == null ? null : participantModifyAttribute.UserName; }
 		}
 	}
 }

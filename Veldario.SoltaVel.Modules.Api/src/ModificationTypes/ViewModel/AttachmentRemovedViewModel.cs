@@ -58,8 +58,8 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
         private void ExecuteRestoreCommand()
         {
 
-            var Name = attachmentAddAttribute.Name;
-            IEnumerable<FileItemHistory> history = file.GetAttachments().GetHistory(Name);
+            var name = attachmentAddAttribute.Name;
+            IEnumerable<FileItemHistory> history = file.GetAttachments().GetHistory(name);
 
             FileItemHistory lastAttachmentVersion =
                 history.FirstOrDefault(x => !string.IsNullOrEmpty(x.VersionId));
@@ -69,8 +69,8 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
             {
                 // Reuses an attachment still present under this name, otherwise creates a new
                 // entry for it.
-                Attachment attachment = file.GetAttachmentById(Name) ?? 
-                    file.GetAttachments().Ensure<Attachment>(Name);
+                Attachment attachment = file.GetAttachmentById(name) ?? 
+                    file.GetAttachments().Ensure<Attachment>(name);
 
                 // The version stream is copied fully into memory and closed before the bytes are
                 // assigned, so the attachment does not depend on an open stream.
@@ -78,7 +78,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
                 {
                     using (
                         Stream stream =
-                            file.GetAttachments().GetEntryContent(Name, lastAttachmentVersion.VersionId).GetStream())
+                            file.GetAttachments().GetEntryContent(name, lastAttachmentVersion.VersionId).GetStream())
                         stream.CopyTo(ms);
 
                     attachment.Bytes = new ByteArrayStreamSource(ms.ToArray());
@@ -90,7 +90,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 
                 // The restore is logged as a normal attachment addition under the attachment's
                 // full entry id, before the commit saves it.
-                file.LogRecord[file.GetAttachments().GetFullEntryId(Name)].Add(new AttachmentAdd().Create(Name));
+                file.LogRecord[file.GetAttachments().GetFullEntryId(name)].Add(new AttachmentAdd().Create(name));
                 
                 file.CommitChanges();
             }

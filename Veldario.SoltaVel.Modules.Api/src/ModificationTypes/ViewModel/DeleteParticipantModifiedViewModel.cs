@@ -6,7 +6,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 	public class DeleteParticipantModifiedViewModel
 	{
 		private readonly Modification modification;
-		private readonly ParticipantModifyAttribute attachmentModAttribute;
+		private readonly ParticipantModifyAttribute participantModifyAttribute;
 		private readonly string caption = "Удален участник из дела";
 
 		/// <summary>
@@ -15,7 +15,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		public DeleteParticipantModifiedViewModel(Modification modification, string Caption = null)
 		{
 			this.modification = modification;
-			attachmentModAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
+			participantModifyAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
 			if (Caption != null) caption = Caption;
 		}
 
@@ -27,7 +27,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		public string UserName
 		{
 			// Null when the stored data holds no participant details.
-			get { return attachmentModAttribute == null ? null : attachmentModAttribute.UserName; }
+			get { return participantModifyAttribute == null ? null : participantModifyAttribute.UserName; }
 		}
 	}
 }

@@ -6,17 +6,17 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
     public class TaskRemovedViewModel
     {
         private readonly Modification modification;
-        private RemovedTaskAttribute taskCreated;
+        private RemovedTaskAttribute taskRemoved;
 
         public TaskRemovedViewModel(Modification modification)
         {
             this.modification = modification;
-            taskCreated = modification.Data.GetValueAs<RemovedTaskAttribute>();
+            taskRemoved = modification.Data.GetValueAs<RemovedTaskAttribute>();
         }
 
         public string Title
         {
-            get { return taskCreated == null ? null : taskCreated.Title; }
+            get { return taskRemoved == null ? null : taskRemoved.Title; }
         }
     }
 }
