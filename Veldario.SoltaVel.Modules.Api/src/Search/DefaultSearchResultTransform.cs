@@ -7,18 +7,18 @@ namespace Veldario.SoltaVel.Modules.Api.Search
     public class DefaultSearchResultTransform<TDocument, TEntity> : ISearchResultTransform<TDocument, TEntity>
         where TDocument : ISearchDocument
     {
-        public DefaultSearchResultTransform(IRepositoryCache<TEntity> fileRepository)
+        public DefaultSearchResultTransform(IRepositoryCache<TEntity> repository)
         {
-            this.fileRepository = fileRepository;
+            this.repository = repository;
         }
 
-        private readonly IRepositoryCache<TEntity> fileRepository;
+        private readonly IRepositoryCache<TEntity> repository;
 
         public TEntity Transform(TDocument doc)
         {
             // What comes back for a RecId the cache does not hold depends on
             // IRepositoryCache.Read.
-            return fileRepository.Read(doc.RecId);
+            return repository.Read(doc.RecId);
         }
     }
 }

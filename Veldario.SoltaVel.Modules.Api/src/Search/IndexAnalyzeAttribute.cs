@@ -9,9 +9,9 @@ namespace Veldario.SoltaVel.Modules.Api.Search
     {
         private readonly IndexAnalyze value;
 
-        public IndexAnalyzeAttribute(IndexAnalyze store)
+        public IndexAnalyzeAttribute(IndexAnalyze value)
         {
-            value = store;
+            this.value = value;
         }
 
         public IndexAnalyze Value => value;

@@ -20,15 +20,15 @@ namespace Veldario.SoltaVel.Modules.Api.Search
             if (file == null) return null;
 
             // Returns null when the component is gone or is not a task component.
-            var c = file.GetComponentById(doc.ComponentId);
-            if (c == null) return null;
+            var component = file.GetComponentById(doc.ComponentId);
+            if (component == null) return null;
 
-            var taskComponent = c.FileComponent as ITaskComponent;
+            var taskComponent = component.FileComponent as ITaskComponent;
             // Builds a view model for every task in the component and returns the one whose
             // FullRecId matches. It returns null when none matches.
             if (taskComponent != null)
-                return taskComponent.GetTasks(c)
-                    .Select(item => taskComponent.GetTaskViewModel(c, item))
+                return taskComponent.GetTasks(component)
+                    .Select(item => taskComponent.GetTaskViewModel(component, item))
                     .FirstOrDefault(x => x.FullRecId == doc.ComponentElementViewModelFullRecId);
             return null;
         }
