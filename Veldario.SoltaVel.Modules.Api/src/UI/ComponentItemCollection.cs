@@ -41,16 +41,16 @@ namespace Veldario.SoltaVel.Modules.Api.UI
 
             private IEnumerable<FileItemViewModelBase> GetAttachmentViewModels()
             {
-                var atachCmps = _component.FileComponent as IAttachmentComponent;
+                var attachmentComponent = _component.FileComponent as IAttachmentComponent;
                 // A plugin that is not an attachment component yields an empty list rather than
                 // null.
-                return atachCmps == null ? new ComponentElementViewModelBase[] {} : atachCmps.GetAttachViewModels(_component);
+                return attachmentComponent == null ? new ComponentElementViewModelBase[] {} : attachmentComponent.GetAttachViewModels(_component);
             }
 
             private IEnumerable<ComponentElementViewModelBase> GetFormViewModels()
             {
-                var formCmps = _component.FileComponent as IFormComponent;
-                return formCmps == null ? new ComponentElementViewModelBase[] { } : formCmps.GetFormViewModels(_component);
+                var formComponent = _component.FileComponent as IFormComponent;
+                return formComponent == null ? new ComponentElementViewModelBase[] { } : formComponent.GetFormViewModels(_component);
             }
 
             private IEnumerable<ComponentElementViewModelBase> GetTaskViewModels()
