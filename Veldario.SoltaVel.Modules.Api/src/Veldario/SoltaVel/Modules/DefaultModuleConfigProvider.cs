@@ -72,16 +72,16 @@ namespace Veldario.SoltaVel.Modules
                     {
                         bytes = File.ReadAllBytes(configFile);
                     }
-                    var config = Decrypt(bytes);
+                    var json = Decrypt(bytes);
                     // A file holding literal null leaves result unset, so a fresh instance is
                     // created and saved below.
-                    if (string.Compare("null", config, StringComparison.InvariantCultureIgnoreCase) != 0)
+                    if (string.Compare("null", json, StringComparison.InvariantCultureIgnoreCase) != 0)
                     {
                         // Populating a factory instance keeps defaults for properties missing from
                         // the file. Replace makes objects and collections from the file replace
                         // the defaults rather than merge into them.
                         result = factory();
-                        JsonConvert.PopulateObject(config, result,
+                        JsonConvert.PopulateObject(json, result,
                             new JsonSerializerSettings
                             {
                                 ObjectCreationHandling =
@@ -130,9 +130,9 @@ namespace Veldario.SoltaVel.Modules
             {
                 Directory.CreateDirectory(configFolder);
             }
-            var serializeObject = JsonConvert.SerializeObject(config, typeof (T), Formatting.Indented,
+            var json = JsonConvert.SerializeObject(config, typeof (T), Formatting.Indented,
                 new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.None});
-            var encrypted = Encrypt(serializeObject);
+            var encrypted = Encrypt(json);
             // Nothing is written when no bytes were produced.
             if (encrypted != null)
             {
@@ -162,13 +162,13 @@ namespace Veldario.SoltaVel.Modules
             return Encoding.UTF8.GetString(bytes);
         }
 
-        private byte[] Encrypt(string serializeObject)
+        private byte[] Encrypt(string json)
         {
-            if (serializeObject == null)
+            if (json == null)
             {
                 return null;
             }
-            var bytes = Encoding.UTF8.GetBytes(serializeObject);
+            var bytes = Encoding.UTF8.GetBytes(json);
             if (bytes == null)
             {
                 return null;
