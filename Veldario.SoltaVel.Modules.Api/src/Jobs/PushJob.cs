@@ -16,14 +16,14 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
         public string[] SendMessagesTo { get; set; }
 
         /// <summary>
-        /// backup becomes the destination user; DestinationInstanceId stays null.
+        /// userId becomes the destination user; DestinationInstanceId stays null.
         /// </summary>
-        public static PushJob ToUser(string fileId, string fileVersion, string backup)
+        public static PushJob ToUser(string fileId, string fileVersion, string userId)
         {
             return new PushJob
                        {
                            FileId = fileId,
-                           DestinationUserId = backup,
+                           DestinationUserId = userId,
                            FileRevision = fileVersion,
                            PerformerId = PushJobPerformer.Id,
                        };

@@ -242,10 +242,10 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 				ApplicationId = instanceId
 			};
 
-			var mes = new Message(typeof(FileChangedAttribute).FullName);
-			mes.Attributes.OverrideAttribute(notification);
+			var message = new Message(typeof(FileChangedAttribute).FullName);
+			message.Attributes.OverrideAttribute(notification);
 
-			return mes;
+			return message;
 		}
 	}
 }
