@@ -21,8 +21,7 @@ namespace Veldario.SoltaVel.Modules.Api.Crypto
             var ordered = _providers.Where(item => item.IsEnabled).OrderBy(item => item.Priority);
             // Taking Last after ascending order picks the highest Priority. With none enabled, an
             // EmptySoapCryptoOVProvider is returned.
-            var result = ordered.Any() ? ordered.Last() : new EmptySoapCryptoOVProvider();
-            return result;
+            return ordered.Any() ? ordered.Last() : new EmptySoapCryptoOVProvider();
         }
     }
 }

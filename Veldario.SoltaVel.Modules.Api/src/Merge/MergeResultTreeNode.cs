@@ -143,12 +143,10 @@ namespace Veldario.SoltaVel.Modules.Api.Merge
 			}
 
 			// The constructor attaches the new node to the parent's signature folder.
-			var node = new MergeResultTreeNode(this.branch, this.parent.SignatureFolder)
+			return new MergeResultTreeNode(this.branch, this.parent.SignatureFolder)
 			{
 				Name = this.Name
 			};
-
-			return node;
 		}
 	}
 }
