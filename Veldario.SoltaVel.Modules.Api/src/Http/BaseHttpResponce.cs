@@ -18,7 +18,6 @@ namespace Veldario.SoltaVel.Modules.Api.Http
         protected BaseHttpResponce()
         {
             // Keeps the text/html default set by the field initializer.
-            this.contentType = this.contentType;
         }
 
         protected BaseHttpResponce(string contentType)

@@ -16,7 +16,7 @@ namespace Veldario.SoltaVel.Modules.Api.Http
 		/// </summary>
 		public override void Contents( Stream stream )
 		{
-			var bytes = File.ReadAllBytes(@path);
+			var bytes = File.ReadAllBytes(path);
 			stream.Write( bytes, 0, bytes.Length );
 		}
 	}
