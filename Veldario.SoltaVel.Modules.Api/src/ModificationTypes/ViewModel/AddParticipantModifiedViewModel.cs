@@ -13,11 +13,11 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		/// Passing a non-null caption replaces the default text; null keeps "Добавлен участник к
 		/// делу".
 		/// </summary>
-		public AddParticipantModifiedViewModel(Modification modification, string Caption = null)
+		public AddParticipantModifiedViewModel(Modification modification, string caption = null)
 		{
 			this.modification = modification;
 			participantModifyAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
-			if (Caption != null) caption = Caption;
+			if (caption != null) this.caption = caption;
 		}
 
 		public string Caption

@@ -13,11 +13,11 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
         /// A non-null caption replaces the default "Изменен файл"; the same view model can
         /// therefore label different kinds of file change.
         /// </summary>
-        public AttachmentModifyViewModel(Modification modification,string Caption = null)
+        public AttachmentModifyViewModel(Modification modification,string caption = null)
         {
             this.modification = modification;
             attachmentModAttribute = modification.Data.GetValueAs<AttachmentModifyAttribute>();
-            if (Caption != null) caption = Caption;
+            if (caption != null) this.caption = caption;
         }
 
         public string Caption

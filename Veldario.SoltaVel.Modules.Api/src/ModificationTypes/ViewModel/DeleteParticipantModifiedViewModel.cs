@@ -12,11 +12,11 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		/// <summary>
 		/// A non-null caption replaces the default "Удален участник из дела".
 		/// </summary>
-		public DeleteParticipantModifiedViewModel(Modification modification, string Caption = null)
+		public DeleteParticipantModifiedViewModel(Modification modification, string caption = null)
 		{
 			this.modification = modification;
 			participantModifyAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
-			if (Caption != null) caption = Caption;
+			if (caption != null) this.caption = caption;
 		}
 
 		public string Caption
