@@ -81,16 +81,16 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 			}
 			else if (!string.IsNullOrEmpty(data.DestinationInstanceId))
 			{
-				using (var fileRepository
+				using (var connection
 					= this.repository.Connect(data.FileId))
 				{
 					// A revision that no longer matches means a newer change exists, so this job
 					// counts as done rather than pushing stale data.
-					if (fileRepository.Revision != data.FileRevision)
+					if (connection.Revision != data.FileRevision)
 					{
 						return OneTimeJobResult.Complete;
 					}
-					fileRepository.Push(fileRepository.GetRemoteNameByInstanceId(data.DestinationInstanceId));
+					connection.Push(connection.GetRemoteNameByInstanceId(data.DestinationInstanceId));
 				}
 				return OneTimeJobResult.Complete;
 			}
@@ -110,10 +110,10 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 		{
 			try
 			{
-				using (var fileRepository
+				using (var connection
 					= this.repository.Connect(data.FileId, TimeSpan.FromSeconds(2)))
 				{
-					if (fileRepository.Revision != data.FileRevision)
+					if (connection.Revision != data.FileRevision)
 					{
 						return OneTimeJobResult.Complete;
 					}
@@ -133,16 +133,16 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 
 					// Only the first matching server is used. A null name is passed on to Push and
 					// Pull unchanged.
-					var remoteEndpoint = fileRepository.GetRemoteNameByInstanceId(servers[0].InstanceId);
+					var remoteEndpoint = connection.GetRemoteNameByInstanceId(servers[0].InstanceId);
 					try
 					{
 						if (remoteEndpoint == null)
 						{
-							fileRepository.Push(null);
+							connection.Push(null);
 						}
 						else
 						{
-							fileRepository.Push(remoteEndpoint);
+							connection.Push(remoteEndpoint);
 						}
 					}
 					catch (DefaultImpl.ServerNotFoundException)
@@ -155,11 +155,11 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 					{
 						if (remoteEndpoint == null)
 						{
-							fileRepository.Pull(null);
+							connection.Pull(null);
 						}
 						else
 						{
-							fileRepository.Pull(remoteEndpoint);
+							connection.Pull(remoteEndpoint);
 						}
 						return OneTimeJobResult.Complete;
 					}
