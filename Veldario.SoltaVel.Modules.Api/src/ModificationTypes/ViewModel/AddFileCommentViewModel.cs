@@ -5,18 +5,18 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 {
     public class AddFileCommentViewModel
 	{
-		private readonly AddFileCommentAttribute commentChanged;
+		private readonly AddFileCommentAttribute fileComment;
 
 		public AddFileCommentViewModel(Modification modification)
 		{
 			// Null when the stored data is not of this record type, so every property returns
 			// null.
-			commentChanged = modification.Data.GetValueAs<AddFileCommentAttribute>();
+			fileComment = modification.Data.GetValueAs<AddFileCommentAttribute>();
 		}
 
 		public string FileTitle
 		{
-			get { return commentChanged == null ? null : commentChanged.FileTitle; }
+			get { return fileComment == null ? null : fileComment.FileTitle; }
 		}
 	}
 }
