@@ -6,18 +6,18 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 	public class AddParticipantModifiedViewModel
 	{
 		private readonly Modification modification;
-		private readonly ParticipantModifyAttribute attachmentModAttribute;
+		private readonly ParticipantModifyAttribute participantModifyAttribute;
 		private readonly string caption = "Добавлен участник к делу";
 
 		/// <summary>
 		/// Passing a non-null caption replaces the default text; null keeps "Добавлен участник к
 		/// делу".
 		/// </summary>
-		public AddParticipantModifiedViewModel(Modification modification, string Caption = null)
+		public AddParticipantModifiedViewModel(Modification modification, string caption = null)
 		{
 			this.modification = modification;
-			attachmentModAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
-			if (Caption != null) caption = Caption;
+			participantModifyAttribute = modification.Data.GetValueAs<ParticipantModifyAttribute>();
+			if (caption != null) this.caption = caption;
 		}
 
 		public string Caption
@@ -28,7 +28,7 @@ namespace Veldario.SoltaVel.Modules.Api.ModificationTypes.ViewModel
 		public string UserName
 		{
 			// Null when the stored data does not hold participant details.
-			get { return attachmentModAttribute == null ? null : attachmentModAttribute.UserName; }
+			get { return participantModifyAttribute == null ? null : participantModifyAttribute.UserName; }
 		}
 	}
 }
