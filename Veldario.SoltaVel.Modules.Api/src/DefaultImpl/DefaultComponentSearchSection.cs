@@ -57,7 +57,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         {
             var queryFactory =
                 searchProvider.GetQueryFactory(
-                    (Expression<Func<TArgs, TDoc, bool>>)((a, d) => ((ISearchFileComponentItemDocument)d).Words.StartsWith(((ISearchFileComponentItemArguments)a).Text)));
+                    (a, d) => ((ISearchFileComponentItemDocument)d).Words.StartsWith(((ISearchFileComponentItemArguments)a).Text));
 
             // TArgs needs a public parameterless constructor, or this line throws at run time.
             var args = Activator.CreateInstance<TArgs>();
