@@ -55,10 +55,10 @@ namespace Veldario.SoltaVel.Modules.Api.UI
 
             private IEnumerable<ComponentElementViewModelBase> GetTaskViewModels()
             {
-                var fileComponent = _component.FileComponent as ITaskComponent;
-                return fileComponent == null
+                var taskComponent = _component.FileComponent as ITaskComponent;
+                return taskComponent == null
                            ? new ComponentElementViewModelBase[]{}
-                           : fileComponent.GetTasks(_component).Select(task => fileComponent.GetTaskViewModel(_component, task));
+                           : taskComponent.GetTasks(_component).Select(task => taskComponent.GetTaskViewModel(_component, task));
             }
         
 
