@@ -51,10 +51,10 @@ namespace Veldario.AttributeSource
         /// </summary>
         public IEnumerable<T> GetAttributes<T>()
         {
-            AttributeSourceByType by;
-            if (map.TryGetValue(typeof(T), out by))
+            AttributeSourceByType byType;
+            if (map.TryGetValue(typeof(T), out byType))
             {
-                var my = (AttributeSourceByType<T>)by;
+                var my = (AttributeSourceByType<T>)byType;
                 if (my.Inherit && Parent != null)
                 {
                     return GetMyAndParent<T>(my);
