@@ -134,10 +134,10 @@ namespace Veldario.AttributeSource.Json
                 sb.Append(attributeList.TypeKey);
                 sb.Append('=');
                 sb.Append("[ ");
-                foreach (var source in attributeList)
+                foreach (var attribute in attributeList)
                 {
                     sb.Append('{');
-                    sb.Append(source);
+                    sb.Append(attribute);
                     sb.Append("},");
                 }
                 sb.Append(" ], ");
