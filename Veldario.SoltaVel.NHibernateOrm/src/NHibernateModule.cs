@@ -104,17 +104,17 @@ namespace Veldario.SoltaVel.NHibernateOrm
     /// </summary>
     internal sealed class DirectoryScope : IDisposable
     {
-        private readonly string dir;
+        private readonly string previousDirectory;
 
         public DirectoryScope(string pluginFolder)
         {
-            dir = Directory.GetCurrentDirectory();
+            previousDirectory = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(pluginFolder);
         }
 
         public void Dispose()
         {
-            Directory.SetCurrentDirectory(dir);
+            Directory.SetCurrentDirectory(previousDirectory);
         }
     }
 }
