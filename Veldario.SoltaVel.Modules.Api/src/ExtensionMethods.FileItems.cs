@@ -88,17 +88,17 @@ namespace Veldario.SoltaVel.Modules.Api
         {
             if (userInfo == null) return null;
 
-            var p = file.GetParticipantById(userInfo.RecId);
-            if (p == null)
+            var participant = file.GetParticipantById(userInfo.RecId);
+            if (participant == null)
             {
-                p = new Participant
+                participant = new Participant
                 {
                     RecId = userInfo.RecId,
                     User = userInfo
                 };
-                file.GetParticipants().Add(p);
+                file.GetParticipants().Add(participant);
             }
-            return p;
+            return participant;
         }
 
 
