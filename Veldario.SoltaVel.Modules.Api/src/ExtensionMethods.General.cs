@@ -124,11 +124,11 @@ namespace Veldario.SoltaVel.Modules.Api
 		public static IEnumerable<T> VisitAllNodesByWave<T>(this IEnumerable<T> values)
 			where T : IDirectedAcyclicGraphNode<T>
 		{
-			foreach (var t in values)
+			foreach (var value in values)
 			{
-				foreach (var t2 in t.VisitAllNodesByWave())
+				foreach (var node in value.VisitAllNodesByWave())
 				{
-					yield return t2;
+					yield return node;
 				}
 			}
 		}
@@ -331,9 +331,9 @@ namespace Veldario.SoltaVel.Modules.Api
             // until the copy finishes.
             using (var fs = System.IO.File.Open(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
             {
-                using (var streamSource = source.GetStream())
+                using (var sourceStream = source.GetStream())
                 {
-                    streamSource.CopyTo(fs);
+                    sourceStream.CopyTo(fs);
                     fs.Flush();
                 }
             }
