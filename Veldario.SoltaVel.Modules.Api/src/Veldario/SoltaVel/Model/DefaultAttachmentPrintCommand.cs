@@ -62,7 +62,7 @@ namespace Veldario.SoltaVel.Model
             AttachmentPrintProviderContext attachmentPrintProviderContext = factory(attachment);
             IPrintProvider printProvider =
                 printProviders.FirstOrDefault(
-                    printProvider => printProvider.CanHandle(attachmentPrintProviderContext));
+                    provider => provider.CanHandle(attachmentPrintProviderContext));
             if (printProvider != null) printProvider.Print(attachmentPrintProviderContext);
         }
     }

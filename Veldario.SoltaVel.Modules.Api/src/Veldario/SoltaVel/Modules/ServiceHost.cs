@@ -26,9 +26,9 @@ namespace Veldario.SoltaVel.Modules
             this.serviceStrongReferences = new Queue<IService>(services);
         }
 
-        private WeakReference BuildServiceReference(IService s)
+        private WeakReference BuildServiceReference(IService service)
         {
-            return new WeakReference(s);
+            return new WeakReference(service);
         }
 
         /// <summary>
