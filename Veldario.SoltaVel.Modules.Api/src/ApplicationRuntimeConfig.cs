@@ -207,8 +207,7 @@ namespace Veldario.SoltaVel.Modules.Api
                     case "-UpdatesSource":
                         {
                             i++;
-                            var source = args[i];
-                            config.UpdatesSource = source;
+                            config.UpdatesSource = args[i];
                             break;
                         }
                 }
