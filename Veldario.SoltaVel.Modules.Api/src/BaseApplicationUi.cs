@@ -40,8 +40,7 @@ namespace Veldario.SoltaVel.Modules.Api
 
         protected void OverrideApplicationResources(IEnumerable<ResourceDictionary> dictionaries)
         {
-            var methodName = string.Format("{0}.OverrideApplicationResources", GetType().Name);
-            Debug.WriteLine(methodName);
+            Debug.WriteLine(string.Format("{0}.OverrideApplicationResources", GetType().Name));
             var resources = from dictionary in dictionaries
                             from DictionaryEntry entry in dictionary
                             select entry;
@@ -70,8 +69,7 @@ namespace Veldario.SoltaVel.Modules.Api
 
         protected void RollbackApplicationResources()
         {
-            var methodName = string.Format("{0}.RollbackApplicationResources", GetType().Name);
-            Debug.WriteLine(methodName);
+            Debug.WriteLine(string.Format("{0}.RollbackApplicationResources", GetType().Name));
 
             foreach (var entry in originalResources)
             {
