@@ -228,9 +228,9 @@ namespace Veldario.SoltaVel.Modules.Api
 
             // Endpoints with no measured Delay are ignored, so a server whose delays are all
             // unknown yields null.
-            var urls = endpoints.Where(a => a.Delay != null).OrderBy(a => a.Delay.Value);
-            var url = urls.FirstOrDefault();
-            return (url == null) ? null : url.Uri;
+            var byDelay = endpoints.Where(a => a.Delay != null).OrderBy(a => a.Delay.Value);
+            var fastest = byDelay.FirstOrDefault();
+            return (fastest == null) ? null : fastest.Uri;
         }
 
         public static byte[] GetBytes(this IStreamSource source)
