@@ -124,11 +124,11 @@ namespace Veldario.SoltaVel.Modules.Api
 		public static IEnumerable<T> VisitAllNodesByWave<T>(this IEnumerable<T> values)
 			where T : IDirectedAcyclicGraphNode<T>
 		{
-			foreach (var t in values)
+			foreach (var value in values)
 			{
-				foreach (var t2 in t.VisitAllNodesByWave())
+				foreach (var node in value.VisitAllNodesByWave())
 				{
-					yield return t2;
+					yield return node;
 				}
 			}
 		}
@@ -228,9 +228,9 @@ namespace Veldario.SoltaVel.Modules.Api
 
             // Endpoints with no measured Delay are ignored, so a server whose delays are all
             // unknown yields null.
-            var urls = endpoints.Where(a => a.Delay != null).OrderBy(a => a.Delay.Value);
-            var url = urls.FirstOrDefault();
-            return (url == null) ? null : url.Uri;
+            var byDelay = endpoints.Where(a => a.Delay != null).OrderBy(a => a.Delay.Value);
+            var fastest = byDelay.FirstOrDefault();
+            return (fastest == null) ? null : fastest.Uri;
         }
 
         public static byte[] GetBytes(this IStreamSource source)
@@ -331,9 +331,9 @@ namespace Veldario.SoltaVel.Modules.Api
             // until the copy finishes.
             using (var fs = System.IO.File.Open(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
             {
-                using (var streamSource = source.GetStream())
+                using (var sourceStream = source.GetStream())
                 {
-                    streamSource.CopyTo(fs);
+                    sourceStream.CopyTo(fs);
                     fs.Flush();
                 }
             }
