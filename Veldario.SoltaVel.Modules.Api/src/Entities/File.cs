@@ -253,15 +253,15 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
 
             if (selectedComponent != null)
             {
-                var targetValue = selectedComponent.CreateComponentByTemplate(this, fileTemplateComponent);
+                var component = selectedComponent.CreateComponentByTemplate(this, fileTemplateComponent);
 
-                if (targetValue != null)
+                if (component != null)
                 {
-                    targetValue.ComponentTypeId = fileTemplateComponent.TypeId;
+                    component.ComponentTypeId = fileTemplateComponent.TypeId;
 
-                    ExtensionMethods.GetComponents(this).Add(targetValue);
+                    ExtensionMethods.GetComponents(this).Add(component);
 
-                    return targetValue;
+                    return component;
 
                 }
             }
