@@ -260,7 +260,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
                     ResolveAttachmentInfoWithResolver(attachment, newFolder);
         }
 
-        private void ResolveAttachmentInfoWithResolver(IMergeTreeNode attachment, MergeResultTreeNode parentAttachment)
+        private void ResolveAttachmentInfoWithResolver(IMergeTreeNode attachment, MergeResultTreeNode parent)
         {
             bool hasLocal, hasRemote, hasOrigin;
             Attachment local = DeserializeObject<Attachment>(attachment.Branch, out hasLocal);
@@ -275,16 +275,16 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
 
             // The resolved metadata is written as new UTF-8 JSON and signed over exactly those
             // bytes; the old signatures no longer fit changed content.
-            var serializeObject = JsonConvert.SerializeObject(resolved);
-            var data = System.Text.Encoding.UTF8.GetBytes(serializeObject);
+            var json = JsonConvert.SerializeObject(resolved);
+            var data = System.Text.Encoding.UTF8.GetBytes(json);
             var mergeTreeObject = new NewMergeTreeObject(attachment.Name, data);
             // The constructor attaches the node to its parent, so the returned object is not
             // needed.
-            new MergeResultTreeNode(mergeTreeObject, parentAttachment);
+            new MergeResultTreeNode(mergeTreeObject, parent);
 
             var signature = cryptography.Sign(new ByteArrayStreamSource(data));
             var signatureMergeTreeObject = new NewMergeTreeObject(attachment.Name, signature);
-            new MergeResultTreeNode(signatureMergeTreeObject, parentAttachment.SignatureFolder);
+            new MergeResultTreeNode(signatureMergeTreeObject, parent.SignatureFolder);
         }
 
         private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool exists)
