@@ -108,8 +108,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         {
             // A folder not in conflict is merged as a whole; otherwise every attachment is rebuilt
             // one by one.
-            var isInConflict = mergeTreeNode.IsInConflict();
-            if (!isInConflict)
+            if (!mergeTreeNode.IsInConflict())
             {
                 return ResolveNonAttachmentConflict(mergeTreeNode, parent, attachmentInfoNode, attachmentInfoParent);
             }
@@ -172,8 +171,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
                 // so no orphaned metadata is written.
                 if (mergeResultTreeNode.Name == NullMergeResultTreeNode.Id)
                     return;
-                var attachmentInfoInConflict = attachmentInfoNode.IsInConflict();
-                if (!attachmentInfoInConflict) SimpleMergeWithSignature(attachmentInfoNode, attachmentInfoParent);
+                if (!attachmentInfoNode.IsInConflict()) SimpleMergeWithSignature(attachmentInfoNode, attachmentInfoParent);
                 else
                 {
                     ResolveAttachmentInfoWithResolver(attachmentInfoNode, attachmentInfoParent);
@@ -228,8 +226,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
                 return null;
             }
             //Если папка не в конфликте, то просто кладем результат
-            var attachmentInfoInConflict = attachmentInfoNode.IsInConflict();
-            if (!attachmentInfoInConflict)
+            if (!attachmentInfoNode.IsInConflict())
                 SimpleMergeWithSignature(attachmentInfoNode, attachmentInfoParent);
             else
             {
