@@ -35,8 +35,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             // Removed, so the caller can write out deletions as well as edits.
             get { return values.Where(x =>
             {
-                var item = x.Value;
-                return item.ItemState != FileItemValueState.Unchanged;
+                return x.Value.ItemState != FileItemValueState.Unchanged;
             }).Select(x => x.Value).ToArray(); }
         }
 
@@ -205,8 +204,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         {
             return values.Any(x =>
             {
-                var item = x.Value;
-                return item.RecId == recId;
+                return x.Value.RecId == recId;
             });
         }
 
@@ -229,8 +227,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         {
             foreach (var kv in values)
             {
-                var item = kv.Value;
-                item.FileId = File.RecID;
+                kv.Value.FileId = File.RecID;
             }
         }
 
