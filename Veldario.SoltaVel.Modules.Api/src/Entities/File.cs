@@ -21,7 +21,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
     {
         private readonly Observer<FileCommonInfo> commonInfo;
         readonly IFileComponentCollection componentCollection;
-        readonly ICurrentUserProvider currentUser;
+        readonly ICurrentUserProvider currentUserProvider;
         readonly IFileBuilder fileBuilder;
         readonly IFileRepository fileRepository;
         readonly FileFolders folders;
@@ -44,7 +44,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         public File(IFileFolderCollection folders,
             IFileBuilder fileBuilder,
             IFileRepository fileRepository,
-            ICurrentUserProvider currentUser,
+            ICurrentUserProvider currentUserProvider,
             FileCreated fileCreated,
             IFileComponentCollection componentCollection,
             FileCommonInfo commonInfo,
@@ -53,7 +53,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
         {
             this.fileBuilder = fileBuilder;
             this.fileRepository = fileRepository;
-            this.currentUser = currentUser;
+            this.currentUserProvider = currentUserProvider;
             this.componentCollection = componentCollection;
             this.fileIdentificatorProvider = fileIdentificatorProvider;
             this.isExisting = isExisting;
@@ -68,7 +68,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             // files keep their stored values.
             if (isExisting == null)
             {
-                CommonInfo.CreatedBy = currentUser.CurrentUser;
+                CommonInfo.CreatedBy = currentUserProvider.CurrentUser;
 
                 this.AddLogRecord(fileCreated.Create(this.commonInfo.Value.Title));
 
@@ -150,7 +150,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             {
                 if (logRecord == null)
                 {
-                    logRecord = new LogRecord(currentUser.CurrentUser, DateTime.Now);
+                    logRecord = new LogRecord(currentUserProvider.CurrentUser, DateTime.Now);
                     ExtensionMethods.GetLogs(this).Add(LogRecord);
                 }
 
@@ -228,7 +228,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities
             // against the revision it was loaded from.
             if (isExisting == null)
             {
-                fileIdentificatorProvider.AssignIdentificator(this, currentUser.CurrentUser.RecId, "");
+                fileIdentificatorProvider.AssignIdentificator(this, currentUserProvider.CurrentUser.RecId, "");
 
                 fileBuilder.CreateRepositoryByFile(fileRepository, this);
 
