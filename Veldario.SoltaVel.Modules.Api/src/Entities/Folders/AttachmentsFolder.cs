@@ -108,8 +108,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
         {
             // A folder not in conflict is merged as a whole; otherwise every attachment is rebuilt
             // one by one.
-            var isInConflict = mergeTreeNode.IsInConflict();
-            if (!isInConflict)
+            if (!mergeTreeNode.IsInConflict())
             {
                 return ResolveNonAttachmentConflict(mergeTreeNode, parent, attachmentInfoNode, attachmentInfoParent);
             }
@@ -172,8 +171,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
                 // so no orphaned metadata is written.
                 if (mergeResultTreeNode.Name == NullMergeResultTreeNode.Id)
                     return;
-                var attachmentInfoInConflict = attachmentInfoNode.IsInConflict();
-                if (!attachmentInfoInConflict) SimpleMergeWithSignature(attachmentInfoNode, attachmentInfoParent);
+                if (!attachmentInfoNode.IsInConflict()) SimpleMergeWithSignature(attachmentInfoNode, attachmentInfoParent);
                 else
                 {
                     ResolveAttachmentInfoWithResolver(attachmentInfoNode, attachmentInfoParent);
@@ -228,8 +226,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
                 return null;
             }
             //Если папка не в конфликте, то просто кладем результат
-            var attachmentInfoInConflict = attachmentInfoNode.IsInConflict();
-            if (!attachmentInfoInConflict)
+            if (!attachmentInfoNode.IsInConflict())
                 SimpleMergeWithSignature(attachmentInfoNode, attachmentInfoParent);
             else
             {
@@ -260,7 +257,7 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
                     ResolveAttachmentInfoWithResolver(attachment, newFolder);
         }
 
-        private void ResolveAttachmentInfoWithResolver(IMergeTreeNode attachment, MergeResultTreeNode parentAttachment)
+        private void ResolveAttachmentInfoWithResolver(IMergeTreeNode attachment, MergeResultTreeNode parent)
         {
             bool hasLocal, hasRemote, hasOrigin;
             Attachment local = DeserializeObject<Attachment>(attachment.Branch, out hasLocal);
@@ -275,16 +272,16 @@ namespace Veldario.SoltaVel.Modules.Api.Entities.Folders
 
             // The resolved metadata is written as new UTF-8 JSON and signed over exactly those
             // bytes; the old signatures no longer fit changed content.
-            var serializeObject = JsonConvert.SerializeObject(resolved);
-            var data = System.Text.Encoding.UTF8.GetBytes(serializeObject);
+            var json = JsonConvert.SerializeObject(resolved);
+            var data = System.Text.Encoding.UTF8.GetBytes(json);
             var mergeTreeObject = new NewMergeTreeObject(attachment.Name, data);
             // The constructor attaches the node to its parent, so the returned object is not
             // needed.
-            new MergeResultTreeNode(mergeTreeObject, parentAttachment);
+            new MergeResultTreeNode(mergeTreeObject, parent);
 
             var signature = cryptography.Sign(new ByteArrayStreamSource(data));
             var signatureMergeTreeObject = new NewMergeTreeObject(attachment.Name, signature);
-            new MergeResultTreeNode(signatureMergeTreeObject, parentAttachment.SignatureFolder);
+            new MergeResultTreeNode(signatureMergeTreeObject, parent.SignatureFolder);
         }
 
         private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool exists)
