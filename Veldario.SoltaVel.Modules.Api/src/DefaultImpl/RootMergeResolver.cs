@@ -109,18 +109,18 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             new MergeResultTreeNode(new NewMergeTreeObject(child.Name, cryptography.Sign(new ByteArrayStreamSource(bytes))), root.SignatureFolder);
         }
 
-        private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool hasBranch) where T : new()
+        private static T DeserializeObject<T>(IMergeTreeObject mergeTreeObject, out bool exists) where T : new()
         {
             T result = default(T);
             // The flag is false when this side does not exist, that is, it is the null object. The
             // value then stays default(T), which is null for a class.
-            hasBranch = mergeTreeObject.Id != NullMergeTreeObject.NullMergeTreeObjectId;
-            if (hasBranch)
+            exists = mergeTreeObject.Id != NullMergeTreeObject.NullMergeTreeObjectId;
+            if (exists)
             {
-                using (var inStr = mergeTreeObject.GetStream())
+                using (var stream = mergeTreeObject.GetStream())
                 {
                     result = default(T) == null ? new T() : default(T);
-                    result.PopulateViaConverter(inStr, new JsonSerializerSettings());
+                    result.PopulateViaConverter(stream, new JsonSerializerSettings());
                 }
             }
             return result;
