@@ -93,9 +93,9 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
                 {
                     Directory.CreateDirectory(configFolder);
                 }
-                var serializeObject = JsonConvert.SerializeObject(config, Formatting.Indented,
+                var json = JsonConvert.SerializeObject(config, Formatting.Indented,
                     new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.None});
-                File.WriteAllBytes(configFile, Encoding.UTF8.GetBytes(serializeObject));
+                File.WriteAllBytes(configFile, Encoding.UTF8.GetBytes(json));
                 loadFailed = false;
             }
         }
