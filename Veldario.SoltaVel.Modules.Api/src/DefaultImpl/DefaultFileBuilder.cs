@@ -266,16 +266,16 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             connection.CreateEntry(Path.Combine(signatureFolder, recId), new ByteArrayStreamSource(signatureData));
         }
 
-        private void CreateEntryIfNew(IFileRepositoryConnection connection, string recId, IStreamSource bytes)
+        private void CreateEntryIfNew(IFileRepositoryConnection connection, string recId, IStreamSource streamSource)
         {
             IFileRepositoryEntry entry = connection.GetEntry(recId);
             if (entry == null)
             {
-                CreateEntry(connection, recId, bytes);
+                CreateEntry(connection, recId, streamSource);
                 return;
             }
 
-            UpdateEntryIfChanged(connection, recId, bytes);
+            UpdateEntryIfChanged(connection, recId, streamSource);
         }
 
         private IEnumerable<TaskSearchDocument> GetTaskDocuments(Component component)
@@ -358,12 +358,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             connection.UpdateEntry(Path.Combine(signatureFolder, recId), new ByteArrayStreamSource(signatureData));
         }
 
-        private void UpdateEntryIfChanged(IFileRepositoryConnection connection, string entryId, IStreamSource bytes)
+        private void UpdateEntryIfChanged(IFileRepositoryConnection connection, string entryId, IStreamSource streamSource)
         {
             IFileRepositoryEntry entry = connection.GetEntry(entryId);
             if (entry == null)
             {
-                CreateEntry(connection, entryId, bytes);
+                CreateEntry(connection, entryId, streamSource);
                 return;
             }
 
@@ -371,7 +371,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             // rewritten.
             if (entry.VersionId != null)
             {
-                string versionId = connection.ComputeVersionId(bytes);
+                string versionId = connection.ComputeVersionId(streamSource);
                 if (entry.VersionId == versionId)
                 {
                     return;
@@ -380,7 +380,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
 
             // Rewriting content also re-signs it.
-            UpdateEntry(connection, entryId, bytes);
+            UpdateEntry(connection, entryId, streamSource);
         }
 
         /// <summary>
