@@ -21,6 +21,6 @@ namespace Veldario.SoltaVel.Modules.Api.Merge
 
         IMergeResultTreeNode MainSignatureFolder { get; }
 
-        void AddChild(IMergeResultTreeNode treeObject);
+        void AddChild(IMergeResultTreeNode child);
     }
 }

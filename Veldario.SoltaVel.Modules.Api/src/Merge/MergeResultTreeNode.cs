@@ -116,10 +116,10 @@ namespace Veldario.SoltaVel.Modules.Api.Merge
 			}
 		}
 
-		public void AddChild(IMergeResultTreeNode treeObject)
+		public void AddChild(IMergeResultTreeNode child)
 		{
-			if (childs.Contains(treeObject)) throw new ArgumentException("В дереве уже есть этот потомок");
-			childs.Add(treeObject);
+			if (childs.Contains(child)) throw new ArgumentException("В дереве уже есть этот потомок");
+			childs.Add(child);
 		}
 
 		/// <summary>

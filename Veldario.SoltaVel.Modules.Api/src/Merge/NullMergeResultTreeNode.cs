@@ -58,7 +58,7 @@ namespace Veldario.SoltaVel.Modules.Api.Merge
 			set { throw new NotImplementedException("NullMergeResultTreeNode"); }
 		}
 
-		public void AddChild(IMergeResultTreeNode treeObject)
+		public void AddChild(IMergeResultTreeNode child)
 		{
 			throw new NotImplementedException();
 		}
