@@ -133,16 +133,16 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 
 					// Only the first matching server is used. A null name is passed on to Push and
 					// Pull unchanged.
-					var remoteEndpoint = connection.GetRemoteNameByInstanceId(servers[0].InstanceId);
+					var remoteName = connection.GetRemoteNameByInstanceId(servers[0].InstanceId);
 					try
 					{
-						if (remoteEndpoint == null)
+						if (remoteName == null)
 						{
 							connection.Push(null);
 						}
 						else
 						{
-							connection.Push(remoteEndpoint);
+							connection.Push(remoteName);
 						}
 					}
 					catch (DefaultImpl.ServerNotFoundException)
@@ -153,13 +153,13 @@ namespace Veldario.SoltaVel.Modules.Api.Jobs
 					}
 					catch (Exceptions.NeedPullException)
 					{
-						if (remoteEndpoint == null)
+						if (remoteName == null)
 						{
 							connection.Pull(null);
 						}
 						else
 						{
-							connection.Pull(remoteEndpoint);
+							connection.Pull(remoteName);
 						}
 						return OneTimeJobResult.Complete;
 					}
