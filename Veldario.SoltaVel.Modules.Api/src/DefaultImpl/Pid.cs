@@ -12,7 +12,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
     /// </summary>
     public sealed class Pid : IDisposable
     {
-        private static string pidAcquired;
+        private static string lockedInstallPath;
         private readonly IApplicationRuntimeConfig applicationRuntimeConfig;
         private readonly bool duplicateInstances;
         private readonly string pidFile;
@@ -51,7 +51,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
                 // Records the path locked by this process, so IsRunning does not report this
                 // process itself.
-                pidAcquired = applicationRuntimeConfig.ApplicationInstallPath;
+                lockedInstallPath = applicationRuntimeConfig.ApplicationInstallPath;
             }
             catch (Exception)
             {
@@ -75,7 +75,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         /// </summary>
         public static bool IsRunning(string applicationInstallPath)
         {
-            if (pidAcquired == applicationInstallPath)
+            if (lockedInstallPath == applicationInstallPath)
             {
                 return false;
             }
@@ -117,7 +117,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             // deleting an open file would fail.
             if (file != null)
             {
-                pidAcquired = null;
+                lockedInstallPath = null;
                 file.Dispose();
                 file = null;
                 if (File.Exists(pidFile))
