@@ -186,18 +186,18 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			// Marked in progress before starting so the next poll does not pick it up again.
 			repository.Reschedule(job.RecId, OneTimeJob.InProgressDateMarker);
 			job.Date = OneTimeJob.InProgressDateMarker;
-			Task<OneTimeJobResult> t = Task.Factory.StartNew(() => performer.Perform(job));
+			Task<OneTimeJobResult> task = Task.Factory.StartNew(() => performer.Perform(job));
 #pragma warning disable 4014
-			t.ConfigureAwait(false);
+			task.ConfigureAwait(false);
 #pragma warning restore 4014
-			// Completion runs on another thread; t2.Result rethrows the performer's exception,
+			// Completion runs on another thread; finished.Result rethrows the performer's exception,
 			// which is handled as RetryAtNextStart.
-			t.ContinueWith(
-				t2 =>
+			task.ContinueWith(
+				finished =>
 				{
 					try
 					{
-						OneTimeJobComplete(job, t2.Result, null);
+						OneTimeJobComplete(job, finished.Result, null);
 					}
 					catch (Exception e)
 					{
