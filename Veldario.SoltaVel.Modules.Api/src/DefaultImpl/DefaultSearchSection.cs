@@ -42,7 +42,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
     /// </summary>
     public class DefaultSearchSection<T> : ISearchSection
     {
-        private readonly Expression<Func<FullTextSearchArguments, FullTextSearchDocument, bool>> func;
+        private readonly Expression<Func<FullTextSearchArguments, FullTextSearchDocument, bool>> matchExpression;
         private readonly string iconKey;
         private readonly double order;
         private readonly ISearchProvider<T, FullTextSearchArguments, FullTextSearchDocument> searchProvider;
@@ -54,7 +54,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         {
             // Prefix match against the whole Words string, not each word; e.g. query "con" matches
             // Words "contract 12" but not "new contract".
-            this.func = ((a, d) => d.Words.StartsWith(a.SearchString));
+            this.matchExpression = ((a, d) => d.Words.StartsWith(a.SearchString));
             // Without a factory, the item itself serves as both details and preview view model.
             this.viewModelFactory = viewModelFactory ?? (x => x);
             this.searchProvider = searchProvider;
@@ -102,7 +102,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
         {
             var args = new FullTextSearchArguments { SearchString = query, Skip = skip, Take = take };
             // The match expression is handed to the provider, which builds the query from it.
-            var queryFactory = this.searchProvider.GetQueryFactory(this.func);
+            var queryFactory = this.searchProvider.GetQueryFactory(this.matchExpression);
             return this.searchProvider.MatchAll(args, queryFactory);
         }
     }
