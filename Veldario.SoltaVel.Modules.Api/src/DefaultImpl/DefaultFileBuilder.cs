@@ -173,16 +173,16 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
                 foreach (FileItemsCollection folder in file.Folders)
                 {
-                    var acceptFolder = new List<Tuple<string, List<IFileRepositoryEntryChange>>>();
+                    var folderEntries = new List<Tuple<string, List<IFileRepositoryEntryChange>>>();
                     foreach (var item in folderChangedItems)
                     {
                         // A folder may accept several groups, and one group may go to more than
                         // one folder.
                         if(folder.AcceptsFolder(item.Key))
-                            acceptFolder.Add(new Tuple<string, List<IFileRepositoryEntryChange>>(item.Key, item.ToList()));
+                            folderEntries.Add(new Tuple<string, List<IFileRepositoryEntryChange>>(item.Key, item.ToList()));
                     }
-                    if (acceptFolder.Count > 0)
-                        folder.UpdateFromRepository(connection, acceptFolder);
+                    if (folderEntries.Count > 0)
+                        folder.UpdateFromRepository(connection, folderEntries);
                 }
 
                 // Entries with no separator sit in the root, which holds the common info file.
