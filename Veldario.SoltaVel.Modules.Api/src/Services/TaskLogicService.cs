@@ -142,8 +142,7 @@ namespace Veldario.SoltaVel.Modules.Api.Services
                 });
 
 
-            var modification = _taskCommentChanged.Create(task.Title, old, newComment);
-            component.AddLogRecord(modification);
+            component.AddLogRecord(_taskCommentChanged.Create(task.Title, old, newComment));
 
             component.Invalidate();
 
