@@ -19,7 +19,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 			add
 			{
 				EventHandler<TrayRowsChangedEventArgs> original, updated;
-				// Lock-free add: retry the compare-and-swap until the ev list was not
+				// Lock-free add: retry the compare-and-swap until the handler list was not
 				// replaced concurrently.
 				do
 				{
@@ -47,7 +47,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 		}
 
 		/// <summary>
-		/// The ev list is copied to a local first, so a concurrent unsubscribe cannot null it
+		/// The handler list is copied to a local first, so a concurrent unsubscribe cannot null it
 		/// between the check and the call.
 		/// </summary>
 		protected virtual void OnRowsChanged(TrayRowsChangedEventArgs args)
