@@ -173,16 +173,16 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
                 foreach (FileItemsCollection folder in file.Folders)
                 {
-                    var acceptFolder = new List<Tuple<string, List<IFileRepositoryEntryChange>>>();
+                    var folderEntries = new List<Tuple<string, List<IFileRepositoryEntryChange>>>();
                     foreach (var item in folderChangedItems)
                     {
                         // A folder may accept several groups, and one group may go to more than
                         // one folder.
                         if(folder.AcceptsFolder(item.Key))
-                            acceptFolder.Add(new Tuple<string, List<IFileRepositoryEntryChange>>(item.Key, item.ToList()));
+                            folderEntries.Add(new Tuple<string, List<IFileRepositoryEntryChange>>(item.Key, item.ToList()));
                     }
-                    if (acceptFolder.Count > 0)
-                        folder.UpdateFromRepository(connection, acceptFolder);
+                    if (folderEntries.Count > 0)
+                        folder.UpdateFromRepository(connection, folderEntries);
                 }
 
                 // Entries with no separator sit in the root, which holds the common info file.
@@ -266,16 +266,16 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             connection.CreateEntry(Path.Combine(signatureFolder, recId), new ByteArrayStreamSource(signatureData));
         }
 
-        private void CreateEntryIfNew(IFileRepositoryConnection connection, string recId, IStreamSource bytes)
+        private void CreateEntryIfNew(IFileRepositoryConnection connection, string recId, IStreamSource streamSource)
         {
             IFileRepositoryEntry entry = connection.GetEntry(recId);
             if (entry == null)
             {
-                CreateEntry(connection, recId, bytes);
+                CreateEntry(connection, recId, streamSource);
                 return;
             }
 
-            UpdateEntryIfChanged(connection, recId, bytes);
+            UpdateEntryIfChanged(connection, recId, streamSource);
         }
 
         private IEnumerable<TaskSearchDocument> GetTaskDocuments(Component component)
@@ -358,12 +358,12 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             connection.UpdateEntry(Path.Combine(signatureFolder, recId), new ByteArrayStreamSource(signatureData));
         }
 
-        private void UpdateEntryIfChanged(IFileRepositoryConnection connection, string entryId, IStreamSource bytes)
+        private void UpdateEntryIfChanged(IFileRepositoryConnection connection, string entryId, IStreamSource streamSource)
         {
             IFileRepositoryEntry entry = connection.GetEntry(entryId);
             if (entry == null)
             {
-                CreateEntry(connection, entryId, bytes);
+                CreateEntry(connection, entryId, streamSource);
                 return;
             }
 
@@ -371,7 +371,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
             // rewritten.
             if (entry.VersionId != null)
             {
-                string versionId = connection.ComputeVersionId(bytes);
+                string versionId = connection.ComputeVersionId(streamSource);
                 if (entry.VersionId == versionId)
                 {
                     return;
@@ -380,7 +380,7 @@ namespace Veldario.SoltaVel.Modules.Api.DefaultImpl
 
 
             // Rewriting content also re-signs it.
-            UpdateEntry(connection, entryId, bytes);
+            UpdateEntry(connection, entryId, streamSource);
         }
 
         /// <summary>
