@@ -9,17 +9,17 @@ namespace Veldario.SoltaVel.Modules.Api
     /// </summary>
     public sealed class DirectoryScope : IDisposable
     {
-        private string dir;
+        private string previousDirectory;
         public DirectoryScope(string pluginFolder)
         {
-            dir = Directory.GetCurrentDirectory();
+            previousDirectory = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(pluginFolder);
         }
 
         public void Dispose()
         {
             // Restores the directory that was current when the scope was created.
-            Directory.SetCurrentDirectory(dir);
+            Directory.SetCurrentDirectory(previousDirectory);
         }
     }
 }
